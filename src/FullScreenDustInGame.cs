@@ -1,0 +1,29 @@
+using UnityEngine;
+using PathologicalGames;
+using DG.Tweening;
+using UnityEngine.Events;
+
+public class FullScreenDustInGame : MonoBehaviour
+{
+    public GameObject DayParticles;
+    public GameObject NightParticles;
+
+    private void Awake()
+    {
+        // Variant 2 is remapped to 3 before the checks, so neither branch handles it; variant 3
+        // and above activate no particles.
+        int sceneVariantId = Player.Instance.LastSceneVariant;
+        if (sceneVariantId == 2)
+        {
+            sceneVariantId = 3;
+        }
+        if (sceneVariantId == 0 || sceneVariantId == 1)
+        {
+            DayParticles.SetActive(true);
+        }
+        else if (sceneVariantId == 2)
+        {
+            NightParticles.SetActive(true);
+        }
+    }
+}
