@@ -1,0 +1,263 @@
+// The start: plays Unity's part. Resets the stand-in engine, registers the scene builders, preloads the
+// ScriptableObject assets, loads build index 0, then runs commands read from standard input.
+using System;
+using System.Collections;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using StandIn;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Object = UnityEngine.Object;
+
+public static partial class Program
+{
+    const string Usage = "commands: wait S | key KeyCode | press Type.Method [args] | show Type.Member... | drag DX DY | quit";
+
+    public static int Main(string[] args)
+    {
+        string data = "host-data";
+        for (int i = 0; i < args.Length; i++)
+        {
+            if (args[i] == "--data" && i + 1 < args.Length) data = args[++i];
+            else { Console.Error.WriteLine("usage: dotnet run --project host [-- --data DIR]"); return 2; }
+        }
+        Start(data);
+        PrintState();
+        string line;
+        while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
+        {
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#")) continue;
+            try
+            {
+                Execute(line);
+            }
+            catch (Exception e) when (e is FormatException || e is ArgumentException || e is InvalidOperationException || e is OverflowException)
+            {
+                Console.WriteLine("host: " + e.Message);
+            }
+            PrintState();
+        }
+        if (!Engine.QuitRequested) Application.Quit();
+        Console.WriteLine("host: stopped");
+        return 0;
+    }
+
+    /// <summary>
+    /// A fresh world in dataPath with the registered scenes and the preloaded assets; build index 0 is
+    /// loaded and its first frame run. Tests start the game through this too.
+    /// </summary>
+    public static void Start(string dataPath)
+    {
+        Engine.Reset(dataPath);
+        RegisterScenes();
+        Preload();
+        if (Scenes.IsRegistered(0))
+        {
+            SceneManager.LoadScene(0);
+            Engine.Step();
+        }
+        else
+        {
+            Console.WriteLine("host: no scene is registered yet, so no scene starts");
+        }
+    }
+
+    // Registers every scene builder with StandIn.Scenes.Register (written in another file of this class).
+    static partial void RegisterScenes();
+
+    // Unity loads the project's preloaded assets at start: here, each Resources/<Name>.json whose name is
+    // a ScriptableObject type (its OnEnable sets the type's Instance).
+    static void Preload()
+    {
+        string folder = Path.Combine(AppContext.BaseDirectory, "Resources");
+        if (!Directory.Exists(folder)) return;
+        string[] files = Directory.GetFiles(folder, "*.json");
+        Array.Sort(files, StringComparer.Ordinal);
+        foreach (string file in files)
+        {
+            string name = Path.GetFileNameWithoutExtension(file);
+            Type type = FindType(name);
+            if (type != null && typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract) Resources.Load(name, type);
+        }
+    }
+
+    static void Execute(string line)
+    {
+        string[] parts = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+        switch (parts[0])
+        {
+            case "wait":
+                Engine.Run(float.Parse(Arg(parts, 1), CultureInfo.InvariantCulture));
+                break;
+            case "key":
+                Engine.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), Arg(parts, 1), true));
+                Engine.Step();
+                break;
+            case "show":
+                for (int i = 1; i < parts.Length; i++) Console.WriteLine(parts[i] + " = " + Format(Show(parts[i])));
+                break;
+            case "press":
+                Press(Arg(parts, 1), parts);
+                Engine.Step();
+                break;
+            case "drag":
+                Console.WriteLine("host: drag is not available yet (it comes with the UI stand-in)");
+                break;
+            case "quit":
+                Application.Quit();
+                break;
+            default:
+                Console.WriteLine("host: unknown command; " + Usage);
+                break;
+        }
+    }
+
+    static string Arg(string[] parts, int i)
+    {
+        if (i >= parts.Length) throw new FormatException("missing argument; " + Usage);
+        return parts[i];
+    }
+
+    // ---- show ----
+
+    const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic;
+
+    // Type.Member[.Member...]: a static member, or one reached through the type's static Instance.
+    static object Show(string path)
+    {
+        string[] names = path.Split('.');
+        Type type = FindType(names[0]);
+        if (type == null) throw new ArgumentException("no type " + names[0]);
+        object value = null;
+        int i = 1;
+        if (names.Length == 1 || !TryGet(type, null, names[1], BindingFlags.Static, out value))
+        {
+            if (!TryGet(type, null, "Instance", BindingFlags.Static, out value)) throw new ArgumentException(names[0] + " has no static " + (names.Length > 1 ? names[1] : "Instance"));
+        }
+        else i = 2;
+        for (; i < names.Length; i++)
+        {
+            if (IsNull(value)) return null;
+            object next;
+            if (!TryGet(value.GetType(), value, names[i], BindingFlags.Instance, out next)) throw new ArgumentException(value.GetType().Name + " has no member " + names[i]);
+            value = next;
+        }
+        return value;
+    }
+
+    static bool TryGet(Type type, object target, string name, BindingFlags kind, out object value)
+    {
+        for (Type t = type; t != null; t = t.BaseType)
+        {
+            FieldInfo f = t.GetField(name, Any | kind | BindingFlags.DeclaredOnly);
+            if (f != null) { value = f.GetValue(target); return true; }
+            PropertyInfo p = t.GetProperty(name, Any | kind | BindingFlags.DeclaredOnly);
+            if (p != null && p.GetGetMethod(true) != null && p.GetIndexParameters().Length == 0) { value = p.GetValue(target); return true; }
+        }
+        value = null;
+        return false;
+    }
+
+    static bool IsNull(object o) { return o == null || (o is Object uo && uo == null); }
+
+    static string Format(object value)
+    {
+        if (IsNull(value)) return "null";
+        if (value is string s) return s;
+        if (value is IEnumerable items)
+        {
+            StringBuilder sb = new StringBuilder("[");
+            foreach (object item in items) sb.Append(sb.Length > 1 ? ", " : "").Append(Format(item));
+            return sb.Append("]").ToString();
+        }
+        if (value is IFormattable f) return f.ToString(null, CultureInfo.InvariantCulture);
+        return value.ToString();
+    }
+
+    // ---- press ----
+
+    // Type.Method args: the method on the active component of Type (FindObjectOfType).
+    static void Press(string target, string[] parts)
+    {
+        int dot = target.LastIndexOf('.');
+        if (dot < 0) throw new FormatException("press Type.Method [args]");
+        Type type = FindType(target.Substring(0, dot));
+        string name = target.Substring(dot + 1);
+        if (type == null || !typeof(Object).IsAssignableFrom(type)) throw new ArgumentException("no component type " + target.Substring(0, dot));
+        Object component = Object.FindObjectOfType(type);
+        if (component == null) throw new InvalidOperationException("no active " + type.Name);
+        int argc = parts.Length - 2;
+        MethodInfo method = null;
+        for (Type t = type; t != null && method == null; t = t.BaseType)
+        {
+            foreach (MethodInfo m in t.GetMethods(Any | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+            {
+                if (m.Name == name && m.GetParameters().Length == argc) { method = m; break; }
+            }
+        }
+        if (method == null) throw new ArgumentException(type.Name + " has no method " + name + " taking " + argc + " argument(s)");
+        ParameterInfo[] ps = method.GetParameters();
+        object[] args = new object[argc];
+        for (int i = 0; i < argc; i++)
+        {
+            Type pt = ps[i].ParameterType;
+            args[i] = pt.IsEnum ? Enum.Parse(pt, parts[i + 2], true) : Convert.ChangeType(parts[i + 2], pt, CultureInfo.InvariantCulture);
+        }
+        try
+        {
+            method.Invoke(component, args);
+        }
+        catch (TargetInvocationException e)
+        {
+            Console.WriteLine("host: " + name + " threw " + e.InnerException);
+        }
+    }
+
+    // ---- state ----
+
+    static void PrintState()
+    {
+        StringBuilder scenes = new StringBuilder();
+        for (int i = 0; i < SceneManager.sceneCount; i++) scenes.Append(i > 0 ? ", " : "").Append(SceneManager.GetSceneAt(i).name);
+        Console.WriteLine("> scenes: " + (scenes.Length > 0 ? scenes.ToString() : "-") + " | screen: " + CurrentScreen());
+    }
+
+    // The current screen, when the game's UISystem has an Instance with a CurScreen.
+    static string CurrentScreen()
+    {
+        Type ui = FindType("UISystem");
+        object system, screen;
+        if (ui == null || !TryGet(ui, null, "Instance", BindingFlags.Static, out system) || IsNull(system)) return "-";
+        if (!TryGet(ui, system, "CurScreen", BindingFlags.Instance, out screen) || IsNull(screen)) return "-";
+        return ((Object)screen).name;
+    }
+
+    static readonly System.Collections.Generic.Dictionary<string, Type> s_Types = new System.Collections.Generic.Dictionary<string, Type>();
+
+    // A type of the game first, then of the stand-ins, then any other (by simple or full name).
+    static Type FindType(string name)
+    {
+        Type found;
+        if (s_Types.TryGetValue(name, out found)) return found;
+        System.Collections.Generic.List<Assembly> order = new System.Collections.Generic.List<Assembly>();
+        try { order.Add(Assembly.Load("Game")); }
+        catch (IOException) { }
+        order.Add(typeof(Object).Assembly);
+        order.AddRange(AppDomain.CurrentDomain.GetAssemblies());
+        foreach (Assembly a in order)
+        {
+            Type[] types;
+            try { types = a.GetTypes(); }
+            catch (ReflectionTypeLoadException e) { types = e.Types; }
+            foreach (Type t in types)
+            {
+                if (t != null && !t.IsNested && (t.Name == name || t.FullName == name)) { s_Types[name] = t; return t; }
+            }
+        }
+        s_Types[name] = null;
+        return null;
+    }
+}

@@ -1,0 +1,25 @@
+using System;
+using System.IO;
+using StandIn;
+
+/// <summary>
+/// Base of the tests: each test starts a fresh stand-in world (Engine.Reset) in its own temporary data
+/// folder, removed afterwards. The engine is static, so tests never run in parallel (xunit.runner.json).
+/// </summary>
+public abstract class EngineTest : IDisposable
+{
+    protected readonly string DataPath;
+
+    protected EngineTest()
+    {
+        DataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        Engine.Reset(DataPath);
+    }
+
+    public virtual void Dispose()
+    {
+        try { Directory.Delete(DataPath, true); }
+        catch (IOException) { }
+        catch (UnauthorizedAccessException) { }
+    }
+}
