@@ -37,9 +37,10 @@ namespace StandIn
                 && !typeof(Component).IsAssignableFrom(t) && !typeof(ScriptableObject).IsAssignableFrom(t) && t != typeof(Object);
         }
 
-        // A blank engine asset (Sprite, AudioClip, Material, ...); null for an abstract type.
+        // A blank engine asset (Sprite, AudioClip, Material, ...); a Texture is a Texture2D, as an imported one is.
         internal static Object Placeholder(Type t, string name)
         {
+            if (t == typeof(Texture)) t = typeof(Texture2D);
             if (t.IsAbstract) return null;
             Object o = (Object)Activator.CreateInstance(t, true);
             o.name = name;

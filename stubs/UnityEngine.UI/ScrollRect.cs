@@ -1,0 +1,39 @@
+// Stand-in for UnityEngine.UI.ScrollRect: keeps its settings and normalized position; no dragging or inertia runs.
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public class ScrollRect : UIBehaviour
+    {
+        public enum MovementType
+        {
+            Unrestricted = 0,
+            Elastic = 1,
+            Clamped = 2,
+        }
+
+        private RectTransform contentRect;
+
+        // Scenes set the content; with none set, a child "Content" is made on first use.
+        public RectTransform content
+        {
+            get
+            {
+                if (contentRect == null)
+                {
+                    GameObject go = new GameObject("Content", typeof(RectTransform));
+                    go.transform.SetParent(transform, false);
+                    contentRect = (RectTransform)go.transform;
+                }
+                return contentRect;
+            }
+            set { contentRect = value; }
+        }
+        public bool horizontal { get; set; } = true;
+        public bool inertia { get; set; } = true;
+        public float decelerationRate { get; set; } = 0.135f;
+        public MovementType movementType { get; set; } = MovementType.Elastic;
+        public Vector2 velocity { get; set; }
+        public float horizontalNormalizedPosition { get; set; }
+    }
+}
