@@ -1,0 +1,7 @@
+// Stand-in for Unity IAP (UnityEngine.Purchasing.Extension): the purchasing module interface.
+namespace UnityEngine.Purchasing.Extension
+{
+    public interface IPurchasingModule
+    {
+    }
+}
