@@ -1741,7 +1741,7 @@ public class ArmoryContent : UIScreenContent
 
 	public void LevelUp()
 	{
-		WeaponLevelUpWindow.InitWeapon(curWeaponId, levelUpCost, OnLevelUpConfirmed);
+		WeaponLevelUpWindow.InitWeapon(curWeaponId, levelUpCost, OnLevelUpConfirmed, null);
 		AudioManager.Instance.PlayClickSound();
 	}
 

@@ -427,7 +427,7 @@ public class CrateUnlockScreen : UIScreen
             // the multiplier.
             case 0: crateLoot.AddLoot(0, Mathf.RoundToInt(UnityEngine.Random.Range(scMin, scMax) * valueMod)); break;
             case 1:
-                if (Player.Instance.TutorialProgress[(int)TutorialSystem.TutorialType.ZombozShop] <= 0)
+                if (Player.Instance.TutorialProgress[(int)TutorialSystem.TutorialType.WeaponPurchase] <= 0)
                 {
                     // Until the ZombozShop tutorial has started, the premium currency reward is a
                     // fixed 7–9, because the int Range excludes 10.
@@ -506,7 +506,7 @@ public class CrateUnlockScreen : UIScreen
         {
             case 0: cratelootLocal.AddLoot(0, Mathf.RoundToInt(UnityEngine.Random.Range(scMin, scMax) * valueMod)); break;
             case 1:
-                if (Player.Instance.TutorialProgress[(int)TutorialSystem.TutorialType.ZombozShop] <= 0)
+                if (Player.Instance.TutorialProgress[(int)TutorialSystem.TutorialType.WeaponPurchase] <= 0)
                 {
                     cratelootLocal.AddLoot(1, UnityEngine.Random.Range(7, 10));
                 }

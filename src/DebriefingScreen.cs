@@ -194,7 +194,7 @@ public class DebriefingScreen : UIScreen
 				else
 				{
 					Time.timeScale = 1f;
-					UISystem.Instance.FadeToMenu("Menu");
+					UISystem.Instance.FadeToMenu("Menu", true);
 				}
 
 				// This runs on both exit paths, so any rewarded ad still pending is dropped once
@@ -438,7 +438,7 @@ public class DebriefingScreen : UIScreen
 		}
 
 		// Tutorial
-		if (Player.Instance.TutorialProgress[(int)TutorialHandler.Tutorials.CheckHangar] > 0)
+		if (Player.Instance.TutorialProgress[(int)TutorialSystem.TutorialType.WeaponUpgrade] > 0)
 		{
 			// Check if there is an upgrade to animate.
 			if (sequenceSlot >= 0)
@@ -578,7 +578,7 @@ public class DebriefingScreen : UIScreen
 		// Visualize Watch Ad Availability
 		bool rewardArea = AdManager.Instance.IsRewardedReady();
 
-		if (rewardArea && Player.Instance.TutorialProgress[(int)TutorialHandler.Tutorials.RewardedAd] > 0)
+		if (rewardArea && Player.Instance.TutorialProgress[(int)TutorialSystem.TutorialType.FreeCrate] > 0)
 		{
 			// The button accepts taps only once its fade-in has finished, not while it is still
 			// invisible.
@@ -717,7 +717,7 @@ public class DebriefingScreen : UIScreen
 		}
 
 		// Tutorial
-		if (Player.Instance.TutorialProgress[(int)TutorialHandler.Tutorials.CheckHangar] > 0)
+		if (Player.Instance.TutorialProgress[(int)TutorialSystem.TutorialType.WeaponUpgrade] > 0)
 		{
 			// Check if there is an upgrade to animate.
 			if (sequenceSlot >= 0)
@@ -789,7 +789,7 @@ public class DebriefingScreen : UIScreen
 		{
 			// After an ad has been watched, the button stays hidden so the reward cannot be
 			// claimed twice.
-			if (Player.Instance.TutorialProgress[(int)TutorialHandler.Tutorials.RewardedAd] > 0 && !adAnimationStarted)
+			if (Player.Instance.TutorialProgress[(int)TutorialSystem.TutorialType.FreeCrate] > 0 && !adAnimationStarted)
 			{
 				WatchAdCanvasGroup.alpha = 1f;
 				WatchAdCanvasGroup.blocksRaycasts = true;
@@ -908,7 +908,7 @@ public class DebriefingScreen : UIScreen
 				}
 			}
 
-			if (Player.Instance.TutorialProgress[(int)TutorialHandler.Tutorials.CheckHangar] > 0)
+			if (Player.Instance.TutorialProgress[(int)TutorialSystem.TutorialType.WeaponUpgrade] > 0)
 			{
 				// Check if there is an upgrade to animate.
 				if (sequenceSlot >= 0)

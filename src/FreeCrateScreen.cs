@@ -293,7 +293,7 @@ public class FreeCrateScreen : UIScreen {
       }
 
       AdManager.Reward reward = new AdManager.Reward(scrapWorth, gearWorth, consumableWorth, AdManager.RewardedPlacement.FreeCrate);
-      AdManager.Instance.ShowRewarded(WaitingForAdRewardWindow, (int)ScreenType.Travel, reward, OnAdRewardedCallback, AdManager.RewardedPlacement.FreeCrate);
+      AdManager.Instance.ShowRewarded(WaitingForAdRewardWindow, (int)AdManager.RewardedPlacement.FreeCrate, reward, OnAdRewardedCallback, AdManager.RewardedPlacement.FreeCrate);
     }
   }
 
@@ -341,7 +341,7 @@ public class FreeCrateScreen : UIScreen {
   public void NotifyMe() {
     // A player who refused before gets the instructions popup instead of a new permission request.
     if (Player.Instance.DeviceNotificationsSuggested && Player.Instance.DeviceNotificationsDenied > 0) {
-      NotifyMeInstructionsPopup.Init();
+      NotifyMeInstructionsPopup.Init(null);
     } else {
       LocalNotifications.Instance.OnFreeCrateClaimed(true);
       StartCoroutine(OnNotifyMeComplete());

@@ -80,7 +80,7 @@ public class GameScreen : UIScreen
         {
             if (Player.Instance.Day == 0)
             {
-                int item = Player.Instance.TutorialProgress[TutorialSystem.TutorialType.AimAndShoot];
+                int item = Player.Instance.TutorialProgress[(int)TutorialSystem.TutorialType.AimAndShoot];
                 if (item == 0)
                 {
                     TutorialSystem.Instance.InitTutorial(TutorialSystem.TutorialType.AimAndShoot, null);
@@ -90,7 +90,7 @@ public class GameScreen : UIScreen
             // slot.
             if (Player.Instance.Weapon0Id >= 0 && Player.Instance.Weapon1Id >= 0)
             {
-                int item2 = Player.Instance.TutorialProgress[TutorialSystem.TutorialType.WeaponSwitch];
+                int item2 = Player.Instance.TutorialProgress[(int)TutorialSystem.TutorialType.WeaponSwitch];
                 if (item2 == 0)
                 {
                     TutorialSystem.Instance.InitTutorial(TutorialSystem.TutorialType.WeaponSwitch, null);
@@ -418,7 +418,7 @@ public class GameScreen : UIScreen
                 // Alpha is reset before the fade so the button always fades in from invisible.
                 this.SuicideBtn.alpha = 0f;
                 this.SuicideBtn.DOFade(1f, 0.25f);
-                int item = Player.Instance.TutorialProgress[TutorialSystem.TutorialType.RanOutOfAmmo];
+                int item = Player.Instance.TutorialProgress[(int)TutorialSystem.TutorialType.RanOutOfAmmo];
                 if (item == 0)
                 {
                     TutorialSystem.Instance.InitTutorial(TutorialSystem.TutorialType.RanOutOfAmmo, null);

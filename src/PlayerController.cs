@@ -181,7 +181,7 @@ public class PlayerController : MonoBehaviour
 
         // The first start-tutorial step counts squared drag distance, so it completes after total
         // travel above 2 in those units. Short fast drags count more than slow ones.
-        if (TutorialSystem.Instance.TutorialShown && TutorialSystem.Instance.CurTutorial == TutorialSystem.TutorialType.Start && TutorialSystem.Instance.CurStep == 0) {
+        if (TutorialSystem.Instance.TutorialShown && TutorialSystem.Instance.CurTutorial == TutorialSystem.TutorialType.AimAndShoot && TutorialSystem.Instance.CurStep == 0) {
             tutorialDistanceTraveled += distance.sqrMagnitude;
             if (tutorialDistanceTraveled > 2) {
                 TutorialSystem.Instance.CompleteTutorialStep();
@@ -322,7 +322,7 @@ public class PlayerController : MonoBehaviour
         // check must come after Player.PullTrigger. The first check has no step test and fires
         // whenever 14 rounds remain.
         if (TutorialSystem.Instance.TutorialShown) {
-            if (TutorialSystem.Instance.CurTutorial == TutorialSystem.TutorialType.Start) {
+            if (TutorialSystem.Instance.CurTutorial == TutorialSystem.TutorialType.AimAndShoot) {
                 if (Player.Instance.CurWeapon.TutorialAmmoLeft == 14) {
                     TutorialSystem.Instance.CompleteTutorialStep();
                 } else if (TutorialSystem.Instance.CurStep == 2 && Player.Instance.CurWeapon.TutorialAmmoLeft == 8) {

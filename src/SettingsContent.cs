@@ -47,7 +47,7 @@ public class SettingsContent : UIScreenContent
     {
         // Any of these overlays counts as modal; while one is up, Escape and swipes are ignored so
         // they act on the overlay only.
-        if (TutorialSystem.Instance.TutorialShownCritical || FAQWindow.Visible || screenReference.StatsBar.HealthMoraleMoneyInfo.Visible)
+        if (TutorialSystem.Instance.TutorialShownCritical || FAQWindow.Visible || ((BaseScreen)screenReference).StatsBar.HealthMoraleMoneyInfo.Visible)
         {
             modalWindowOnTop = true;
         }
@@ -251,8 +251,8 @@ public class SettingsContent : UIScreenContent
 		if (value == true)
 		{
             // parse & update current UI after sucessed login
-            UISystem.Instance.SwitchTo(BaseScreenTabs.Settings);
-            UISystem.Instance.SwitchTo(BaseScreenTabs.Mission);
+            UISystem.Instance.SwitchTo(0);
+            UISystem.Instance.SwitchTo(1);
         }
     }
 

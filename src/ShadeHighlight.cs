@@ -61,7 +61,7 @@ public class ShadeHighlight : MonoBehaviour {
 		Frame.gameObject.SetActive(false);
 	}
 	
-	public void Init (RectTransform rectTransform, bool compact, RectTransform dotPosition, int details = -1) {
+	public void Init (RectTransform rectTransform, bool compact, RectTransform dotPosition = null, int details = -1) {
 		if (!awoken) Awake ();
 		
 		Compact = compact;

@@ -49,7 +49,7 @@ public class ShopContent : UIScreenContent, IPurchaseInitiator
     {
         // The purchase-in-progress and offline popups also count as modal here, on top of those
         // used by the settings tab.
-        if (TutorialSystem.Instance.TutorialShownCritical || PurchaseInitiated.Visible || ShopOffline.Visible || screenReference.StatsBar.HealthMoraleMoneyInfo.Visible)
+        if (TutorialSystem.Instance.TutorialShownCritical || PurchaseInitiated.Visible || ShopOffline.Visible || ((BaseScreen)screenReference).StatsBar.HealthMoraleMoneyInfo.Visible)
         {
             modalWindowOnTop = true;
         }

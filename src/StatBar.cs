@@ -251,7 +251,7 @@ public class StatBar : MonoBehaviour
         Refresh();
     }
 
-    public void SetValues(int regular, int upgraded)
+    public void SetValues(int regular, int upgraded = 0)
     {
         RegularCount = regular;
         UpgradedCount = upgraded;

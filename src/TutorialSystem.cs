@@ -311,7 +311,7 @@ public class TutorialSystem : MonoBehaviour
                     {
                         if (shadeHighlightOverride != null)
                         {
-                            ShadeHighlight.Move(shadeHighlightOverride, step.Compact);
+                            ShadeHighlight.Move(shadeHighlightOverride, step.Compact, null);
                             shadeHighlightOverride = null;
                         }
                         else

@@ -60,7 +60,7 @@ public class WeaponPurchase : MonoBehaviour
 	}
 
 
-	public void InitWeaponPurchase(int weaponId, bool nextWeapon, bool usePremiumCurrency, Action<int, int> purchaseCompleteCallback, Action onCloseCallback)
+	public void InitWeaponPurchase(int weaponId, bool nextWeapon, bool usePremiumCurrency, Action<int, int> purchaseCompleteCallback, Action onCloseCallback = null)
 	{
 		this.curWeaponId = weaponId;
 		this.isNextWeapon = nextWeapon;

@@ -155,7 +155,7 @@ public class WeaponPurchaseExperimental : MonoBehaviour
 		// this panel through QuickHide.
 		if (Player.Instance.PremiumCurrency < this.curWeaponCost0 || Player.Instance.HardCurrency < this.curWeaponCost1)
 		{
-			BaseScreen.Instance.NotEnoughMoney.Init(1, this.QuickHide);
+			BaseScreen.Instance.NotEnoughMoney.Init(1, this.QuickHide, 2);
 			AudioManager.Instance.PlayClickSound(-1);
 			return;		
 		}

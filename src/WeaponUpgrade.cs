@@ -407,7 +407,7 @@ public class WeaponUpgrade : MonoBehaviour
 				return;
 			}
 
-			BaseScreen.Instance.NotEnoughMoney.Init(0, this.QuickHide);
+			BaseScreen.Instance.NotEnoughMoney.Init(0, this.QuickHide, 1);
 			AudioManager.Instance.PlayClickSound(-1);
 		}
 	}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Screen ids of the Game scene's UISystem.
+/// </summary>
+public enum UIState
+{
+    MissionCompleted = 2,
+}
