@@ -17,6 +17,7 @@ public class BalanceLoader : MonoBehaviour
 	// Use this for initialization
 	void Start ()
     {
+        foreach (BalanceDataType dataType in Enum.GetValues(typeof(BalanceDataType))) LoadData(dataType);
     }
 	
 	// Update is called once per frame
