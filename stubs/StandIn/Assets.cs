@@ -19,7 +19,10 @@ namespace StandIn
     /// ([{"name", "active", "components", "children"}]) build the rest of the tree; then null fields are
     /// filled as Scenes.Wire does, within the prefab. Field names as in C#; Vector/Quaternion {"x",..},
     /// Color {"r","g","b","a"} or "#RRGGBB[AA]"; enums by number or name; a string in an Object-typed
-    /// field is a Resources path. An engine asset (Sprite, AudioClip, ...) with no file is a blank placeholder.
+    /// field is a Resources path. A component type named in "components" (e.g. a Shotgun for a Weapon) is
+    /// what a Load of its base type gives. A Sprite or Texture reads Resources/&lt;path&gt;.png when there is
+    /// one (its JSON, if any, sets import settings such as ppu and pivotPixels); any other engine asset
+    /// (Sprite, AudioClip, ...) with no file is a blank placeholder.
     /// </summary>
     internal static class Assets
     {
@@ -58,7 +61,7 @@ namespace StandIn
             if (!File.Exists(file))
             {
                 if (!IsEngineAsset(type)) return null;
-                Object blank = Placeholder(type, name);
+                Object blank = Art(path, type, name);
                 if (blank != null) s_Cache[path] = blank;
                 return blank;
             }
@@ -70,6 +73,10 @@ namespace StandIn
                     Type named = FindType(name);
                     if (named != null && type.IsAssignableFrom(named)) type = named;
                     else if (json.ValueKind == JsonValueKind.Object && json.TryGetProperty("components", out _)) type = typeof(GameObject);
+                }
+                else if (typeof(Component).IsAssignableFrom(type) && Names(json, type))
+                {
+                    return Fit(BuildPrefab(path, name, typeof(GameObject), json), type);
                 }
                 if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
                 {
@@ -86,7 +93,7 @@ namespace StandIn
                 }
                 if (IsEngineAsset(type))
                 {
-                    Object asset = Placeholder(type, name);
+                    Object asset = Art(path, type, name);
                     if (asset == null) return null;
                     s_Cache[path] = asset;
                     Apply(asset, json, null, path);
@@ -94,6 +101,33 @@ namespace StandIn
                 }
             }
             return null;
+        }
+
+        // Engine art: Resources/<path>.png when there is one (a Texture2D, or a Sprite over all of it with
+        // Unity's import defaults: pivot at the centre, 100 pixels per unit; a JSON file of the same
+        // name may change those, as an import setting would), else a blank placeholder.
+        static Object Art(string path, Type type, string name)
+        {
+            string png = Path.Combine(Folder, path + ".png");
+            if ((type != typeof(Sprite) && !typeof(Texture).IsAssignableFrom(type)) || !File.Exists(png)) return Placeholder(type, name);
+            Texture2D texture = new Texture2D(1, 1, TextureFormat.RGBA32, false);
+            texture.LoadImage(File.ReadAllBytes(png));
+            texture.name = name;
+            if (type != typeof(Sprite)) return texture;
+            return new Sprite(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(texture.width, texture.height) * 0.5f, 100f) { name = name };
+        }
+
+        // Whether the prefab's "components" name a component of type t (a subclass, e.g. a Shotgun
+        // for a Weapon): then the prefab is built from them and t is found among them.
+        static bool Names(JsonElement json, Type t)
+        {
+            if (json.ValueKind != JsonValueKind.Object || !json.TryGetProperty("components", out JsonElement e) || e.ValueKind != JsonValueKind.Object) return false;
+            foreach (JsonProperty p in e.EnumerateObject())
+            {
+                Type named = FindType(p.Name);
+                if (named != null && t.IsAssignableFrom(named)) return true;
+            }
+            return false;
         }
 
         static Object Fit(Object o, Type type)

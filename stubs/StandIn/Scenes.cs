@@ -49,6 +49,7 @@ namespace StandIn
         internal static SceneData Active;
         internal static SceneData Building;
         static long s_BuildStart;
+        static readonly HashSet<(Component, string)> s_LeftEmpty = new HashSet<(Component, string)>();
 
         public static void Register(string name, int buildIndex, Action build)
         {
@@ -58,8 +59,12 @@ namespace StandIn
 
         public static bool IsRegistered(int buildIndex) { return s_Registered.Exists(e => e.buildIndex == buildIndex); }
 
+        // A field the scene leaves empty, as a scene file may: Wire does not fill it (during this load).
+        public static void LeaveEmpty(Component c, string field) { s_LeftEmpty.Add((c, field)); }
+
         internal static void Reset()
         {
+            s_LeftEmpty.Clear();
             foreach (SceneData s in Loaded) s.loaded = false;
             Loaded.Clear();
             s_Pending.Clear();
@@ -144,6 +149,7 @@ namespace StandIn
             finally
             {
                 Building = null;
+                s_LeftEmpty.Clear();
                 World.EndHold();
             }
             SceneManager.RaiseSceneLoaded(scene, mode);
@@ -159,8 +165,9 @@ namespace StandIn
         /// component, a new child object of its own named after the field (with a RectTransform when its
         /// parent has one); for an engine asset, a blank placeholder; for a ScriptableObject type,
         /// Resources.Load of the type's name. Null arrays and lists become empty and null [Serializable]
-        /// class fields new instances (Unity never leaves those null); existing arrays, strings and
-        /// [HideInInspector] fields are left as they are. Components made here are wired too.
+        /// class fields new instances (Unity never leaves those null); existing arrays, strings,
+        /// [HideInInspector] fields and those given to LeaveEmpty are left as they are. Components made
+        /// here are wired too.
         /// </summary>
         public static void Wire()
         {
@@ -227,7 +234,7 @@ namespace StandIn
             Serialization.FillDefaults(c);
             foreach (FieldInfo f in Serialization.SerializedFields(c.GetType(), true))
             {
-                if (!typeof(Object).IsAssignableFrom(f.FieldType) || Serialization.IsHidden(f)) continue;
+                if (!typeof(Object).IsAssignableFrom(f.FieldType) || Serialization.IsHidden(f) || s_LeftEmpty.Contains((c, f.Name))) continue;
                 if (!ReferenceEquals(f.GetValue(c), null)) continue;
                 Object value = Make(f.FieldType, f.Name, c, depth, find, among);
                 if (!ReferenceEquals(value, null)) f.SetValue(c, value);
