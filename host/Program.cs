@@ -8,6 +8,7 @@ using System.Reflection;
 using System.Text;
 using StandIn;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Object = UnityEngine.Object;
 
@@ -84,7 +85,8 @@ public static partial class Program
         }
     }
 
-    static void Execute(string line)
+    // One command line, as read from standard input (tests play through this too).
+    public static void Execute(string line)
     {
         string[] parts = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
         switch (parts[0])
@@ -104,7 +106,7 @@ public static partial class Program
                 Engine.Step();
                 break;
             case "drag":
-                Console.WriteLine("host: drag is not available yet (it comes with the UI stand-in)");
+                Drag(float.Parse(Arg(parts, 1), CultureInfo.InvariantCulture), float.Parse(Arg(parts, 2), CultureInfo.InvariantCulture));
                 break;
             case "quit":
                 Application.Quit();
@@ -179,7 +181,8 @@ public static partial class Program
 
     // ---- press ----
 
-    // Type.Method args: the method on the active component of Type (FindObjectOfType).
+    // Type.Method args: the method on the active component of Type (FindObjectOfType); parameters left
+    // out take their default values.
     static void Press(string target, string[] parts)
     {
         int dot = target.LastIndexOf('.');
@@ -195,12 +198,14 @@ public static partial class Program
         {
             foreach (MethodInfo m in t.GetMethods(Any | BindingFlags.Instance | BindingFlags.DeclaredOnly))
             {
-                if (m.Name == name && m.GetParameters().Length == argc) { method = m; break; }
+                ParameterInfo[] mps = m.GetParameters();
+                if (m.Name == name && mps.Length >= argc && Array.TrueForAll(mps, p => p.Position < argc || p.IsOptional)) { method = m; break; }
             }
         }
         if (method == null) throw new ArgumentException(type.Name + " has no method " + name + " taking " + argc + " argument(s)");
         ParameterInfo[] ps = method.GetParameters();
-        object[] args = new object[argc];
+        object[] args = new object[ps.Length];
+        for (int i = argc; i < ps.Length; i++) args[i] = ps[i].DefaultValue;
         for (int i = 0; i < argc; i++)
         {
             Type pt = ps[i].ParameterType;
@@ -212,8 +217,33 @@ public static partial class Program
         }
         catch (TargetInvocationException e)
         {
-            Console.WriteLine("host: " + name + " threw " + e.InnerException);
+            // As when a button's handler throws in Unity: logged, and the frames go on.
+            Engine.ReportException(e.InnerException);
         }
+    }
+
+    // ---- drag ----
+
+    // A finger on the active touch pad: down at its centre, moved by (dx, dy) screen pixels over
+    // five frames, up, through its pointer and drag handlers.
+    static void Drag(float dx, float dy)
+    {
+        MyTouchPad pad = Object.FindObjectOfType<MyTouchPad>();
+        if (pad == null) throw new InvalidOperationException("no active touch pad");
+        Vector2 from = pad.transform.position;
+        PointerEventData data = new PointerEventData { pointerId = 0, position = from };
+        ((IPointerDownHandler)pad).OnPointerDown(data);
+        Engine.Step();
+        for (int i = 1; i <= 5; i++)
+        {
+            Vector2 to = from + new Vector2(dx, dy) * i / 5f;
+            data.delta = to - data.position;
+            data.position = to;
+            ((IDragHandler)pad).OnDrag(data);
+            Engine.Step();
+        }
+        ((IPointerUpHandler)pad).OnPointerUp(data);
+        Engine.Step();
     }
 
     // ---- state ----
@@ -222,7 +252,26 @@ public static partial class Program
     {
         StringBuilder scenes = new StringBuilder();
         for (int i = 0; i < SceneManager.sceneCount; i++) scenes.Append(i > 0 ? ", " : "").Append(SceneManager.GetSceneAt(i).name);
-        Console.WriteLine("> scenes: " + (scenes.Length > 0 ? scenes.ToString() : "-") + " | screen: " + CurrentScreen());
+        Console.WriteLine("> scenes: " + (scenes.Length > 0 ? scenes.ToString() : "-") + " | screen: " + CurrentScreen() + Sight());
+    }
+
+    // In a mission, what the player sees: where the crosshair points and the enemies that can be
+    // hit (world units; a drag of about 87 pixels moves the crosshair by one).
+    static string Sight()
+    {
+        PlayerController player = PlayerController.Instance;
+        if (player == null || Player.Instance.EnemyManager2D == null) return "";
+        StringBuilder sb = new StringBuilder(" | crosshair " + Point(player.Crosshair.transform.position) + " | enemies:");
+        foreach (Enemy2D e in Object.FindObjectsOfType<Enemy2D>())
+        {
+            if (e.CanBeHitChecked) sb.Append(' ').Append(Point(e.SpriteRenderer.bounds.center));
+        }
+        return sb.ToString();
+    }
+
+    static string Point(Vector3 p)
+    {
+        return string.Format(CultureInfo.InvariantCulture, "({0:0.00}, {1:0.00})", p.x, p.y);
     }
 
     // The current screen, when the game's UISystem has an Instance with a CurScreen.
