@@ -1,0 +1,45 @@
+using StandIn;
+using UnityEngine;
+using Xunit;
+
+// The start: the launch to the menu, and a first mission played, won, and back in the menu.
+public class StartTests : EngineTest
+{
+    [Fact]
+    public void LaunchShowsTheSplashScreenToANewPlayerAndTheBaseScreenToAReturningOne()
+    {
+        Play.ToMenu(DataPath);
+        Assert.IsType<SplashScreen>(UISystem.Instance.CurScreen);
+
+        Play.ToMenu(DataPath, returning: true);
+        Assert.IsType<BaseScreen>(UISystem.Instance.CurScreen);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void FirstMissionIsWonAndItsRewardsAreSavedBackInTheMenu()
+    {
+        Play.ToMenu(DataPath);
+        int softCurrency = Player.Instance.SoftCurrency;
+        float xp = Player.Instance.CurXP;
+        Program.Execute("press SplashScreen.PlayBtn");
+        Program.Execute("press SplashScreen.ConfirmFirstTime");
+        Program.Execute("wait 1");
+        Assert.True(EnemyManager.Enemies2DPlanned > 0);
+        Assert.True(Player.Instance.CurWeapon.gameObject.activeSelf);
+
+        Play.WinMission();
+        Assert.True(GameManager.Instance.IsLevelCompleted);
+        Program.Execute("press DebriefingScreen.OnContinueBtn");
+        Program.Execute("wait 3");
+        Program.Execute("press DebriefingScreen.OnContinueBtn");
+        Program.Execute("wait 2");
+
+        Assert.IsType<BaseScreen>(UISystem.Instance.CurScreen);
+        Assert.Equal(EnemyManager.Enemies2DPlanned, EnemyManager.Enemies2DDied);
+        Assert.Equal(1, PlayerPrefs.GetInt("day"));
+        Assert.StartsWith("1,", PlayerPrefs.GetString("areaLevels"));
+        Assert.True(PlayerPrefs.GetInt("softCurrency") > softCurrency && PlayerPrefs.GetFloat("curXP") > xp);
+        Assert.Empty(Engine.Exceptions);
+    }
+}
