@@ -1,6 +1,7 @@
 // The "Menu" scene: UISystem with its five screens, the base screen's tabs, the windows, and the
 // menu's singletons; and the crate scenes added to it.
 using System;
+using System.Linq;
 using DG.Tweening;
 using StandIn;
 using UnityEngine;
@@ -79,8 +80,11 @@ public static partial class Program
         // The shop: four soft and three premium currency packs, and the offer.
         shop.SoftCurrencyIAP = Many<IAP>("SoftCurrencyIAP", shop, 4);
         shop.PremiumCurrencyIAP = Many<IAP>("PremiumCurrencyIAP", shop, 3);
+        foreach (IAP pack in shop.SoftCurrencyIAP.Concat(shop.PremiumCurrencyIAP)) pack.PortraitSprites = Blank<Sprite>("Pack", 4);
+        // The offer (starter pack or limited-time offer) in the shop, its window and its widget on the map.
         shop.SpecialOfferIAP = Add<SOIAP>("SpecialOfferIAP", shop);
-        shop.SpecialOfferIAP.PortraitSprites = Blank<Sprite>("Offer", 2);
+        Own(mission, nameof(mission.SpecialOfferWindow), nameof(mission.SpecialOfferWidget));
+        shop.SpecialOfferIAP.PortraitSprites = mission.SpecialOfferWindow.PortraitSprites = mission.SpecialOfferWidget.PortraitSprites = Blank<Sprite>("Offer", 2);
 
         // The crate screens: three crates to pick from, the loot of each type and its lines.
         Own(freeCrate, nameof(freeCrate.NotifyMeInstructionsPopup), nameof(freeCrate.WatchAdPopup), nameof(freeCrate.NotifyMePopup));
@@ -88,7 +92,8 @@ public static partial class Program
         freeCrate.LineItems = Many<Transform>("Line", freeCrate, 4);
         freeCrate.LootBackgrounds = Many<CanvasGroup>("LootBackground", freeCrate, 4);
         freeCrate.LootBackgroundTransforms = Array.ConvertAll(freeCrate.LootBackgrounds, g => (RectTransform)g.transform);
-        freeCrate.BottomTipColors = new[] { Color.white, Color.white };
+        freeCrate.BottomTipColors = crateUnlock.BottomTipColors = new[] { Color.white, Color.white };
+        freeCrate.DayNightPostProcessingProfiles = crateUnlock.DayNightPostProcessingProfiles = new UnityEngine.PostProcessing.PostProcessingProfile[2];
         // The FreeCrate tutorial points at the free crate screen's "CrateImage": the other crate
         // images take other names.
         crateUnlock.CrateImage = Add<RawImage>("CrateUnlockImage", crateUnlock);
@@ -96,8 +101,6 @@ public static partial class Program
         crateUnlock.CrateButtons = Array.ConvertAll(Many<Button>("CrateBtn", crateUnlock, 3), b => b.gameObject);
         crateUnlock.LootItems = Many<CrateLootUI>("Loot", crateUnlock, 4);
         crateUnlock.LineItems = Many<Transform>("Line", crateUnlock, 4);
-        crateUnlock.DayNightPostProcessingProfiles = new UnityEngine.PostProcessing.PostProcessingProfile[2];
-        crateUnlock.BottomTipColors = new[] { Color.white, Color.white };
 
         // A stats bar on each screen that shows one.
         foreach (UIScreen screen in new UIScreen[] { baseScreen, freeCrate, crateUnlock })
