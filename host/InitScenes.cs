@@ -1,4 +1,4 @@
-// The scenes at build index 0 (the start: OBB check, analytics) and 1 (the intro).
+// The scenes at build index 0 (the start: the OBB check, and the services every scene uses) and 1 (the intro).
 using StandIn;
 using UnityEngine;
 
