@@ -127,6 +127,16 @@ public class ChallengeLibrary : ScriptableObject
     }
 
     /// <summary>
+    /// The weapon a general challenge names, or -1: the kills/headshots pairs follow the other
+    /// kinds, weapon by weapon, as AddGeneralWeaponChallengesToTheList appends them.
+    /// </summary>
+    public int GeneralChallengeWeapon(int id)
+    {
+        int startingId = System.Array.FindIndex(General, item => item.Type == GeneralChallengeType.WeaponKills);
+        return startingId >= 0 && id >= startingId ? (id - startingId) / 2 : -1;
+    }
+
+    /// <summary>
     /// Rebuilds the weapon section: drops everything from the first WeaponKills entry on, then
     /// appends a kills/headshots pair for each of the 20 weapons.
     /// </summary>

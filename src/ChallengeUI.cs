@@ -205,8 +205,8 @@ public class ChallengeUI : MonoBehaviour
     {
         if (daily)
         {
-            // Daily rows compare against item.Count, tiered ones against Counts[tier]; tier 3 or
-            // higher means every tier is done.
+            // Daily rows compare against item.Count, tiered ones as RefreshTier found them (past
+            // the earlier tiers' counts); tier 3 or higher means every tier is done.
             return count >= item.Count;
         }
         else
@@ -216,7 +216,7 @@ public class ChallengeUI : MonoBehaviour
                 return false;
             }
 
-            return count >= item.Counts[tier];
+            return percentComplete >= 1f;
         }
     }
 

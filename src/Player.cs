@@ -55,6 +55,8 @@ public class Player : MonoBehaviour
 
     const int StartLife = 100;
 
+    const int DailyChallengeCount = 4;
+
     // The XP sources the analytics events report.
     const int XPFromMissions = 0;
     const int XPFromCrates = 1;
@@ -138,10 +140,16 @@ public class Player : MonoBehaviour
     Weapon nextWeapon;
     EnemyManager2D enemyManager2D;
 
-    // Counted only; the challenges that read them come with the challenges screen.
-    int challengeKills;
-    int challengeHeadshots;
-    int challengeOpenCrates;
+    // The four daily challenges (library id, weapon or -1, count; a negative count is collected)
+    // and when they were chosen; each general challenge's count over all its tiers and its tier.
+    int[] dailyChallengeIds;
+    int[] dailyChallengeWeapons;
+    int[] dailyChallengeCounts;
+    DateTime dailyChallengeTime;
+    int[] generalChallengeCounts;
+    int[] generalChallengeTiers;
+    int dailyChallengesCompleted;
+    int generalChallengesCompleted;
 
     // Public accessors
     public int SoftCurrency { get { return softCurrency; } }
@@ -208,6 +216,15 @@ public class Player : MonoBehaviour
     /// </summary>
     public int[] TutorialProgress { get { return tutorialProgress; } }
     public int TutorialTabState { get { return tutorialTabState; } set { tutorialTabState = value; } }
+
+    public int[] DailyChallengeIds { get { return dailyChallengeIds; } }
+    public int[] DailyChallengeWeapons { get { return dailyChallengeWeapons; } }
+    public int[] DailyChallengeCounts { get { return dailyChallengeCounts; } }
+    public DateTime DailyChallengeTime { get { return dailyChallengeTime; } set { dailyChallengeTime = value; } }
+    public int[] GeneralChallengeCounts { get { return generalChallengeCounts; } }
+    public int[] GeneralChallengeTiers { get { return generalChallengeTiers; } }
+    public int DailyChallengesCompleted { get { return dailyChallengesCompleted; } set { dailyChallengesCompleted = value; } }
+    public int GeneralChallengesCompleted { get { return generalChallengesCompleted; } set { generalChallengesCompleted = value; } }
 
     public int SelectedAreaId { get { return selectedAreaId; } set { selectedAreaId = value; } }
     public int LastAreaId { get { return lastAreaId; } set { lastAreaId = value; } }
@@ -304,6 +321,15 @@ public class Player : MonoBehaviour
 
         tutorialProgress = LoadInts("tutorialProgress", Enum.GetNames(typeof(TutorialSystem.TutorialType)).Length);
         tutorialTabState = PlayerPrefs.GetInt("tutorialTabState", 0);
+
+        dailyChallengeIds = LoadInts("dailyChallengeIds", DailyChallengeCount);
+        dailyChallengeWeapons = LoadInts("dailyChallengeWeapons", DailyChallengeCount);
+        dailyChallengeCounts = LoadInts("dailyChallengeCounts", DailyChallengeCount);
+        dailyChallengeTime = LoadDate("dailyChallengeTime");
+        generalChallengeCounts = LoadInts("generalChallengeCounts", ChallengeLibrary.Instance.General.Length);
+        generalChallengeTiers = LoadInts("generalChallengeTiers", ChallengeLibrary.Instance.General.Length);
+        dailyChallengesCompleted = PlayerPrefs.GetInt("dailyChallengesCompleted", 0);
+        generalChallengesCompleted = PlayerPrefs.GetInt("generalChallengesCompleted", 0);
     }
 
     public void Save()
@@ -356,6 +382,15 @@ public class Player : MonoBehaviour
 
         PlayerPrefs.SetString("tutorialProgress", string.Join(",", tutorialProgress));
         PlayerPrefs.SetInt("tutorialTabState", tutorialTabState);
+
+        PlayerPrefs.SetString("dailyChallengeIds", string.Join(",", dailyChallengeIds));
+        PlayerPrefs.SetString("dailyChallengeWeapons", string.Join(",", dailyChallengeWeapons));
+        PlayerPrefs.SetString("dailyChallengeCounts", string.Join(",", dailyChallengeCounts));
+        SaveDate("dailyChallengeTime", dailyChallengeTime);
+        PlayerPrefs.SetString("generalChallengeCounts", string.Join(",", generalChallengeCounts));
+        PlayerPrefs.SetString("generalChallengeTiers", string.Join(",", generalChallengeTiers));
+        PlayerPrefs.SetInt("dailyChallengesCompleted", dailyChallengesCompleted);
+        PlayerPrefs.SetInt("generalChallengesCompleted", generalChallengesCompleted);
 
         PlayerPrefs.Save();
     }
@@ -411,6 +446,16 @@ public class Player : MonoBehaviour
 
         tutorialProgress = new int[Enum.GetNames(typeof(TutorialSystem.TutorialType)).Length];
         tutorialTabState = 0;
+
+        // No daily set yet: ChallengesContent chooses the first one.
+        dailyChallengeIds = new int[DailyChallengeCount];
+        dailyChallengeWeapons = new int[DailyChallengeCount];
+        dailyChallengeCounts = new int[DailyChallengeCount];
+        dailyChallengeTime = DateTime.MinValue;
+        generalChallengeCounts = new int[ChallengeLibrary.Instance.General.Length];
+        generalChallengeTiers = new int[ChallengeLibrary.Instance.General.Length];
+        dailyChallengesCompleted = 0;
+        generalChallengesCompleted = 0;
 
         FlurryWrapper.LogFirstVersionTag(Application.version);
         UnityAnalyticsWrapper.LogFirstVersionTag(Application.version);
@@ -635,6 +680,28 @@ public class Player : MonoBehaviour
         {
             VisualChangePremiumCurrency();
         }
+    }
+
+    /// <summary>
+    /// A challenge's reward: RewardType 0 soft currency, 1 hard currency, anything else XP. The
+    /// caller saves.
+    /// </summary>
+    public void GetChallengeRewardAnimated(int rewardType, int amount, Vector3 fromPosition)
+    {
+        if (rewardType == 0)
+        {
+            AddSoftCurrency(amount, true);
+        }
+        else if (rewardType == 1)
+        {
+            AddHardCurrency(amount, true);
+        }
+        else
+        {
+            AddXP(amount, XPFromChallenges, true);
+        }
+
+        ShowStatsUpdate(Mathf.Min(rewardType, StatXP), fromPosition);
     }
 
     /// <summary>
@@ -1140,17 +1207,42 @@ public class Player : MonoBehaviour
 
     public void ChallengeAddKill(int count, int weaponId)
     {
-        challengeKills += count;
+        ChallengeAdd(count, weaponId, (int)DailyChallengeType.Kills, (int)DailyChallengeType.WeaponKills);
     }
 
     public void ChallengeAddHeadshot(int count, int weaponId)
     {
-        challengeHeadshots += count;
+        ChallengeAdd(count, weaponId, (int)DailyChallengeType.Headshots, (int)DailyChallengeType.WeaponHeadshots);
     }
 
     public void ChallengeAddOpenCrate(int count)
     {
-        challengeOpenCrates += count;
+        ChallengeAdd(count, -1, (int)DailyChallengeType.OpenCrates, -1);
+    }
+
+    /// <summary>
+    /// Counts for every daily and general challenge not yet collected that counts kind, or
+    /// weaponKind with weaponId. The daily and general kinds share their values.
+    /// </summary>
+    void ChallengeAdd(int count, int weaponId, int kind, int weaponKind)
+    {
+        ChallengeLibrary library = ChallengeLibrary.Instance;
+        for (int i = 0; i < DailyChallengeCount; i++)
+        {
+            int type = (int)library.Daily[dailyChallengeIds[i]].Type;
+            if (dailyChallengeCounts[i] >= 0 && (type == kind || (type == weaponKind && dailyChallengeWeapons[i] == weaponId)))
+            {
+                dailyChallengeCounts[i] += count;
+            }
+        }
+        for (int i = 0; i < generalChallengeCounts.Length; i++)
+        {
+            int type = (int)library.General[i].Type;
+            if (generalChallengeCounts[i] >= 0 && (type == kind || (type == weaponKind && library.GeneralChallengeWeapon(i) == weaponId)))
+            {
+                generalChallengeCounts[i] += count;
+            }
+        }
     }
 
     #endregion
