@@ -14,6 +14,7 @@ public class PlayerTests : EngineTest
     {
         Resources.Load<ProgressionBalance>("ProgressionBalance");
         Resources.Load<WeaponLibrary>("WeaponLibrary");
+        Resources.Load<ChallengeLibrary>("ChallengeLibrary");
         Player p = Player.Instance;
         p.OnSoftCurrencyChangedCallback += v => shown.Add("SC " + v);
         p.OnHardCurrencyChangedCallback += v => shown.Add("HC " + v);
