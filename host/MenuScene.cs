@@ -30,12 +30,11 @@ public static partial class Program
         // Opened from the menu, the settings screen has no player to set.
         Scenes.LeaveEmpty(settings, nameof(settings.PlayerController));
 
-        // The tabs in the order of BaseScreenTabs, with their buttons and icons. The Challenges
-        // tab's content is not written yet: a plain content panel holds its place.
-        baseScreen.Tabs = Panels<UIScreenContent>(baseScreen, typeof(MissionContent), typeof(ArmoryContent), typeof(UIScreenContent), typeof(ShopContent), typeof(SettingsContent));
-        baseScreen.Tabs[2].name = "ChallengesContent";
+        // The tabs in the order of BaseScreenTabs, with their buttons and icons.
+        baseScreen.Tabs = Panels<UIScreenContent>(baseScreen, typeof(MissionContent), typeof(ArmoryContent), typeof(ChallengesContent), typeof(ShopContent), typeof(SettingsContent));
         MissionContent mission = (MissionContent)baseScreen.Tabs[0];
         ArmoryContent armory = (ArmoryContent)baseScreen.Tabs[1];
+        ChallengesContent challenges = (ChallengesContent)baseScreen.Tabs[2];
         ShopContent shop = (ShopContent)baseScreen.Tabs[3];
         string[] tabs = Enum.GetNames(typeof(BaseScreenTabs));
         baseScreen.TabButtons = new Button[tabs.Length];
@@ -76,6 +75,11 @@ public static partial class Program
         Own(armory.WeaponUpgradeWindow, nameof(WeaponUpgrade.StatBar), nameof(WeaponUpgrade.PerkBar), nameof(WeaponUpgrade.StatBarPerkBar));
         armory.WeaponUpgradeWindow.BuyBtn = Add<Button>("UpgradeBuyBtn", armory.WeaponUpgradeWindow, typeof(CanvasGroup));
         armory.WeaponPurchase.BuyBtn = Add<Button>("PurchaseBuyBtn", armory.WeaponPurchase);
+
+        // The challenges: the four daily rows and one for each general challenge, each row with its bar.
+        challenges.DailyChallenges = Many<ChallengeUI>("DailyChallenge", challenges, 4, typeof(CanvasGroup));
+        challenges.GeneralChallenges = Many<ChallengeUI>("GeneralChallenge", challenges, ChallengeLibrary.Instance.General.Length, typeof(CanvasGroup));
+        foreach (ChallengeUI row in challenges.GetComponentsInChildren<ChallengeUI>(true)) Own(row, nameof(row.ProgressBar));
 
         // The shop: four soft and three premium currency packs, and the offer.
         shop.SoftCurrencyIAP = Many<IAP>("SoftCurrencyIAP", shop, 4);
