@@ -24,7 +24,7 @@ public class CloudSaveLogin : ModalWindow
 
 	public void OnFacebookBtn()
 	{
-		// Closing runs the onHide callback given to Init.
-		this.Hide();
+		// Closing, once the login is done, runs the onHide callback given to Init.
+		this.CloudSaveUI.PlayFabWrapper.Login(fromCloud => { this.loadedFromTheCloud = fromCloud; this.Hide(); });
 	}
 }

@@ -18,6 +18,7 @@ public class CloudSaveLogout : ModalWindow
 	/// </summary>
 	public void OnLogoutBtn()
 	{
+		PlayerPrefs.DeleteKey("facebookToken");
 		this.Hide();
 	}
 }

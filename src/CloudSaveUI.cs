@@ -13,6 +13,7 @@ public class CloudSaveUI : MonoBehaviour
     public CloudSaveError ErrorWindow;
     public CloudSaveLogout LogoutWindow;
     public CloudSaveLogin PromptWindow;
+    public PlayFabWrapper PlayFabWrapper;
 
     private System.Action<bool> onCloudSaveInitFinalized;
     public System.Action<bool> OnCloudSaveInitFinalized { get { return onCloudSaveInitFinalized; } set { onCloudSaveInitFinalized = value; } }
@@ -21,14 +22,14 @@ public class CloudSaveUI : MonoBehaviour
     {
         this.onCloudSaveInitFinalized = onCloudSaveInitFinalized;
 
-        LoginWindow.Init(null);
+        LoginWindow.Init(() => FinalizeCloudSaveLogin(LoginWindow.LoadedFromTheCloud));
     }
 
     public void ShowPromptWindow(System.Action<bool> onCloudSaveInitFinalized)
     {
         this.onCloudSaveInitFinalized = onCloudSaveInitFinalized;
 
-        PromptWindow.Init(null);
+        PromptWindow.Init(() => FinalizeCloudSaveLogin(PromptWindow.LoadedFromTheCloud));
     }
 
     /// <summary>

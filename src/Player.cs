@@ -382,6 +382,8 @@ public class Player : MonoBehaviour
 
         PlayerPrefs.SetString("tutorialProgress", string.Join(",", tutorialProgress));
         PlayerPrefs.SetInt("tutorialTabState", tutorialTabState);
+        // Cloud save compares saves by this date.
+        SaveDate("saveDate", DateTime.Now);
 
         PlayerPrefs.SetString("dailyChallengeIds", string.Join(",", dailyChallengeIds));
         PlayerPrefs.SetString("dailyChallengeWeapons", string.Join(",", dailyChallengeWeapons));

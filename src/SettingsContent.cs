@@ -263,5 +263,8 @@ public class SettingsContent : UIScreenContent
 
     void RefreshCloudSaveState()
     {
+        bool loggedIn = PlayerPrefs.HasKey("facebookToken");
+        CloudSaveLoginBtn.gameObject.SetActive(!loggedIn);
+        CloudSaveLogoutBtn.gameObject.SetActive(loggedIn);
     }
 }

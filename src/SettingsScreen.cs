@@ -167,5 +167,8 @@ public class SettingsScreen : UIScreen
 
     private void RefreshCloudSaveState()
     {
+        bool loggedIn = PlayerPrefs.HasKey("facebookToken");
+        this.CloudSaveLoginBtn.gameObject.SetActive(!loggedIn);
+        this.CloudSaveLogoutBtn.gameObject.SetActive(loggedIn);
     }
 }

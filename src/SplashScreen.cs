@@ -17,6 +17,14 @@ public class SplashScreen : UIScreen
         base.BeforeShow();
     }
 
+    public override void Show(int prevScreenId, bool insta = false)
+    {
+        base.Show(prevScreenId, insta);
+        // Only as the starting screen (no previous one), where Intro sends players with a token.
+        if (prevScreenId < 0)
+            this.TryAutoLogin();
+    }
+
     private void Update()
     {
         if (Input.GetKeyDown(KeyCode.Escape))
@@ -111,6 +119,7 @@ public class SplashScreen : UIScreen
 
     public void CloudSaveBtn()
     {
+        this.CloudSaveUI.ShowLoginWindow(this.OnCloudSaveInitFinalized);
     }
 
     private void OnCloudSaveInitFinalized(bool value)
@@ -123,5 +132,10 @@ public class SplashScreen : UIScreen
 
     private void TryAutoLogin()
     {
+        if (PlayerPrefs.HasKey("facebookToken"))
+        {
+            this.CloudSaveUI.OnCloudSaveInitFinalized = this.OnCloudSaveAutoInitFinalized;
+            this.CloudSaveUI.PlayFabWrapper.Login(this.CloudSaveUI.FinalizeCloudSaveLogin);
+        }
     }
 }

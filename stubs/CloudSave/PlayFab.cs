@@ -1,0 +1,45 @@
+// Stand-in for the PlayFab cloud store: keeps each user's save (a string map) in the data folder; answers on a later frame.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
+using UnityEngine;
+
+public static class PlayFab
+{
+    // Knob a test sets (cleared at StandIn.Engine.Reset): every request answers with an error instead.
+    internal static bool Fail;
+
+    static PlayFab()
+    {
+        StandIn.Engine.Resetting += () => Fail = false;
+    }
+
+    internal static string PathOf(string token)
+    {
+        return Path.Combine(Application.persistentDataPath, "PlayFab-" + token + ".json");
+    }
+
+    // Answers the user's save, or null when there is none.
+    public static void GetSave(string token, Action<Dictionary<string, string>> onSave, Action<string> onError)
+    {
+        SdkLater.Run(1, () =>
+        {
+            if (Fail) onError("Cloud save is not available.");
+            else onSave(File.Exists(PathOf(token)) ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(PathOf(token))) : null);
+        });
+    }
+
+    public static void SetSave(string token, Dictionary<string, string> save, Action onSaved, Action<string> onError)
+    {
+        SdkLater.Run(1, () =>
+        {
+            if (Fail) onError("Cloud save is not available.");
+            else
+            {
+                File.WriteAllText(PathOf(token), JsonSerializer.Serialize(save));
+                onSaved();
+            }
+        });
+    }
+}
