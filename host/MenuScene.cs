@@ -120,6 +120,7 @@ public static partial class Program
             typeof(WaitingForAdReward), typeof(CloudSaveLoading), typeof(HealthMoraleMoneyInfo), typeof(NotEnoughMoney));
         CloudSaveUI cloudSave = windows.GetComponentInChildren<CloudSaveUI>();
         Own(cloudSave, nameof(cloudSave.LoginWindow), nameof(cloudSave.PromptWindow), nameof(cloudSave.ConflictWindow), nameof(cloudSave.ErrorWindow), nameof(cloudSave.LogoutWindow));
+        Own(cloudSave.ConflictWindow, nameof(CloudSaveConflict.ConfirmationWindow));
 
         Tutorial(ui, false);
 

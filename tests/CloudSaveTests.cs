@@ -3,112 +3,74 @@ using System.IO;
 using System.Text.Json;
 using StandIn;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
+using Object = UnityEngine.Object;
 
-// The jobs: cloud-save login from Settings (upload when the cloud has no save, a conflict window when it
-// differs), logout, and the error window when the sign-in or the store fails.
+// The cloud-save jobs from the Menu scene builder: login from the Settings buttons and the splash
+// screen's (upload when the cloud has none, the conflict window when it differs), again at launch with
+// a stored token, logout, and the error window when the sign-in or the store fails.
 public class CloudSaveTests : EngineTest
 {
-    CloudSaveUI ui;
-    SettingsScreen settings;
-    readonly List<bool> finalized = new List<bool>();
-
-    public CloudSaveTests()
+    static Dictionary<string, string> CloudSave()
     {
-        Scenes.Register("CloudSaveTest", 90, () =>
+        return JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(PlayFab.PathOf("local-user")));
+    }
+
+    static void Press(params string[] buttons)
+    {
+        foreach (string button in buttons)
         {
-            Resources.Load<ProgressionBalance>("ProgressionBalance");
-            new GameObject("Audio").AddComponent<AudioManager>().enabled = false;
-            new GameObject("Tutorial").AddComponent<TutorialSystem>();
-            new GameObject("Settings").AddComponent<Settings>();
-            ui = new GameObject("CloudSaveUI").AddComponent<CloudSaveUI>();
-            ui.LoginWindow = Window<CloudSaveLogin>();
-            ui.PromptWindow = Window<CloudSaveLogin>();
-            ui.ErrorWindow = Window<CloudSaveError>();
-            ui.ConflictWindow = Window<CloudSaveConflict>();
-            ui.ConflictWindow.ConfirmationWindow = Window<CloudSaveError>();
-            ui.LoadingWindow = Window<CloudSaveLoading>();
-            ui.LogoutWindow = Window<CloudSaveLogout>();
-            settings = new GameObject("SettingsScreen").AddComponent<SettingsScreen>();
-        });
-        SceneManager.LoadScene("CloudSaveTest");
-        Engine.Step();
+            Program.Execute("press " + button);
+            Program.Execute("wait 1");
+        }
     }
 
-    static T Window<T>() where T : Component
+    static void LoginFromSettingsTab()
     {
-        GameObject go = new GameObject(typeof(T).Name);
-        go.AddComponent<CanvasGroup>();
-        return go.AddComponent<T>();
-    }
-
-    void Login()
-    {
-        ui.ShowLoginWindow(finalized.Add);
-        Engine.Run(0.5f);
-        ui.LoginWindow.OnFacebookBtn();
-        Engine.Run(0.5f);
-    }
-
-    Dictionary<string, string> CloudSave()
-    {
-        string path = PlayFab.PathOf(PlayerPrefs.GetString("facebookToken"));
-        return File.Exists(path) ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(path)) : null;
+        Press("BaseScreen.OnTabBtn 4", "SettingsContent.OnCloudSaveLoginBtn", "CloudSaveLogin.OnFacebookBtn");
     }
 
     [Fact]
-    public void LoginWithNoCloudSaveUploadsTheLocalOneAndLogoutShowsTheLoginButtonAgain()
+    public void LoginWithNoCloudSaveUploadsALaunchLogsInAgainAndLogoutShowsTheLoginButton()
     {
-        Player.Instance.GetReward(100, 0, 0, AdManager.RewardedPlacement.Mission);
-        Player.Instance.Save();
-        settings.OnCloudSaveLoginBtn();
-        Engine.Run(0.5f);
-        ui.LoginWindow.OnFacebookBtn();
-        Engine.Run(0.5f);
+        Play.ToMenu(DataPath, returning: true);
+        LoginFromSettingsTab();
+        SettingsContent settings = Object.FindObjectOfType<SettingsContent>();
+        Assert.Equal(PlayerPrefs.GetInt("softCurrency").ToString(), CloudSave()["softCurrency"]);
+        Assert.True(settings.CloudSaveLogoutBtn.gameObject.activeSelf && !settings.CloudSaveLoginBtn.gameObject.activeSelf);
 
-        Assert.Equal(Player.Instance.SoftCurrency.ToString(), CloudSave()["softCurrency"]);
-        Assert.False(ui.LoginWindow.Visible);
-        Assert.False(settings.CloudSaveLoginBtn.gameObject.activeSelf);
-        Assert.True(settings.CloudSaveLogoutBtn.gameObject.activeSelf);
+        // The stored token opens the splash screen, whose login moves the returning player on.
+        Program.Execute("quit");
+        Play.ToMenu(DataPath);
+        Assert.IsType<BaseScreen>(UISystem.Instance.CurScreen);
 
-        settings.OnCloudSaveLogoutBtn();
-        Engine.Run(0.5f);
-        ui.LogoutWindow.OnLogoutBtn();
-        Assert.False(PlayerPrefs.HasKey("facebookToken"));
-        Assert.True(settings.CloudSaveLoginBtn.gameObject.activeSelf);
-        Assert.False(settings.CloudSaveLogoutBtn.gameObject.activeSelf);
+        Press("BaseScreen.OnTabBtn 4", "SettingsContent.OnCloudSaveLogoutBtn", "CloudSaveLogout.OnLogoutBtn");
+        settings = Object.FindObjectOfType<SettingsContent>();
+        Assert.True(settings.CloudSaveLoginBtn.gameObject.activeSelf && !settings.CloudSaveLogoutBtn.gameObject.activeSelf);
+        Assert.Empty(Engine.Exceptions);
     }
 
     [Theory]
-    [InlineData(false)]
     [InlineData(true)]
+    [InlineData(false)]
     public void LoginWithADifferentCloudSaveOpensTheConflictAndEachChoiceGivesItsSave(bool useCloud)
     {
-        Player.Instance.Save();
-        Login();
-        int cloudCoins = Player.Instance.SoftCurrency;
-        Player.Instance.GetReward(100, 0, 0, AdManager.RewardedPlacement.Mission);
-        Player.Instance.Save();
-        finalized.Clear();
+        Play.ToMenu(DataPath, returning: true);
+        LoginFromSettingsTab();
+        // Another device: a new player, not logged in.
+        Program.Execute("quit");
+        File.Delete(Path.Combine(DataPath, "PlayerPrefs.json"));
+        Play.ToMenu(DataPath);
 
-        Login();
-        Assert.True(ui.ConflictWindow.Visible);
-        if (useCloud)
-            ui.ConflictWindow.OnUseCloudSave();
-        else
-        {
-            ui.ConflictWindow.OnUseLocalSave();
-            Engine.Run(0.5f);
-            ui.ConflictWindow.ConfirmationWindow.OnOkBtn();
-        }
-        Engine.Run(0.5f);
+        Press("SplashScreen.CloudSaveBtn", "CloudSaveLogin.OnFacebookBtn");
+        Assert.True(Object.FindObjectOfType<CloudSaveConflict>().Visible);
+        if (useCloud) Press("CloudSaveConflict.OnUseCloudSave");
+        else Press("CloudSaveConflict.OnUseLocalSave", "CloudSaveError.OnOkBtn");
 
-        int expected = useCloud ? cloudCoins : cloudCoins + 100;
-        Assert.Equal(expected, Player.Instance.SoftCurrency);
-        Assert.Equal(expected.ToString(), CloudSave()["softCurrency"]);
-        Assert.Equal(new[] { useCloud }, finalized);
-        Assert.False(ui.ConflictWindow.Visible);
+        Assert.Equal(useCloud ? 1 : 0, Player.Instance.Day);
+        Assert.Equal(useCloud ? "1" : "0", CloudSave()["day"]);
+        Assert.Equal(useCloud, UISystem.Instance.CurScreen is BaseScreen);
+        Assert.Empty(Engine.Exceptions);
     }
 
     [Theory]
@@ -116,13 +78,16 @@ public class CloudSaveTests : EngineTest
     [InlineData(false)]
     public void AFailingSignInOrStoreOpensTheErrorWindow(bool signIn)
     {
+        Play.ToMenu(DataPath);
         if (signIn) FacebookLogin.Fail = true;
         else PlayFab.Fail = true;
-        Login();
-
+        Press("SplashScreen.SettingsBtn", "SettingsScreen.OnCloudSaveLoginBtn", "CloudSaveLogin.OnFacebookBtn");
+        CloudSaveUI ui = Object.FindObjectOfType<CloudSaveUI>();
         Assert.True(ui.ErrorWindow.Visible);
-        ui.ErrorWindow.OnOkBtn();
-        Assert.Equal(new[] { false }, finalized);
-        Assert.Equal(!signIn, PlayerPrefs.HasKey("facebookToken"));
+
+        Press("CloudSaveError.OnOkBtn");
+        Assert.False(ui.LoginWindow.Visible || File.Exists(PlayFab.PathOf("local-user")));
+        Assert.Equal(!signIn, Object.FindObjectOfType<SettingsScreen>().CloudSaveLogoutBtn.gameObject.activeSelf);
+        Assert.Empty(Engine.Exceptions);
     }
 }
