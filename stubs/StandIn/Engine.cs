@@ -14,7 +14,8 @@ namespace StandIn
     /// the Resources cache and Log are cleared; then <see cref="Resetting"/> fires.</para>
     /// <para>Step(dt) runs one frame: time advances (deltaTime = dt * timeScale; unscaled time always;
     /// frameCount + 1); keys pressed with PressKey are down for this frame (GetKeyDown/GetKey) and up in
-    /// the next (GetKeyUp); Start for components enabled since the last frame; Update; coroutines;
+    /// the next (GetKeyUp); Start for components enabled since the last frame; Update (one enabled during
+    /// Update gets its first Update in the next frame, as in Unity); coroutines;
     /// <see cref="Ticked"/>; LateUpdate; WaitForEndOfFrame coroutines; scene loads and unloads asked
     /// for; then the objects Destroy was called on are destroyed (OnDisable, OnDestroy).</para>
     /// <para>Contract for the other stand-ins (names are fixed):

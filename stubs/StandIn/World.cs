@@ -13,6 +13,7 @@ namespace StandIn
         internal static readonly List<ScriptableObject> ScriptableObjects = new List<ScriptableObject>();
         static readonly List<Object> s_PendingDestroy = new List<Object>();
         static long s_NextOrder;
+        static long s_Pass;
 
         // While held (scene building, Instantiate, Wire), Awake/OnEnable wait until the hold ends.
         static int s_Hold;
@@ -100,6 +101,7 @@ namespace StandIn
             if (enable && !c.enableSent)
             {
                 c.enableSent = true;
+                c.enabledInPass = s_Pass;
                 Messages.Send(c, "OnEnable");
             }
             else if (!enable && c.enableSent)
@@ -128,15 +130,17 @@ namespace StandIn
             }
         }
 
-        // Update or LateUpdate on every started, enabled MonoBehaviour of an active object.
+        // Update or LateUpdate on every started, enabled MonoBehaviour of an active object. As in Unity, one
+        // enabled during this pass (by an earlier one's Update) waits for the next pass.
         internal static void RunUpdate(string message)
         {
+            long pass = ++s_Pass;
             foreach (GameObject go in Objects.ToArray())
             {
                 if (!IsLive(go)) continue;
                 foreach (Component c in go.components.ToArray())
                 {
-                    if (c is MonoBehaviour && c.enableSent && c.started && !c.destroyed) Messages.Send(c, message);
+                    if (c is MonoBehaviour && c.enableSent && c.started && !c.destroyed && c.enabledInPass < pass) Messages.Send(c, message);
                 }
             }
         }

@@ -7,10 +7,12 @@ namespace UnityEngine
     public class Component : Object
     {
         internal GameObject m_GameObject;
-        // Message state: Awake sent, OnEnable sent (and OnDisable not yet), Start sent.
+        // Message state: Awake sent, OnEnable sent (and OnDisable not yet), Start sent; the update pass
+        // OnEnable was last sent in.
         internal bool awoken;
         internal bool enableSent;
         internal bool started;
+        internal long enabledInPass;
 
         public GameObject gameObject { get { return m_GameObject; } }
         public Transform transform { get { return m_GameObject != null ? m_GameObject.m_Transform : null; } }
