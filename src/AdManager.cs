@@ -336,6 +336,7 @@ public class AdManager : MonoBehaviour
     private void MarkInterstitialForCaching()
     {
         isInterstitialReadyToBeCached = true;
+        LoadInterstitialIfReady();
     }
 
     private void MarkInterstitialForShowing()
