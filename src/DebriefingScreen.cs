@@ -477,7 +477,7 @@ public class DebriefingScreen : UIScreen
 				// All Weapons are upgraded
 				WeaponUpgradesCanvasGroup.DOFade(0.25f, animDuration).SetEase(Ease.InCubic).SetDelay(lastDuration += animDuration * 3f).SetId("debriefing");
 				
-				WeaponSlot.sprite = WeaponSprites[WeaponLibrary.Instance.Order[weapon1Id]];
+				WeaponSlot.sprite = WeaponSprites[WeaponLibrary.Instance.Order[weapon1Id >= 0 ? weapon1Id : weapon0Id]];
 				WeaponUpgradeDescription.text = "All weapons are fully upgraded";
 				WeaponUpgradeBar.SetValue(1f);
 				DOVirtual.DelayedCall(lastDuration + animDuration, PlaySound2).Play().SetId("debriefing");
@@ -946,7 +946,7 @@ public class DebriefingScreen : UIScreen
 					// All Weapons are upgraded
 					WeaponUpgradesCanvasGroup.DOFade(0.25f, animDuration).SetEase(Ease.InCubic).SetDelay(lastDuration += animDuration * 3f).SetId("debriefing");
 
-					WeaponSlot.sprite = WeaponSprites[WeaponLibrary.Instance.Order[weapon1Id]];
+					WeaponSlot.sprite = WeaponSprites[WeaponLibrary.Instance.Order[weapon1Id >= 0 ? weapon1Id : weapon0Id]];
 					WeaponUpgradeDescription.text = "All weapons are fully upgraded";
 					WeaponUpgradeBar.SetValue(1f);
 					DOVirtual.DelayedCall(lastDuration + animDuration, PlaySound2).Play().SetId("debriefing");
