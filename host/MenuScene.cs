@@ -97,6 +97,7 @@ public static partial class Program
         // The FreeCrate tutorial points at the free crate screen's "CrateImage": the other crate
         // images take other names.
         crateUnlock.CrateImage = Add<RawImage>("CrateUnlockImage", crateUnlock);
+        Own(crateUnlock, nameof(crateUnlock.WatchAdPopup));
         crateUnlock.Crates = Many<Crate3D>("Crate", crateUnlock, 3);
         crateUnlock.CrateButtons = Array.ConvertAll(Many<Button>("CrateBtn", crateUnlock, 3), b => b.gameObject);
         crateUnlock.LootItems = Many<CrateLootUI>("Loot", crateUnlock, 4);
