@@ -289,7 +289,7 @@ public class CrateUnlockScreen : UIScreen
                 }
                 else
                 {
-                    CrateButtons[i].SetActive(true);
+                    CrateButtons[i].SetActive(false);
                 }
             }
         }
@@ -311,6 +311,8 @@ public class CrateUnlockScreen : UIScreen
             AdManager.Instance.ShowRewarded(WaitingForAdRewardWindow, 2, reward, OnAdRewardedCallback, AdManager.RewardedPlacement.LootCrate );
 
         }
+        else
+            SkipAd();
     }
 
     void OnAdRewardedCallback(bool value)
@@ -326,6 +328,8 @@ public class CrateUnlockScreen : UIScreen
     public void OnAdComplete()
     {
         BottomTip.DOText("Tap a crate to open", 0.25f);
+        for (int i = 0; i < 3; i++)
+            CrateButtons[i].SetActive(!crateOpened[i]);
 
         FlurryWrapper.LogViewedRewardedAd();
         FlurryWrapper.LogViewedCrateAd();
