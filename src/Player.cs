@@ -638,13 +638,14 @@ public class Player : MonoBehaviour
     }
 
     /// <summary>
-    /// An ad's reward. The caller shows and saves it.
+    /// An ad's reward, shown at once: no icon flies for it (the callers refresh their bars). The
+    /// caller saves it.
     /// </summary>
     public void GetReward(int softCurrency, int hardCurrency, float xp, AdManager.RewardedPlacement source)
     {
-        AddSoftCurrency(softCurrency, true);
-        AddHardCurrency(hardCurrency, true);
-        AddXP(xp, source == AdManager.RewardedPlacement.Mission ? XPFromMissions : XPFromCrates, true);
+        AddSoftCurrency(softCurrency, false);
+        AddHardCurrency(hardCurrency, false);
+        AddXP(xp, source == AdManager.RewardedPlacement.Mission ? XPFromMissions : XPFromCrates, false);
     }
 
     /// <summary>

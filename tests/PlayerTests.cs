@@ -22,13 +22,10 @@ public class PlayerTests : EngineTest
         return p;
     }
 
-    // An ad's reward, shown when its flying icons land (StatsUpdateEffectSystem calls VisualChange*).
+    // An ad's reward, shown at once.
     static void Reward(Player p, int sc, int hc, float xp)
     {
         p.GetReward(sc, hc, xp, AdManager.RewardedPlacement.FreeCrate);
-        p.VisualChangeSoftCurrency();
-        p.VisualChangeHardCurrency();
-        p.VisualChangeXP();
     }
 
     // The audio manager (CompleteLevel and the landing icons play sounds; disabled: it wakes but starts no
