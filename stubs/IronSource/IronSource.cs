@@ -11,6 +11,9 @@ public class IronSource
     internal static bool FailNextAd;
     // loadInterstitial answers onInterstitialAdLoadFailedEvent instead of onInterstitialAdReadyEvent.
     internal static bool InterstitialLoadFails;
+    // Frames from showRewardedVideo to its rewarded event (closed comes at 2): more makes the reward
+    // come late, after closed, as the SDK's reward can.
+    internal static int RewardFrames = 1;
 
     // What the game asked, in order, for tests to read ("init ...", "showRewardedVideo Mission", "loadInterstitial", ...).
     internal static readonly List<string> Calls = new List<string>();
@@ -28,6 +31,7 @@ public class IronSource
         RewardedVideoAvailable = true;
         FailNextAd = false;
         InterstitialLoadFails = false;
+        RewardFrames = 1;
         Calls.Clear();
         agent = null;
     }
@@ -70,18 +74,19 @@ public class IronSource
         return RewardedVideoAvailable;
     }
 
-    // Rewarded, then closed, each on a later frame; show-failed alone when no video is available or FailNextAd is set.
+    // Rewarded (unless RewardFrames is set), then closed, each on a later frame; show-failed alone when no video is available or FailNextAd is set.
     public void showRewardedVideo(string placementName)
     {
         Record("showRewardedVideo " + placementName);
         if (FailNextAd || !RewardedVideoAvailable)
         {
             FailNextAd = false;
-            SdkLater.Run(1, delegate { IronSourceEvents.RaiseRewardedVideoAdShowFailed(new IronSourceError(509, "Show Fail - No ads to show")); });
+            // As closed, not before the game's wait window has had a frame to show.
+            SdkLater.Run(2, delegate { IronSourceEvents.RaiseRewardedVideoAdShowFailed(new IronSourceError(509, "Show Fail - No ads to show")); });
             return;
         }
         IronSourcePlacement placement = new IronSourcePlacement(placementName, "Reward", 1);
-        SdkLater.Run(1, delegate { IronSourceEvents.RaiseRewardedVideoAdRewarded(placement); });
+        SdkLater.Run(RewardFrames, delegate { IronSourceEvents.RaiseRewardedVideoAdRewarded(placement); });
         SdkLater.Run(2, delegate { IronSourceEvents.RaiseRewardedVideoAdClosed(); });
     }
 
