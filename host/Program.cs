@@ -182,7 +182,7 @@ public static partial class Program
     // ---- press ----
 
     // Type.Method args: the method on the active component of Type (FindObjectOfType); parameters left
-    // out take their default values.
+    // out take their default values; a component argument is named by its active object.
     static void Press(string target, string[] parts)
     {
         int dot = target.LastIndexOf('.');
@@ -209,7 +209,8 @@ public static partial class Program
         for (int i = 0; i < argc; i++)
         {
             Type pt = ps[i].ParameterType;
-            args[i] = pt.IsEnum ? Enum.Parse(pt, parts[i + 2], true) : Convert.ChangeType(parts[i + 2], pt, CultureInfo.InvariantCulture);
+            args[i] = pt.IsEnum ? Enum.Parse(pt, parts[i + 2], true) : typeof(Component).IsAssignableFrom(pt) ? GameObject.Find(parts[i + 2])?.GetComponent(pt)
+                : Convert.ChangeType(parts[i + 2], pt, CultureInfo.InvariantCulture);
         }
         try
         {
