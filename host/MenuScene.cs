@@ -76,7 +76,6 @@ public static partial class Program
         Own(armory.WeaponUpgradeWindow, nameof(WeaponUpgrade.StatBar), nameof(WeaponUpgrade.PerkBar), nameof(WeaponUpgrade.StatBarPerkBar));
         armory.WeaponUpgradeWindow.BuyBtn = Add<Button>("UpgradeBuyBtn", armory.WeaponUpgradeWindow, typeof(CanvasGroup));
         armory.WeaponPurchase.BuyBtn = Add<Button>("PurchaseBuyBtn", armory.WeaponPurchase);
-
         // The shop: four soft and three premium currency packs, and the offer.
         shop.SoftCurrencyIAP = Many<IAP>("SoftCurrencyIAP", shop, 4);
         shop.PremiumCurrencyIAP = Many<IAP>("PremiumCurrencyIAP", shop, 3);
@@ -131,6 +130,8 @@ public static partial class Program
             With(b, typeof(CanvasGroup));
         }
         Finish();
+        // The carousel's scroll tells the armory which weapon it shows.
+        armory.WeaponScroll.GetComponent<ScrollRect>().onValueChanged.AddListener(v => armory.OnScrollValueChanged());
     }
 
     // "CratesDay" and "CratesNight", added to the menu: the crate room's own dust and light (no

@@ -1,5 +1,7 @@
-// Stand-in for UnityEngine.UI.ScrollRect: keeps its settings and normalized position; no dragging or inertia runs.
+// Stand-in for UnityEngine.UI.ScrollRect: keeps its settings and normalized position, and tells onValueChanged when the
+// position moves; no dragging or inertia runs.
 using UnityEngine.EventSystems;
+using UnityEngine.Events;
 
 namespace UnityEngine.UI
 {
@@ -34,6 +36,24 @@ namespace UnityEngine.UI
         public float decelerationRate { get; set; } = 0.135f;
         public MovementType movementType { get; set; } = MovementType.Elastic;
         public Vector2 velocity { get; set; }
-        public float horizontalNormalizedPosition { get; set; }
+        private float position;
+
+        public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
+
+        // A position that moves raises onValueChanged; NaN (no room to scroll) moves nothing, as in Unity.
+        public float horizontalNormalizedPosition
+        {
+            get { return position; }
+            set
+            {
+                if (float.IsNaN(value) || value == position) return;
+                position = value;
+                onValueChanged.Invoke(new Vector2(value, 0f));
+            }
+        }
+
+        public class ScrollRectEvent : UnityEvent<Vector2>
+        {
+        }
     }
 }

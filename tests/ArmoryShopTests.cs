@@ -1,0 +1,79 @@
+using System;
+using System.Reflection;
+using StandIn;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+// The armory (weapons browsed, bought, equipped, upgraded, levelled up) and the shop (currency packs and the
+// special offer through the stand-in store, which answers unpaid; nothing is ever credited).
+public class ArmoryShopTests : EngineTest
+{
+    // Done tutorials (progress at their last step) and every tab shown.
+    const string Grown = "tutorialProgress=9,9,9,9,9,9,9,9,9 tutorialTabState=2 ";
+
+    public ArmoryShopTests()
+    {
+        // Each test is a new process for the game: no store initialized yet.
+        foreach (string name in new[] { "storeController", "storeExtensionProvider" })
+        {
+            typeof(Purchaser).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        }
+    }
+
+    // A returning player whose save holds the given keys (key=value, space-separated), launched to the base
+    // screen; knobs set the stand-ins before the menu loads.
+    void ToMenu(string saved, Action knobs = null)
+    {
+        Play.ToMenu(DataPath, returning: true);
+        foreach (string pair in saved.Split(' ', StringSplitOptions.RemoveEmptyEntries))
+        {
+            string[] kv = pair.Split('=');
+            if (int.TryParse(kv[1], out int value)) PlayerPrefs.SetInt(kv[0], value);
+            else PlayerPrefs.SetString(kv[0], kv[1]);
+        }
+        PlayerPrefs.Save();
+        Program.Start(DataPath);
+        knobs?.Invoke();
+        Program.Execute("wait 1");
+    }
+
+    static T Tab<T>(BaseScreenTabs tab) where T : UIScreenContent
+    {
+        Program.Execute("press BaseScreen.OnTabBtn " + (int)tab);
+        Program.Execute("wait 1");
+        return (T)BaseScreen.Instance.Tabs[(int)tab];
+    }
+
+    // The armory (J19-J21): the next button browses to weapon 1, bought with all the hard currency and the
+    // premium for the rest, equipped to slot 1; weapon 3 (not the next) bought all in premium.
+    [Fact]
+    public void ArmoryBrowsesBuysTheNextWeaponWithHardCurrencyAnotherWithPremiumAndEquipsIt()
+    {
+        ToMenu(Grown + "hardCurrency=10 premiumCurrency=60 reachedAreaId=2 areaLevels=10,0 lastAccessedWeapon=0");
+        ArmoryContent armory = Tab<ArmoryContent>(BaseScreenTabs.Armory);
+        Assert.Equal("Pistol", armory.WeaponName.text);
+
+        Program.Execute("press ArmoryContent.NextWeapon");
+        Program.Execute("wait 1");
+        Assert.Equal(WeaponLibrary.Instance[1].Name, armory.WeaponName.text);
+        Assert.True(armory.BuyHCBtn.gameObject.activeInHierarchy && armory.BuyHCBtn.interactable);
+        Program.Execute("press ArmoryContent.BuyWeapon false");
+        Program.Execute("press WeaponPurchase.OnBuyBtn");
+        Program.Execute("wait 3");
+        Assert.Equal((1, 0, 60 - 5), (Player.Instance.CheckWeapon(1), Player.Instance.HardCurrency, Player.Instance.PremiumCurrency));
+        Assert.True(armory.EquipBtn.gameObject.activeInHierarchy);
+        Program.Execute("press ArmoryContent.ShowEquip");
+        Program.Execute("press ArmoryContent.Equip 1");
+
+        foreach (string step in new[] { "press ArmoryContent.NextWeapon", "wait 1", "press ArmoryContent.NextWeapon", "wait 1" }) Program.Execute(step);
+        Assert.False(armory.BuyHCBtn.interactable);
+        Program.Execute("press ArmoryContent.BuyWeapon true");
+        Program.Execute("press WeaponPurchase.OnBuyBtn");
+        Program.Execute("wait 3");
+        Assert.Equal((1, 55 - 45), (Player.Instance.CheckWeapon(3), Player.Instance.PremiumCurrency));
+        Assert.Equal("1,1,0,1", PlayerPrefs.GetString("weapons").Substring(0, 7));
+        Assert.Equal(1, PlayerPrefs.GetInt("weapon1Id"));
+        Assert.Empty(Engine.Exceptions);
+    }
+}
