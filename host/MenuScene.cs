@@ -76,6 +76,12 @@ public static partial class Program
         Own(armory.WeaponUpgradeWindow, nameof(WeaponUpgrade.StatBar), nameof(WeaponUpgrade.PerkBar), nameof(WeaponUpgrade.StatBarPerkBar));
         armory.WeaponUpgradeWindow.BuyBtn = Add<Button>("UpgradeBuyBtn", armory.WeaponUpgradeWindow, typeof(CanvasGroup));
         armory.WeaponPurchase.BuyBtn = Add<Button>("PurchaseBuyBtn", armory.WeaponPurchase);
+        // The level-up window: a line for each stat and its perk, and the magazine perk's two stars.
+        WeaponLevelUp levelUp = armory.WeaponLevelUpWindow = Add<WeaponLevelUp>("WeaponLevelUpWindow", armory);
+        levelUp.StatBarText = Many<TMPro.TextMeshProUGUI>("StatBarText", levelUp, 4);
+        levelUp.PerkDescriptionLabel = Many<TMPro.TextMeshProUGUI>("PerkDescriptionLabel", levelUp, 4);
+        levelUp.MagazineSizePerkStars = Many<Image>("MagazineSizePerkStar", levelUp, 2);
+
         // The shop: four soft and three premium currency packs, and the offer.
         shop.SoftCurrencyIAP = Many<IAP>("SoftCurrencyIAP", shop, 4);
         shop.PremiumCurrencyIAP = Many<IAP>("PremiumCurrencyIAP", shop, 3);

@@ -76,4 +76,29 @@ public class ArmoryShopTests : EngineTest
         Assert.Equal(1, PlayerPrefs.GetInt("weapon1Id"));
         Assert.Empty(Engine.Exceptions);
     }
+
+    // The armory (J22-J24): the last damage step bought with soft currency fills every stat, the level-up
+    // follows, and the mastery window tells of each state.
+    [Fact]
+    public void ArmoryUpgradesAStatWithSoftCurrencyThenLevelsTheWeaponUpToMastery()
+    {
+        ToMenu(Grown + "softCurrency=1400 weaponUpgrades=4,5,5,5 lastAccessedWeapon=0");
+        ArmoryContent armory = Tab<ArmoryContent>(BaseScreenTabs.Armory);
+        Program.Execute("press ArmoryContent.ShowUpgradeWeapon");
+        Program.Execute("press ArmoryContent.UpgradeWeapon 0");
+        Program.Execute("press WeaponUpgrade.OnBuyBtn");
+        Assert.Equal((5, 1400 - 400), (Player.Instance.CheckWeaponUpgrade(0, 0), Player.Instance.SoftCurrency));
+        Program.Execute("press ArmoryContent.OnWeaponLevelUpWindow");
+        Assert.StartsWith("<b>Level-Up</b>", armory.WeaponLevelUpInfoWindow.DescriptionLabel.text);
+
+        foreach (string step in new[] { "key Escape", "wait 1", "press ArmoryContent.HideUpgradeWeapon", "wait 1" }) Program.Execute(step);
+        Assert.True(armory.LevelUpBtn.gameObject.activeInHierarchy);
+        Program.Execute("press ArmoryContent.LevelUp");
+        Program.Execute("press WeaponLevelUp.OnBuyBtn");
+        Program.Execute("wait 4");
+        Assert.Equal((true, 0), (Player.Instance.CheckWeaponLevel(0), PlayerPrefs.GetInt("softCurrency")));
+        Program.Execute("press ArmoryContent.OnWeaponLevelUpWindow");
+        Assert.Equal("You've upgraded this weapon to the Mastery level", armory.WeaponLevelUpInfoWindow.DescriptionLabel.text);
+        Assert.Empty(Engine.Exceptions);
+    }
 }
