@@ -101,4 +101,25 @@ public class ArmoryShopTests : EngineTest
         Assert.Equal("You've upgraded this weapon to the Mastery level", armory.WeaponLevelUpInfoWindow.DescriptionLabel.text);
         Assert.Empty(Engine.Exceptions);
     }
+
+    // Not enough soft currency for an upgrade: the notice, whose button leads to the shop.
+    [Fact]
+    public void UpgradeWithoutEnoughMoneyShowsTheNoticeThatLeadsToTheShop()
+    {
+        ToMenu(Grown + "softCurrency=10 lastAccessedWeapon=0");
+        Tab<ArmoryContent>(BaseScreenTabs.Armory);
+        Program.Execute("press ArmoryContent.ShowUpgradeWeapon");
+        Program.Execute("press ArmoryContent.UpgradeWeapon 1");
+        Program.Execute("press WeaponUpgrade.OnBuyBtn");
+        NotEnoughMoney notice = BaseScreen.Instance.NotEnoughMoney;
+        Assert.True(notice.gameObject.activeSelf);
+        Assert.Equal((0, 10), (Player.Instance.CheckWeaponUpgrade(0, 1), Player.Instance.SoftCurrency));
+
+        Program.Execute("press NotEnoughMoney.OnBtn");
+        Program.Execute("wait 1");
+        Assert.IsType<ShopContent>(BaseScreen.Instance.CurTab);
+        Assert.False(notice.gameObject.activeSelf || ((ArmoryContent)BaseScreen.Instance.Tabs[1]).WeaponUpgradeWindow.Visible);
+        Assert.Contains("Flurry event ViewedShop {Source=WeaponUpgradeScreen}", Engine.Log);
+        Assert.Empty(Engine.Exceptions);
+    }
 }
