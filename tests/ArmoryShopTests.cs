@@ -122,4 +122,33 @@ public class ArmoryShopTests : EngineTest
         Assert.Contains("Flurry event ViewedShop {Source=WeaponUpgradeScreen}", Engine.Log);
         Assert.Empty(Engine.Exceptions);
     }
+
+    // The shop (J18): the packs of the player's tier at the store's prices; a pack the store answers unpaid
+    // shows its error, and one it is made to pay fails receipt validation: neither credits anything.
+    [Fact]
+    public void ShopShowsTheTiersPacksAndCreditsNothingUnpaidNorPaidWithAnUnverifiedReceipt()
+    {
+        ToMenu(Grown + "reachedAreaId=5 premiumCurrency=7");
+        int softCurrency = Player.Instance.SoftCurrency;
+        ShopContent shop = Tab<ShopContent>(BaseScreenTabs.Shop);
+        Assert.Equal(ProgressionBalance.Instance.SCTiers[1].Value[3], shop.SoftCurrencyIAP[3].Value.text);
+        Assert.Equal(ProgressionBalance.Instance.PCTiers[1].Value[2], shop.PremiumCurrencyIAP[2].Value.text);
+        Assert.Equal("$0.99", shop.PremiumCurrencyIAP[2].Price.text);
+
+        Program.Execute("press ShopContent.OnSoftCurrencyBtn SoftCurrencyIAP0");
+        Assert.True(shop.PurchaseInitiated.Visible);
+        Program.Execute("wait 1");
+        Assert.False(shop.PurchaseInitiated.Visible);
+        Assert.Equal((true, "Payment was declined."), (shop.ShopOffline.Visible, shop.ShopOffline.Label.text));
+        Program.Execute("key Escape");
+        Program.Execute("wait 1");
+
+        UnityPurchasing.PayNextPurchase = true;
+        Program.Execute("press ShopContent.OnPremiumCurrencyBtn PremiumCurrencyIAP2");
+        Program.Execute("wait 1");
+        Assert.Equal((true, "Receipt validation failed."), (shop.ShopOffline.Visible, shop.ShopOffline.Label.text));
+        Assert.Equal(new[] { Purchaser.CoinzPacks[0], Purchaser.GoldPacks[2] }, UnityPurchasing.InitiatedPurchases);
+        Assert.Equal((softCurrency, 7, false), (PlayerPrefs.GetInt("softCurrency"), PlayerPrefs.GetInt("premiumCurrency"), Player.Instance.IsPayer));
+        Assert.Empty(Engine.Exceptions);
+    }
 }
