@@ -68,7 +68,7 @@ public class Purchaser : MonoBehaviour, IStoreListener
     /// <summary>
     /// Reference to the purchase initiator (usually the shop)
     /// </summary>
-    private IPurchaseInitiator purchaseInitiator;
+    private static IPurchaseInitiator purchaseInitiator;
 
     /// <summary>
     /// Instance for the class (read only)

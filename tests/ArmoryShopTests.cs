@@ -38,6 +38,15 @@ public class ArmoryShopTests : EngineTest
         Program.Execute("wait 1");
     }
 
+    // Plays the area's mission from the map, wins it and goes back to the menu: a new Menu scene.
+    static void WinMission(int areaId)
+    {
+        ((MissionContent)BaseScreen.Instance.Tabs[0]).MissionButtons[areaId].ToggleSelect();
+        foreach (string step in new[] { "wait 1", "press MissionContent.OnPlayBtn", "wait 2" }) Program.Execute(step);
+        Play.WinMission();
+        foreach (string step in new[] { "press DebriefingScreen.OnContinueBtn", "wait 3", "press DebriefingScreen.OnContinueBtn", "wait 2" }) Program.Execute(step);
+    }
+
     static T Tab<T>(BaseScreenTabs tab) where T : UIScreenContent
     {
         Program.Execute("press BaseScreen.OnTabBtn " + (int)tab);
@@ -149,6 +158,22 @@ public class ArmoryShopTests : EngineTest
         Assert.Equal((true, "Receipt validation failed."), (shop.ShopOffline.Visible, shop.ShopOffline.Label.text));
         Assert.Equal(new[] { Purchaser.CoinzPacks[0], Purchaser.GoldPacks[2] }, UnityPurchasing.InitiatedPurchases);
         Assert.Equal((softCurrency, 7, false), (PlayerPrefs.GetInt("softCurrency"), PlayerPrefs.GetInt("premiumCurrency"), Player.Instance.IsPayer));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // The store keeps answering the Purchaser it was initialized with, that of the first Menu scene: a
+    // purchase made in the Menu built again after a mission still closes that shop's spinner with the error.
+    [Fact]
+    public void PackBoughtAfterAMissionStillClosesTheCurrentShopsSpinnerWithTheError()
+    {
+        ToMenu(Grown + "areaLevels=10");
+        WinMission(0);
+        Program.Execute("press ProgressionWindow.OnContinueBtn");
+        ShopContent shop = Tab<ShopContent>(BaseScreenTabs.Shop);
+        Program.Execute("press ShopContent.OnPremiumCurrencyBtn PremiumCurrencyIAP0");
+        Program.Execute("wait 1");
+        Assert.False(shop.PurchaseInitiated.Visible);
+        Assert.Equal((true, "Payment was declined."), (shop.ShopOffline.Visible, shop.ShopOffline.Label.text));
         Assert.Empty(Engine.Exceptions);
     }
 }
