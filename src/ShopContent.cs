@@ -222,7 +222,7 @@ public class ShopContent : UIScreenContent, IPurchaseInitiator
             int id = Player.Instance.SpecialOfferId;
 
             var metadata = Purchaser.Instance.GetProductMetadata(defIndex, id);
-            string title = SOPacks[0];
+            string title = SOPacks[defIndex - 2];
             string price = SOPrices[0];
             if (metadata != null)
             {

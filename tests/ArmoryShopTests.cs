@@ -12,15 +12,6 @@ public class ArmoryShopTests : EngineTest
     // Done tutorials (progress at their last step) and every tab shown.
     const string Grown = "tutorialProgress=9,9,9,9,9,9,9,9,9 tutorialTabState=2 ";
 
-    public ArmoryShopTests()
-    {
-        // Each test is a new process for the game: no store initialized yet.
-        foreach (string name in new[] { "storeController", "storeExtensionProvider" })
-        {
-            typeof(Purchaser).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        }
-    }
-
     // A returning player whose save holds the given keys (key=value, space-separated), launched to the base
     // screen; knobs set the stand-ins before the menu loads.
     void ToMenu(string saved, Action knobs = null)
@@ -33,6 +24,11 @@ public class ArmoryShopTests : EngineTest
             else PlayerPrefs.SetString(kv[0], kv[1]);
         }
         PlayerPrefs.Save();
+        // A new process: no store initialized yet (the Purchaser keeps it in static fields).
+        foreach (string name in new[] { "storeController", "storeExtensionProvider" })
+        {
+            typeof(Purchaser).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        }
         Program.Start(DataPath);
         knobs?.Invoke();
         Program.Execute("wait 1");
@@ -175,5 +171,21 @@ public class ArmoryShopTests : EngineTest
         Assert.False(shop.PurchaseInitiated.Visible);
         Assert.Equal((true, "Payment was declined."), (shop.ShopOffline.Visible, shop.ShopOffline.Label.text));
         Assert.Empty(Engine.Exceptions);
+    }
+
+    // The store offline: the shop shows its own titles (the limited-time offer's tile its own) and a
+    // purchase the offline notice, starting none.
+    [Fact]
+    public void OfflineShopShowsItsOwnTitlesAndTheOfflineNoticeInsteadOfBuying()
+    {
+        ToMenu(Grown + "specialOfferShown=2 specialOfferId=1 specialOfferTime=" + DateTime.Now.ToBinary(), () => UnityPurchasing.Offline = true);
+        ShopContent shop = Tab<ShopContent>(BaseScreenTabs.Shop);
+        Assert.Equal(("Small Pack", "Limited Time Pack"), (shop.SoftCurrencyIAP[0].Name.text, shop.SpecialOfferIAP.Name.text));
+
+        Program.Execute("press ShopContent.OnSoftCurrencyBtn SoftCurrencyIAP0");
+        Program.Execute("press ShopContent.OnSpecialOfferPackBtn SpecialOfferIAP");
+        Assert.Equal(("Shop Offline", "Please connect to the Internet to make a purchase."), (shop.ShopOffline.Title.text, shop.ShopOffline.Label.text));
+        Assert.False(shop.PurchaseInitiated.Visible);
+        Assert.Empty(UnityPurchasing.InitiatedPurchases);
     }
 }
