@@ -188,4 +188,33 @@ public class ArmoryShopTests : EngineTest
         Assert.False(shop.PurchaseInitiated.Visible);
         Assert.Empty(UnityPurchasing.InitiatedPurchases);
     }
+
+    // The special offer (J17): the first won mission in area 1 brings it to a non-payer, in its window and
+    // the map's widget, counting down from 48 hours; its purchase is refused unpaid; past its time it expires.
+    [Fact]
+    public void SpecialOfferAppearsAfterItsMissionCountsDownIsRefusedUnpaidAndExpires()
+    {
+        ToMenu(Grown + "reachedAreaId=1 areaLevels=10,0 premiumCurrency=5");
+        WinMission(1);
+        Program.Execute("press ProgressionWindow.OnContinueBtn");
+        Program.Execute("wait 1");
+        MissionContent map = (MissionContent)BaseScreen.Instance.Tabs[0];
+        SpecialOfferWindow window = map.SpecialOfferWindow;
+        Assert.True(window.Visible && map.SpecialOfferWidget.gameObject.activeSelf);
+        Assert.Equal(1, PlayerPrefs.GetInt("specialOfferShown"));
+        Assert.StartsWith("47:59:5", window.TimerLabel.text);
+        Assert.StartsWith("47:59:5", map.SpecialOfferWidget.TimerLabel.text);
+
+        Program.Execute("press SpecialOfferWindow.OnBuy");
+        Program.Execute("wait 1");
+        Assert.False(window.PurchaseInitiated.Visible);
+        Assert.Equal("Payment was declined.", window.ShopOffline.Label.text);
+        Assert.Equal((1, false, 5), (Player.Instance.SpecialOfferShown, Player.Instance.SpecialOfferPurchased, Player.Instance.PremiumCurrency));
+
+        Player.Instance.SpecialOfferTime = DateTime.Now.AddHours(-49);
+        Program.Execute("wait 1.5");
+        Assert.Equal(("Expired", "Expired"), (window.BuyBtnLabel.text, map.SpecialOfferWidget.TimerLabel.text));
+        Assert.Equal(-1, PlayerPrefs.GetInt("specialOfferShown"));
+        Assert.Empty(Engine.Exceptions);
+    }
 }
