@@ -75,6 +75,11 @@ public static partial class Program
         Own(armory.WeaponUpgradeWindow, nameof(WeaponUpgrade.StatBar), nameof(WeaponUpgrade.PerkBar), nameof(WeaponUpgrade.StatBarPerkBar));
         armory.WeaponUpgradeWindow.BuyBtn = Add<Button>("UpgradeBuyBtn", armory.WeaponUpgradeWindow, typeof(CanvasGroup));
         armory.WeaponPurchase.BuyBtn = Add<Button>("PurchaseBuyBtn", armory.WeaponPurchase);
+        // The level-up window: a line for each stat and its perk, and the magazine perk's two stars.
+        WeaponLevelUp levelUp = armory.WeaponLevelUpWindow = Add<WeaponLevelUp>("WeaponLevelUpWindow", armory);
+        levelUp.StatBarText = Many<TMPro.TextMeshProUGUI>("StatBarText", levelUp, 4);
+        levelUp.PerkDescriptionLabel = Many<TMPro.TextMeshProUGUI>("PerkDescriptionLabel", levelUp, 4);
+        levelUp.MagazineSizePerkStars = Many<Image>("MagazineSizePerkStar", levelUp, 2);
 
         // The challenges: the four daily rows and one for each general challenge, each row with its bar.
         challenges.DailyChallenges = Many<ChallengeUI>("DailyChallenge", challenges, 4, typeof(CanvasGroup));
@@ -137,6 +142,8 @@ public static partial class Program
             With(b, typeof(CanvasGroup));
         }
         Finish();
+        // The carousel's scroll tells the armory which weapon it shows.
+        armory.WeaponScroll.GetComponent<ScrollRect>().onValueChanged.AddListener(v => armory.OnScrollValueChanged());
     }
 
     // "CratesDay" and "CratesNight", added to the menu: the crate room's own dust and light (no
