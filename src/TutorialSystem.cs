@@ -203,7 +203,7 @@ public class TutorialSystem : MonoBehaviour
         }
         else
         {
-            TutorialArrow.Init(null);
+            TutorialArrow.Init();
         }
 
         ContainerCanvasGroup.DOFade(1, 0.25f).SetUpdate(true);
@@ -296,7 +296,7 @@ public class TutorialSystem : MonoBehaviour
                         }
                         else
                         {
-                            TutorialArrow.Init(null);
+                            TutorialArrow.Init();
                         }
 
                         Window.sizeDelta = step.WindowSize;
