@@ -26,6 +26,9 @@ public class TutorialEvent : UIEvent
             onTutorialActivated();
         }
 
+        if (tutorialType == TutorialSystem.TutorialType.WeaponUpgrade || tutorialType == TutorialSystem.TutorialType.Challenges)
+            TutorialSystem.Instance.AdvanceTabState();
+
         // MarkAsResolved is passed as the completion callback, so the next queued event starts
         // before onTutorialComplete runs.
         TutorialSystem.Instance.InitTutorial(tutorialType, MarkAsResolved);

@@ -514,5 +514,6 @@ public class TutorialSystem : MonoBehaviour
         {
             Player.Instance.TutorialTabState = TabStates.Length - 1;
         }
+        BaseScreen.Instance.RefreshTabButtons();
     }
 }
