@@ -94,9 +94,6 @@ public static partial class Program
         freeCrate.LootBackgroundTransforms = Array.ConvertAll(freeCrate.LootBackgrounds, g => (RectTransform)g.transform);
         freeCrate.BottomTipColors = crateUnlock.BottomTipColors = new[] { Color.white, Color.white };
         freeCrate.DayNightPostProcessingProfiles = crateUnlock.DayNightPostProcessingProfiles = new UnityEngine.PostProcessing.PostProcessingProfile[2];
-        // The FreeCrate tutorial points at the free crate screen's "CrateImage": the other crate
-        // images take other names.
-        crateUnlock.CrateImage = Add<RawImage>("CrateUnlockImage", crateUnlock);
         crateUnlock.Crates = Many<Crate3D>("Crate", crateUnlock, 3);
         crateUnlock.CrateButtons = Array.ConvertAll(Many<Button>("CrateBtn", crateUnlock, 3), b => b.gameObject);
         crateUnlock.LootItems = Many<CrateLootUI>("Loot", crateUnlock, 4);
