@@ -1,0 +1,212 @@
+using System.Linq;
+using SRDebugger.Internal;
+using StandIn;
+using TORVONO;
+using UnityEngine;
+using UnityEngine.Analytics;
+using Xunit;
+
+// The tutorials walked step by step, music and volumes, analytics, the safe area, the bug-report screenshot.
+public class TutorialsServicesTests : EngineTest
+{
+    const string Fire = "press PlayerController.PullTrigger;press PlayerController.ReleaseTrigger;wait 0.3";
+    const string Continue = "press TutorialSystem.CompleteTutorialStep";
+    static readonly string[] ToMapAfterMission =
+    {
+        "press DebriefingScreen.OnContinueBtn", "wait 3", "press DebriefingScreen.OnContinueBtn", "wait 2", "press ProgressionWindow.OnContinueBtn",
+    };
+
+    // Walks the tutorial shown: at each step the arrow is on the object the step names (or back in
+    // its container) and the highlight is on when it names one; then the step's host commands
+    // (split by ';') run until the step is done.
+    static void Walk(params string[] actions)
+    {
+        Program.Execute("wait 1");
+        TutorialSystem tutorial = TutorialSystem.Instance;
+        TutorialStepLibraryItem[] steps = tutorial.TutorialLibrary.Tutorials[(int)tutorial.CurTutorial].Steps;
+        Assert.True(tutorial.TutorialShown);
+        Assert.Equal(steps.Length, actions.Length);
+        for (int step = 0; step < steps.Length; step++)
+        {
+            Assert.Equal(step, tutorial.CurStep);
+            string target = steps[step].ObjectToPointTo;
+            Assert.Equal(target == "" ? "TutorialSystem" : target, tutorial.TutorialArrow.transform.parent.name);
+            if (!steps[step].TemporaryHidden) Assert.Equal(steps[step].ObjectToHighlight != "", tutorial.ShadeHighlight.Frame.activeSelf);
+            for (int i = 0; i < 300 && tutorial.CurStep == step; i++)
+            {
+                foreach (string command in actions[step].Split(';')) Program.Execute(command);
+            }
+            Program.Execute("wait 1");
+        }
+        Assert.False(tutorial.TutorialShown);
+    }
+
+    // Relaunches to the menu as a returning player whose save holds these values (Player.Save's keys).
+    void ToMenuWith(params (string key, object value)[] saved)
+    {
+        Play.ToMenu(DataPath, returning: true);
+        foreach ((string key, object value) in saved)
+        {
+            if (value is int number) PlayerPrefs.SetInt(key, number);
+            else PlayerPrefs.SetString(key, (string)value);
+        }
+        PlayerPrefs.Save();
+        Play.ToMenu(DataPath);
+    }
+
+    [Fact]
+    public void NewPlayerIsWalkedThroughAimAndShootProgressionAndWeaponUpgradeWhoseArmoryTabAppears()
+    {
+        Play.ToMenu(DataPath);
+        Program.Execute("press SplashScreen.PlayBtn");
+        Program.Execute("press SplashScreen.ConfirmFirstTime");
+        Walk("drag 300 0", Fire, Fire, "press PlayerController.ToggleIronSight;press GameScreen.OnAimButton", Fire, Continue);
+        Play.WinMission();
+        foreach (string command in ToMapAfterMission) Program.Execute(command);
+        Walk(Continue, "press MissionButton.ToggleSelect", "press MissionContent.OnPlayBtn");
+        Program.Execute("wait 1");
+        Play.WinMission();
+        foreach (string command in ToMapAfterMission) Program.Execute(command);
+
+        // The WeaponUpgrade tutorial begins: the Armory tab appears (its step 0 points at it), the rest stay hidden.
+        Walk("press BaseScreen.OnTabBtn 1", Continue, "press ArmoryContent.ShowUpgradeWeapon", "press ArmoryContent.UpgradeWeapon 0",
+            "press WeaponUpgrade.OnBuyBtn", "press BaseScreen.OnTabBtn 0", "press MissionButton.ToggleSelect", "press MissionContent.OnPlayBtn");
+        Assert.Null(GameObject.Find("ChallengesTabBtn"));
+        Assert.Equal(1, PlayerPrefs.GetInt("tutorialTabState"));
+        Assert.StartsWith("1,", PlayerPrefs.GetString("weaponUpgrades"));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void RunningOutOfAmmoIsWalkedToTheGiveUpButton()
+    {
+        Play.ToMenu(DataPath, returning: true);
+        Program.Execute("press MissionButton.ToggleSelect");
+        Program.Execute("press MissionContent.OnPlayBtn");
+        Program.Execute("wait 2");
+        // Firing at nothing, as fast as the weapon allows, until no round is left.
+        for (int i = 0; i < 400 && !TutorialSystem.Instance.TutorialShown; i++)
+        {
+            Program.Execute("press PlayerController.PullTrigger");
+            Program.Execute("press PlayerController.ReleaseTrigger");
+            Program.Execute("wait 0.1");
+        }
+        Assert.Equal(TutorialSystem.TutorialType.RanOutOfAmmo, TutorialSystem.Instance.CurTutorial);
+        Walk("press GameScreen.OnFastForward");
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void EnoughGearWalksWeaponPurchaseAndTheNextMissionWeaponSwitch()
+    {
+        ToMenuWith(("areaLevels", "6"), ("tutorialProgress", "6,3,8"), ("tutorialTabState", 1), ("hardCurrency", 15));
+        Walk("press BaseScreen.OnTabBtn 1", "press ArmoryContent.BuyWeapon false", "press WeaponPurchase.OnBuyBtn", "wait 0.5", "press ArmoryContent.ShowEquip",
+            "press ArmoryContent.Equip 1", "press BaseScreen.OnTabBtn 0", "press MissionButton.ToggleSelect", "press MissionContent.OnPlayBtn");
+        Assert.Equal(0, Player.Instance.HardCurrency);
+        Walk("press PlayerController.SwapWeapons");
+        Assert.Same(Player.Instance.Weapon1, Player.Instance.CurWeapon);
+        Assert.Equal(1, Player.Instance.Weapon1Id);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ChallengesShowTheLastTabsThenFreeCrateAndWeaponLevelUpAreWalked()
+    {
+        ToMenuWith(("areaLevels", "4"), ("tutorialProgress", "6,3,8,9"), ("tutorialTabState", 1));
+        Program.Execute("wait 1");
+        Assert.Equal(TutorialSystem.TutorialType.Challenges, TutorialSystem.Instance.CurTutorial);
+        Assert.Equal("ChallengesTabBtn", TutorialSystem.Instance.TutorialArrow.transform.parent.name);
+        Assert.All(BaseScreen.Instance.TabButtons, button => Assert.True(button.gameObject.activeSelf));
+
+        ToMenuWith(("areaLevels", "5"), ("tutorialProgress", "6,3,8,9,0,0,0,2"), ("tutorialTabState", 2), ("softCurrency", 5000), ("weaponUpgrades", "4"));
+        Walk("press MissionContent.OpenFreeCrate", "press FreeCrateScreen.OnMainBtn;wait 1");
+        Assert.Contains(AppsFlyer.Events, e => e.Name == "af_tutorial_completition");
+        Assert.True(PlayerPrefs.GetInt("softCurrency") > 5000);
+
+        foreach (string command in new[] { "press BaseScreen.OnTabBtn 1", "press ArmoryContent.ShowUpgradeWeapon", "press ArmoryContent.UpgradeWeapon 0", "press WeaponUpgrade.OnBuyBtn" })
+        {
+            Program.Execute(command);
+        }
+        Walk(Continue);
+        Assert.StartsWith("5,", PlayerPrefs.GetString("weaponUpgrades"));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void MusicFollowsTheSceneAtTheSavedVolumes()
+    {
+        PlayerPrefsX.SetBool("settingsExists", true);
+        PlayerPrefs.SetFloat("soundVolume", 0.1f);
+        PlayerPrefs.SetFloat("musicVolume", 0.5f);
+        PlayerPrefs.Save();
+        Play.ToMenu(DataPath, returning: true);
+        Program.Execute("wait 1");
+        AudioManager audio = AudioManager.Instance;
+        audio.Mixer.GetFloat("SoundVolume", out float sound);
+        audio.Mixer.GetFloat("MusicVolume", out float music);
+        Assert.Equal(-40f, sound, 3);
+        Assert.Equal(40f * Mathf.Log10(0.25f), music, 3);
+        Assert.True(audio.MenuMusic.playing);
+
+        Program.Execute("press MissionButton.ToggleSelect");
+        Program.Execute("press MissionContent.OnPlayBtn");
+        Program.Execute("wait 5");
+        Assert.True(audio.ActionMusic.playing && !audio.MenuMusic.playing);
+        Assert.Same(audio.ActionSnapshot, UnityEngine.Audio.AudioMixerSnapshot.Current);
+
+        Play.WinMission();
+        Program.Execute("wait 5");
+        Assert.True(audio.MenuMusic.playing && !audio.ActionMusic.playing);
+        Assert.Same(audio.MenuSnapshot, UnityEngine.Audio.AudioMixerSnapshot.Current);
+    }
+
+    [Fact]
+    public void AnalyticsEventsAreSentAtTheFirstLaunchThePlayButtonAndTheMissionEnd()
+    {
+        Play.ToMenu(DataPath);
+        Assert.True(FlurryAnalytics.SessionStarted && AppsFlyer.Initialized);
+        Program.Execute("press SplashScreen.PlayBtn");
+        Program.Execute("press SplashScreen.ConfirmFirstTime");
+        Play.WinMission();
+
+        string[] expected = { "FirstVersionTag", "InitialPlayButton", "FTUEPlay" };
+        Assert.Equal(expected, FlurryAnalytics.Events.Select(e => e.Name));
+        Assert.Equal(expected, AnalyticsEvent.Events.Select(e => e.Name));
+        Assert.Equal("1", FlurryAnalytics.Events[2].Parameters["Success"]);
+        Assert.Equal(true, AnalyticsEvent.Events[2].Parameters["Success"]);
+    }
+
+    [Fact]
+    public void SafeAreaCorrectionFitsPanelsToANotchedScreen()
+    {
+        // A landscape iPhone X (the script's own simulation data): 2436x1125, safe area 132,63 2172x1062.
+        Screen.s_Width = 2436;
+        Screen.s_Height = 1125;
+        Screen.s_SafeArea = new Rect(132, 63, 2172, 1062);
+        RectTransform panel = new GameObject("Panel", typeof(RectTransform), typeof(SafeAreaCorrection)).GetComponent<RectTransform>();
+        GameObject scaledPanel = new GameObject("ScaledPanel", typeof(RectTransform));
+        scaledPanel.SetActive(false);
+        scaledPanel.AddComponent<SafeAreaCorrection>().AffectScale = true;
+        scaledPanel.SetActive(true);
+        RectTransform scaled = scaledPanel.GetComponent<RectTransform>();
+
+        Vector2 min = new Vector2(132 / 2436f, 63 / 1125f), max = new Vector2(2304 / 2436f, 1f);
+        Assert.True((panel.anchorMin - min).magnitude < 1e-5f && (panel.anchorMax - max).magnitude < 1e-5f);
+        Assert.Equal(1062 / 1125f, scaled.localScale.x, 5);
+        Assert.True(((scaled.anchorMin + scaled.anchorMax) / 2 - (min + max) / 2).magnitude < 1e-5f);
+        Assert.True(((scaled.anchorMax - scaled.anchorMin) * scaled.localScale.x - (max - min)).magnitude < 1e-5f);
+    }
+
+    [Fact]
+    public void BugReportScreenshotGivesThePngOfTheScreen()
+    {
+        Play.ToMenu(DataPath);
+        BugReportScreenshotUtil.ScreenshotData = null;
+        AudioManager.Instance.StartCoroutine(BugReportScreenshotUtil.ScreenshotCaptureCo());
+        Program.Execute("wait 0.1");
+
+        Texture2D image = new Texture2D(2, 2, TextureFormat.RGB24, false);
+        Assert.True(image.LoadImage(BugReportScreenshotUtil.ScreenshotData));
+        Assert.Equal((1920, 1080), (image.width, image.height));
+    }
+}
