@@ -10,8 +10,6 @@ public class FullScreenDustInGame : MonoBehaviour
 
     private void Awake()
     {
-        // Variant 2 is remapped to 3 before the checks, so neither branch handles it; variant 3
-        // and above activate no particles.
         int sceneVariantId = Player.Instance.LastSceneVariant;
         if (sceneVariantId == 2)
         {
@@ -21,7 +19,7 @@ public class FullScreenDustInGame : MonoBehaviour
         {
             DayParticles.SetActive(true);
         }
-        else if (sceneVariantId == 2)
+        else if (sceneVariantId == 3)
         {
             NightParticles.SetActive(true);
         }
