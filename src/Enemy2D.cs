@@ -315,7 +315,7 @@ public class Enemy2D : Enemy
         myAnimator.SetInteger("Die", dieAnimation);
 
         // A head-area kill gives double reward; for example a reward of 50 gives 100.
-        int r = lastAreaHit >= 10 ? Reward * 2 : Reward;
+        int r = lastAreaHit >= 10 ? reward * 2 : reward;
         
         if (!friendlies)
         {
