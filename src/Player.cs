@@ -137,6 +137,7 @@ public class Player : MonoBehaviour
     Weapon curWeapon;
     Weapon nextWeapon;
     EnemyManager2D enemyManager2D;
+    FireSelector fireSelector;
 
     // Counted only; the challenges that read them come with the challenges screen.
     int challengeKills;
@@ -986,6 +987,7 @@ public class Player : MonoBehaviour
 
         nextWeapon = null;
         curWeapon = weapon0 != null ? weapon0 : weapon1;
+        fireSelector = weaponLoader.FireSelector;
         TakeOut(curWeapon);
 
         enemyManager2D.StartRound();
@@ -1000,12 +1002,14 @@ public class Player : MonoBehaviour
     }
 
     /// <summary>
-    /// WeaponLoader leaves the weapons inactive; the one in hand is the active one.
+    /// WeaponLoader leaves the weapons inactive; the one in hand is the active one, and the fire
+    /// selector shows its modes.
     /// </summary>
     void TakeOut(Weapon weapon)
     {
         weapon.gameObject.SetActive(true);
         weapon.TakeOut();
+        fireSelector.Refresh(weapon.StatFireModeFull, weapon.StatFireModeBurst, weapon.StatFireModeSingle, weapon.CurFireMode);
     }
 
     public void PullTrigger()
@@ -1026,6 +1030,7 @@ public class Player : MonoBehaviour
     public void SwitchFireMode()
     {
         curWeapon.SwitchFireMode();
+        fireSelector.Refresh(curWeapon.CurFireMode);
     }
 
     public void ToggleIronSight()

@@ -201,7 +201,7 @@ public class Weapon : MonoBehaviour {
 	protected Tween ShootButtonReloadAnimatedPart0Tween;
 	protected Tween ShootButtonReloadAnimatedPart1Tween;
 
-	protected int CurFireMode;
+	public int CurFireMode;
 
 	protected int BurstCount = -1;
 
