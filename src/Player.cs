@@ -139,6 +139,7 @@ public class Player : MonoBehaviour
     Weapon curWeapon;
     Weapon nextWeapon;
     EnemyManager2D enemyManager2D;
+    FireSelector fireSelector;
 
     // The four daily challenges (library id, weapon or -1, count; a negative count is collected)
     // and when they were chosen; each general challenge's count over all its tiers and its tier.
@@ -1056,6 +1057,7 @@ public class Player : MonoBehaviour
 
         nextWeapon = null;
         curWeapon = weapon0 != null ? weapon0 : weapon1;
+        fireSelector = weaponLoader.FireSelector;
         TakeOut(curWeapon);
 
         enemyManager2D.StartRound();
@@ -1070,12 +1072,14 @@ public class Player : MonoBehaviour
     }
 
     /// <summary>
-    /// WeaponLoader leaves the weapons inactive; the one in hand is the active one.
+    /// WeaponLoader leaves the weapons inactive; the one in hand is the active one, and the fire
+    /// selector shows its modes.
     /// </summary>
     void TakeOut(Weapon weapon)
     {
         weapon.gameObject.SetActive(true);
         weapon.TakeOut();
+        fireSelector.Refresh(weapon.StatFireModeFull, weapon.StatFireModeBurst, weapon.StatFireModeSingle, weapon.CurFireMode);
     }
 
     public void PullTrigger()
@@ -1096,6 +1100,7 @@ public class Player : MonoBehaviour
     public void SwitchFireMode()
     {
         curWeapon.SwitchFireMode();
+        fireSelector.Refresh(curWeapon.CurFireMode);
     }
 
     public void ToggleIronSight()
