@@ -47,8 +47,9 @@ public static partial class Program
             baseScreen.TabImagesTransform[i] = Add<Image>("Icon", baseScreen.TabButtons[i]).rectTransform;
         }
 
-        // The map: one button for each area (its area id is its sibling index), the legend, the windows.
-        mission.MissionButtons = Many<MissionButton>("MissionButton", Add<RectTransform>("Areas", mission), 40);
+        // The map: one button for each area (its area id is its sibling index) and the last for the
+        // extraction point (MissionButtons[MaxAreaId + 1]), the legend, the windows.
+        mission.MissionButtons = Many<MissionButton>("MissionButton", Add<RectTransform>("Areas", mission), 41);
         mission.LocationPortraits = Blank<Sprite>("Location", 40);
         mission.LegendGroup = Add<RectTransform>("LegendGroup", mission, typeof(CanvasGroup));
         mission.AreaGroup = Add<RectTransform>("AreaGroup", mission, typeof(RectMask2D));
