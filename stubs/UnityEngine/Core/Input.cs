@@ -35,8 +35,13 @@ namespace UnityEngine
         public static int touchCount { get { return s_Touches.Length; } }
         public static Vector3 mousePosition { get { return s_MousePosition; } }
 
-        // The touches every frame reports until the next call (none by default).
-        internal static void SetTouches(params Touch[] touches) { s_Touches = touches ?? new Touch[0]; }
+        // The touches every frame reports until the next call (none by default); the mouse follows
+        // the first touch, as Unity simulates it with touches.
+        internal static void SetTouches(params Touch[] touches)
+        {
+            s_Touches = touches ?? new Touch[0];
+            if (s_Touches.Length > 0) s_MousePosition = s_Touches[0].position;
+        }
         internal static void SetMousePosition(Vector3 position) { s_MousePosition = position; }
 
         internal static void Press(KeyCode key) { s_Pending.Add(key); }
