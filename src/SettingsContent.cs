@@ -160,6 +160,7 @@ public class SettingsContent : UIScreenContent
     public void ResetPlayerData()
     {
         PlayerPrefs.DeleteAll();
+        Player.Instance.Load();
 
         for (int i = 0; i < 20; i++)
         {

@@ -57,6 +57,7 @@ public class SettingsScreen : UIScreen
     public void ResetPlayerData()
     {
         PlayerPrefs.DeleteAll();
+        Player.Instance.Load();
         for (int i = 0; i < 20; i++)
         {
             string path = Application.persistentDataPath + "/Gore" + i.ToString("D2") + ".png";
