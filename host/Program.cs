@@ -14,7 +14,7 @@ using Object = UnityEngine.Object;
 
 public static partial class Program
 {
-    const string Usage = "commands: wait S | key KeyCode | press Type.Method [args] | show Type.Member... | drag DX DY | quit";
+    const string Usage = "commands: wait S | key KeyCode | press [Name/]Type.Method [args] | show [Name/]Type.Member... | drag DX DY | quit";
 
     public static int Main(string[] args)
     {
@@ -127,15 +127,18 @@ public static partial class Program
 
     const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic;
 
-    // Type.Member[.Member...]: a static member, or one reached through the type's static Instance.
+    // Type.Member[.Member...]: a static member, or one reached through the type's static Instance;
+    // Name/Type.Member...: one reached through object Name's component of Type.
     static object Show(string path)
     {
-        string[] names = path.Split('.');
+        int slash = path.LastIndexOf('/');
+        string[] names = path.Substring(slash + 1).Split('.');
         Type type = FindType(names[0]);
         if (type == null) throw new ArgumentException("no type " + names[0]);
         object value = null;
         int i = 1;
-        if (names.Length == 1 || !TryGet(type, null, names[1], BindingFlags.Static, out value))
+        if (slash >= 0) value = Find(path.Substring(0, slash), type);
+        else if (names.Length == 1 || !TryGet(type, null, names[1], BindingFlags.Static, out value))
         {
             if (!TryGet(type, null, "Instance", BindingFlags.Static, out value)) throw new ArgumentException(names[0] + " has no static " + (names.Length > 1 ? names[1] : "Instance"));
         }
@@ -181,28 +184,29 @@ public static partial class Program
 
     // ---- press ----
 
-    // Type.Method args: the method on the active component of Type (FindObjectOfType); parameters left
-    // out take their default values; a component argument is named by its active object.
+    // [Name/]Type.Method args: the public method, as a button calls it, on the active component of Type
+    // (FindObjectOfType) or on object Name's; never on Player. Parameters left out take their default
+    // values; a component argument is named by its active object.
     static void Press(string target, string[] parts)
     {
-        int dot = target.LastIndexOf('.');
-        if (dot < 0) throw new FormatException("press Type.Method [args]");
-        Type type = FindType(target.Substring(0, dot));
-        string name = target.Substring(dot + 1);
-        if (type == null || !typeof(Object).IsAssignableFrom(type)) throw new ArgumentException("no component type " + target.Substring(0, dot));
-        Object component = Object.FindObjectOfType(type);
-        if (component == null) throw new InvalidOperationException("no active " + type.Name);
+        int slash = target.LastIndexOf('/'), dot = target.LastIndexOf('.');
+        if (dot <= slash) throw new FormatException("press [Name/]Type.Method [args]");
+        string typeName = target.Substring(slash + 1, dot - slash - 1), name = target.Substring(dot + 1);
+        Type type = FindType(typeName);
+        if (type == null || !typeof(Object).IsAssignableFrom(type)) throw new ArgumentException("no component type " + typeName);
+        if (type == typeof(Player)) throw new ArgumentException("no button calls Player");
+        Object component = Find(target.Substring(0, Math.Max(slash, 0)), type);
         int argc = parts.Length - 2;
         MethodInfo method = null;
         for (Type t = type; t != null && method == null; t = t.BaseType)
         {
-            foreach (MethodInfo m in t.GetMethods(Any | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+            foreach (MethodInfo m in t.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
             {
                 ParameterInfo[] mps = m.GetParameters();
                 if (m.Name == name && mps.Length >= argc && Array.TrueForAll(mps, p => p.Position < argc || p.IsOptional)) { method = m; break; }
             }
         }
-        if (method == null) throw new ArgumentException(type.Name + " has no method " + name + " taking " + argc + " argument(s)");
+        if (method == null) throw new ArgumentException(type.Name + " has no public method " + name + " taking " + argc + " argument(s)");
         ParameterInfo[] ps = method.GetParameters();
         object[] args = new object[ps.Length];
         for (int i = argc; i < ps.Length; i++) args[i] = ps[i].DefaultValue;
@@ -210,7 +214,8 @@ public static partial class Program
         {
             Type pt = ps[i].ParameterType;
             args[i] = pt.IsEnum ? Enum.Parse(pt, parts[i + 2], true) : typeof(Component).IsAssignableFrom(pt) ? GameObject.Find(parts[i + 2])?.GetComponent(pt)
-                : Convert.ChangeType(parts[i + 2], pt, CultureInfo.InvariantCulture);
+                : typeof(IConvertible).IsAssignableFrom(pt) ? Convert.ChangeType(parts[i + 2], pt, CultureInfo.InvariantCulture)
+                : throw new ArgumentException(name + " takes a " + pt.Name + ", which press cannot give");
         }
         try
         {
@@ -221,6 +226,14 @@ public static partial class Program
             // As when a button's handler throws in Unity: logged, and the frames go on.
             Engine.ReportException(e.InnerException);
         }
+    }
+
+    // Object name's component of type (GameObject.Find), or with no name the active one (FindObjectOfType).
+    static Object Find(string name, Type type)
+    {
+        Object component = name.Length == 0 ? Object.FindObjectOfType(type) : GameObject.Find(name)?.GetComponent(type);
+        if (component == null) throw new InvalidOperationException("no active " + (name.Length == 0 ? "" : name + "/") + type.Name);
+        return component;
     }
 
     // ---- drag ----

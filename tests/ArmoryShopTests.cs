@@ -37,8 +37,7 @@ public class ArmoryShopTests : EngineTest
     // Plays the area's mission from the map, wins it and goes back to the menu: a new Menu scene.
     static void WinMission(int areaId)
     {
-        ((MissionContent)BaseScreen.Instance.Tabs[0]).MissionButtons[areaId].ToggleSelect();
-        foreach (string step in new[] { "wait 1", "press MissionContent.OnPlayBtn", "wait 2" }) Program.Execute(step);
+        foreach (string step in new[] { "press MissionButton" + areaId + "/MissionButton.ToggleSelect", "wait 1", "press MissionContent.OnPlayBtn", "wait 2" }) Program.Execute(step);
         Play.WinMission();
         foreach (string step in new[] { "press DebriefingScreen.OnContinueBtn", "wait 3", "press DebriefingScreen.OnContinueBtn", "wait 2" }) Program.Execute(step);
     }

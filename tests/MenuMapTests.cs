@@ -103,7 +103,10 @@ public class MenuMapTests : EngineTest
     public void ALockedLocationShowsItsGoals()
     {
         Returning(("areaLevels", Levels(3)), ("curXP", 150f));
-        Map.MissionButtons[1].ToggleSelect();
+        // A bad argument and Player are refused (the host prints them and goes on); a named button is tapped.
+        Assert.Throws<ArgumentException>(() => Program.Execute("press MissionContent.OnMapScrolled 1"));
+        Assert.Throws<ArgumentException>(() => Program.Execute("press Player.PurchasePremiumCurrency 2"));
+        Program.Execute("press MissionButton1/MissionButton.ToggleSelect");
         Program.Execute("wait 0.5");
         NewLocationInfo info = Map.NewLocationInfo;
         Assert.True(info.Visible);
@@ -180,7 +183,7 @@ public class MenuMapTests : EngineTest
         Assert.Equal(1, PlayerPrefs.GetInt("cappedAreaNotificationShown"));
         Program.Execute("key Escape");
         Program.Execute("wait 0.5");
-        Map.MissionButtons[1].ToggleSelect();
+        Program.Execute("press MissionButton1/MissionButton.ToggleSelect");
         Program.Execute("wait 0.5");
         Assert.Equal("This location is coming soon", Map.NewLocationInfo.TitleLabel.text);
         Assert.Empty(Engine.Exceptions);
@@ -190,7 +193,7 @@ public class MenuMapTests : EngineTest
     public void AfterALostMissionTheFailedWindow()
     {
         Returning(("reachedAreaId", 15), ("locationUnderAttackTime", DateTime.Now.ToBinary().ToString()));
-        Map.MissionButtons[15].ToggleSelect();
+        Program.Execute("press MissionButton15/MissionButton.ToggleSelect");
         Program.Execute("press MissionContent.OnPlayBtn");
         BackToMenu(won: false);
         Assert.IsType<BaseScreen>(UISystem.Instance.CurScreen);
