@@ -51,12 +51,20 @@ public static partial class Program
         Canvas ui = UI("Canvas");
         UISystem system = Add<UISystem>("UISystem", ui);
         system.FadeToBlackSprites = Blank<Sprite>("Loading", 3);
-        system.Screens = Panels<UIScreen>(ui, typeof(GameScreen), typeof(SettingsScreen), typeof(DebriefingScreen), typeof(PauseScreen));
+        system.Screens = Panels<UIScreen>(Add<RectTransform>("Screens", ui, typeof(SafeAreaCorrection)), typeof(GameScreen), typeof(SettingsScreen), typeof(DebriefingScreen), typeof(PauseScreen));
         GameScreen game = (GameScreen)system.Screens[0];
         DebriefingScreen debriefing = (DebriefingScreen)system.Screens[(int)UIState.MissionCompleted];
         debriefing.WeaponSprites = Blank<Sprite>("Weapon", 20);
         debriefing.ProgressBar = Add<ProgressBarContinuous>("ProgressBar", debriefing, typeof(CanvasGroup));
+        Own(debriefing, nameof(debriefing.NextLevelBar), nameof(debriefing.WeaponUpgradeBar), nameof(debriefing.WatchAdBtn), nameof(debriefing.WaitingForAdRewardWindow));
+        Own(debriefing.WaitingForAdRewardWindow, nameof(WaitingForAdReward.WaitingWindow), nameof(WaitingForAdReward.ErrorWindow));
+        // The settings' cloud save keeps its own loading window.
+        SettingsScreen settings = (SettingsScreen)system.Screens[1];
+        Own(settings, nameof(settings.CloudSaveUI));
+        Own(settings.CloudSaveUI, nameof(CloudSaveUI.LoadingWindow));
         game.StatsBar = Add<StatsBar>("StatsBar", game);
+        Own(game.StatsBar, nameof(StatsBar.LevelBar), nameof(StatsBar.HealthMoraleMoneyInfo));
+        Own(game.StatsBar.HealthMoraleMoneyInfo, nameof(HealthMoraleMoneyInfo.LevelBar));
         game.StatsBar.GameScreen = true;
 
         // The HUD: the aim pad and the buttons the tutorials point at.
@@ -84,7 +92,10 @@ public static partial class Program
         player.MainCamera.orthographicSize = 3.84f;
         player.AimingOrigin = Add<Transform>("AimingOrigin", player);
         player.Crosshair = Add<Crosshair>("Crosshair", player.AimingOrigin, typeof(MeshRenderer), typeof(Animation));
-        player.WeaponCamera = Add<Transform>("WeaponCamera", player, typeof(UnityEngine.PostProcessing.PostProcessingBehaviour));
+        // The weapon camera draws the weapon's layers; the game screen's screenshot toggle switches them.
+        game.WeaponLayerForScreenshot = Add<Camera>("WeaponCamera", player, typeof(UnityEngine.PostProcessing.PostProcessingBehaviour));
+        game.WeaponLayerForScreenshot.cullingMask = LayerMask.GetMask("Player", "MuzzleFlash");
+        player.WeaponCamera = game.WeaponLayerForScreenshot.transform;
 
         BackgroundRendering background = Add<BackgroundRendering>("BackgroundCamera", null, typeof(Camera));
         background.UICanvas = background.UICanvas2 = ui;

@@ -20,7 +20,7 @@ public static partial class Program
         system.FadeToBlackSprites = Blank<Sprite>("Loading", 3);
         system.StartingScreen = 1;
         system.IsMenu = true;
-        system.Screens = Panels<UIScreen>(ui, typeof(SplashScreen), typeof(BaseScreen), typeof(SettingsScreen), typeof(FreeCrateScreen), typeof(CrateUnlockScreen));
+        system.Screens = Panels<UIScreen>(Add<RectTransform>("Screens", ui, typeof(SafeAreaCorrection)), typeof(SplashScreen), typeof(BaseScreen), typeof(SettingsScreen), typeof(FreeCrateScreen), typeof(CrateUnlockScreen));
         SplashScreen splash = (SplashScreen)system.Screens[0];
         BaseScreen baseScreen = (BaseScreen)system.Screens[1];
         SettingsScreen settings = (SettingsScreen)system.Screens[2];
@@ -57,7 +57,8 @@ public static partial class Program
         mission.ProgressionWindow.LocationImages = Blank<Sprite>("Location", 40);
         mission.ProgressionWindow.CrateImage = Add<RawImage>("ProgressionCrateImage", mission.ProgressionWindow);
         Own(mission.ProgressionWindow, nameof(ProgressionWindow.MissionProgress), nameof(ProgressionWindow.CrateProgress), nameof(ProgressionWindow.XPProgress));
-        Segments(MissionContent.MissionsToComplete, mission.ProgressionWindow.MissionProgress, mission.LegendMissionGoalProgressBar);
+        Own(mission.NewLocationInfo, nameof(NewLocationInfo.Goal0Stat), nameof(NewLocationInfo.Goal1Stat));
+        Segments(MissionContent.MissionsToComplete, mission.ProgressionWindow.MissionProgress, mission.LegendMissionGoalProgressBar, mission.NewLocationInfo.Goal0Stat);
         Segments(3, mission.ProgressionWindow.CrateProgress, mission.LootCrateProgressBar);
         mission.NewLocationInfo.PortraitSprites = Blank<Sprite>("Location", 40);
         mission.NewLocationInfo.Goal0StatDots = Array.ConvertAll(Many<RectTransform>("Dot", mission.NewLocationInfo, 10), d => d.gameObject);
@@ -68,8 +69,9 @@ public static partial class Program
         armory.WeaponModel = armory.WeaponScroll.WeaponContainer = Add<RectTransform>("WeaponModel", armory.WeaponScroll);
         Many<DOTweenAnimation>("Weapon", armory.WeaponModel, 20);
         Own(armory, "UpgradeBar0", "UpgradeBar1", "UpgradeBar2", "UpgradeBar3", "UpgradePerk0", "UpgradePerk1", "UpgradePerk2", "UpgradePerk3",
-            nameof(armory.WeaponStars2), nameof(armory.WeaponUpgradeWindow), nameof(armory.WeaponPurchase));
-        Segments(1, armory.WeaponStars2);
+            nameof(armory.WeaponStars2), nameof(armory.WeaponUpgradeWindow), nameof(armory.WeaponPurchase), nameof(armory.WeaponLevelUpInfoWindow));
+        Own(armory.WeaponLevelUpInfoWindow, nameof(WeaponLevelUpInfo.WeaponStars));
+        Segments(1, armory.WeaponStars2, armory.WeaponLevelUpInfoWindow.WeaponStars);
         Segments(2, armory.UpgradePerk0, armory.UpgradePerk1, armory.UpgradePerk2, armory.UpgradePerk3);
         armory.WeaponUpgradesGroup = Add<RectTransform>("WeaponUpgradesGroup", armory, typeof(CanvasGroup));
         armory.WeaponUpgradeWindow.Portraits = Blank<Sprite>("Upgrade", 4);
@@ -97,7 +99,7 @@ public static partial class Program
         shop.SpecialOfferIAP.PortraitSprites = mission.SpecialOfferWindow.PortraitSprites = mission.SpecialOfferWidget.PortraitSprites = Blank<Sprite>("Offer", 2);
 
         // The crate screens: three crates to pick from, the loot of each type and its lines.
-        Own(freeCrate, nameof(freeCrate.NotifyMeInstructionsPopup), nameof(freeCrate.WatchAdPopup), nameof(freeCrate.NotifyMePopup));
+        Own(freeCrate, nameof(freeCrate.Crate), nameof(freeCrate.NotifyMeInstructionsPopup), nameof(freeCrate.WatchAdPopup), nameof(freeCrate.NotifyMePopup));
         freeCrate.LootItems = Many<CrateLootUI>("Loot", freeCrate, 4);
         freeCrate.LineItems = Many<Transform>("Line", freeCrate, 4);
         freeCrate.LootBackgrounds = Many<CanvasGroup>("LootBackground", freeCrate, 4);
@@ -125,6 +127,7 @@ public static partial class Program
         CloudSaveUI cloudSave = windows.GetComponentInChildren<CloudSaveUI>();
         Own(cloudSave, nameof(cloudSave.LoginWindow), nameof(cloudSave.PromptWindow), nameof(cloudSave.ConflictWindow), nameof(cloudSave.ErrorWindow), nameof(cloudSave.LogoutWindow));
         Own(cloudSave.ConflictWindow, nameof(CloudSaveConflict.ConfirmationWindow));
+        Own(windows.GetComponentInChildren<HealthMoraleMoneyInfo>(), nameof(HealthMoraleMoneyInfo.LevelBar));
 
         Tutorial(ui, false);
 
@@ -135,6 +138,8 @@ public static partial class Program
         Add<PathologicalGames.SpawnPool>("StatsUpdateItems", ui);
 
         Scenes.Wire();
+        // The free crate's button shows only when the crate is ready.
+        mission.FreeCrateBtn.SetActive(false);
         foreach (Button b in new[] { armory.SelectSlot0Button, armory.SelectSlot1Button, armory.UpgradeButton0, armory.UpgradeButton1, armory.UpgradeButton2, armory.UpgradeButton3, armory.UpgradeBtn })
         {
             With(b, typeof(CanvasGroup));

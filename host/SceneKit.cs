@@ -100,9 +100,9 @@ public static partial class Program
         (typeof(MyTouchPad), typeof(Image)), (typeof(ScrollRectSnapping), typeof(ScrollRect)), (typeof(AnimLight), typeof(Light)),
     };
 
-    // After Wire: the parts beside the scripts, clips for each random sound, segments for each bar,
-    // and the pop-up windows (the types with a Visible property) hidden, as a scene file has them
-    // until they are shown.
+    // After Wire: the parts beside the scripts, clips for each random sound, the cloud-save error's
+    // button group (its Ok button), segments for each bar, and the pop-up windows (the types with a
+    // Visible property) hidden, as a scene file has them until they are shown.
     static void Finish()
     {
         foreach (Type owner in Faded)
@@ -118,6 +118,7 @@ public static partial class Program
             Component c = (Component)o;
             if (!Built(c)) continue;
             if (c is RandomSound sound && sound.sounds.Length == 0) sound.sounds = Blank<AudioClip>(sound.name, 2);
+            if (c is CloudSaveError error && error.ButtonGroups.Length == 0) error.ButtonGroups = new[] { Add<Button>("OkBtn", error, typeof(Image)).gameObject };
             if ((c is StatBar || c is ProgressBar) && ((Image[])c.GetType().GetField("Items").GetValue(c)).Length == 0) Segments(20, c);
             if (c.GetType().GetProperty("Visible") != null && !(c is WaitingForAdReward)) c.gameObject.SetActive(false);
         }

@@ -83,7 +83,7 @@ public class CloudSaveTests : EngineTest
         else PlayFab.Fail = true;
         Press("SplashScreen.SettingsBtn", "SettingsScreen.OnCloudSaveLoginBtn", "CloudSaveLogin.OnFacebookBtn");
         CloudSaveUI ui = Object.FindObjectOfType<CloudSaveUI>();
-        Assert.True(ui.ErrorWindow.Visible);
+        Assert.True(ui.ErrorWindow.Visible && ui.ErrorWindow.ButtonGroups[0].activeSelf);
 
         Press("CloudSaveError.OnOkBtn");
         Assert.False(ui.LoginWindow.Visible || File.Exists(PlayFab.PathOf("local-user")));

@@ -125,6 +125,7 @@ public class CratesAdsTests : EngineTest
         FreeCrateDue(DateTime.Now.AddHours(-7), false);
         MissionContent map = UnityEngine.Object.FindObjectOfType<MissionContent>();
         Assert.True(map.FreeCrateBtn.activeSelf);
+        Assert.Contains("DailyCrateAvailable", TORVONO.FlurryAnalytics.Events.Select(e => e.Name));
         int softCurrency = Player.SoftCurrency;
         FreeCrateScreen screen = OpenFreeCrate();
         Assert.InRange(PlayerPrefs.GetInt("softCurrency") - softCurrency, 1, 2 * ProgressionBalance.Instance.FreeCrateSCGain[0]);

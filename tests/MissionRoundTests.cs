@@ -54,6 +54,8 @@ public class MissionRoundTests : EngineTest
 
         debriefing.WeaponSlot.sprite = null;
         Program.Execute("press DebriefingScreen.OnWatchAd");
+        // Back while the ad's "please wait" window shows stays on the screen, so the reward comes.
+        Program.Execute("key Escape");
         Program.Execute("wait 8");
         Assert.Equal(softCurrency + Mathf.RoundToInt(round * 0.5f), Player.Instance.SoftCurrency);
         Assert.Contains("+ 50%", debriefing.MissionCompletionLabel.text);
@@ -178,6 +180,10 @@ public class MissionRoundTests : EngineTest
         Program.Execute("press GameScreen.ToggleGore");
         Assert.False(game.CrosshairContainer.activeSelf);
         Assert.False(EffectsSystem.Instance.GoreLayer.enabled);
+        // The weapon screenshot toggle: Crates, Player and MuzzleFlash, then the camera's own mask again.
+        int mask = game.WeaponLayerForScreenshot.cullingMask;
+        for (int i = 0; i < 3; i++) Program.Execute("press GameScreen.ToggleWeapon");
+        Assert.Equal(mask, game.WeaponLayerForScreenshot.cullingMask);
         Assert.Empty(Engine.Exceptions);
     }
 }

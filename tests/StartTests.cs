@@ -30,8 +30,9 @@ public class StartTests : EngineTest
 
         Play.WinMission();
         Assert.True(GameManager.Instance.IsLevelCompleted);
-        Program.Execute("press DebriefingScreen.OnContinueBtn");
-        Program.Execute("wait 3");
+        // The debriefing counts up; its level bar ends at the round's 25 XP of the 200 to level 2.
+        Program.Execute("wait 8");
+        Assert.Equal(0.125f, ((DebriefingScreen)UISystem.Instance.CurScreen).NextLevelBar.GetValues(), 4);
         Program.Execute("press DebriefingScreen.OnContinueBtn");
         Program.Execute("wait 2");
 

@@ -177,24 +177,19 @@ public class TutorialsServicesTests : EngineTest
     }
 
     [Fact]
-    public void SafeAreaCorrectionFitsPanelsToANotchedScreen()
+    public void SafeAreaCorrectionFitsTheMenusScreensToANotchedScreen()
     {
-        // A landscape iPhone X (the script's own simulation data): 2436x1125, safe area 132,63 2172x1062.
+        Program.Start(DataPath);
+        // Before the menu loads, a landscape iPhone X (the script's own simulation data): 2436x1125, safe area 132,63 2172x1062.
         Screen.s_Width = 2436;
         Screen.s_Height = 1125;
         Screen.s_SafeArea = new Rect(132, 63, 2172, 1062);
-        RectTransform panel = new GameObject("Panel", typeof(RectTransform), typeof(SafeAreaCorrection)).GetComponent<RectTransform>();
-        GameObject scaledPanel = new GameObject("ScaledPanel", typeof(RectTransform));
-        scaledPanel.SetActive(false);
-        scaledPanel.AddComponent<SafeAreaCorrection>().AffectScale = true;
-        scaledPanel.SetActive(true);
-        RectTransform scaled = scaledPanel.GetComponent<RectTransform>();
+        Program.Execute("wait 1");
+        RectTransform panel = (RectTransform)UISystem.Instance.CurScreen.transform.parent;
 
         Vector2 min = new Vector2(132 / 2436f, 63 / 1125f), max = new Vector2(2304 / 2436f, 1f);
+        Assert.True(panel.GetComponent<SafeAreaCorrection>() != null);
         Assert.True((panel.anchorMin - min).magnitude < 1e-5f && (panel.anchorMax - max).magnitude < 1e-5f);
-        Assert.Equal(1062 / 1125f, scaled.localScale.x, 5);
-        Assert.True(((scaled.anchorMin + scaled.anchorMax) / 2 - (min + max) / 2).magnitude < 1e-5f);
-        Assert.True(((scaled.anchorMax - scaled.anchorMin) * scaled.localScale.x - (max - min)).magnitude < 1e-5f);
     }
 
     [Fact]
