@@ -195,7 +195,13 @@ public class MissionCombatTests : EngineTest
     [Fact]
     public void SwitchingWeaponAndFireModeShowsTheModesOfTheWeaponInHandOnTheSelector()
     {
-        ToMission(DataPath);
+        // The machine pistol (weapon 6) in the first slot: burst and single, a pull fires a burst of three.
+        ToMission(DataPath, data: () => Player.Instance.EquipWeapon(6, 0));
+        Assert.Equal(".BS/B", Selector());
+        int loaded = int.Parse(Hud().AmmoText0.text.Split(' ')[0]);
+        Fire(1f);
+        Assert.Equal(loaded - 3, int.Parse(Hud().AmmoText0.text.Split(' ')[0]));
+
         Program.Execute("press PlayerController.SwapWeapons");
         Program.Execute("wait 2");
         Assert.Same(Player.Instance.Weapon1, Player.Instance.CurWeapon);
