@@ -55,7 +55,8 @@ public class ChallengesContent : UIScreenContent
             return;
         }
 
-        object[] set = ChallengeLibrary.Instance.ChooseDailyChallenges(p.TotalWeaponsUnlocked, p.DailyChallengeTime == DateTime.MinValue);
+        int firstNotOwned = p.FindNextNeapon();
+        object[] set = ChallengeLibrary.Instance.ChooseDailyChallenges(firstNotOwned < 0 ? p.WeaponLibrary.Weapons.Length : firstNotOwned, p.DailyChallengeTime == DateTime.MinValue);
         ((List<int>)set[0]).CopyTo(p.DailyChallengeIds);
         ((List<int>)set[1]).CopyTo(p.DailyChallengeWeapons);
         Array.Clear(p.DailyChallengeCounts, 0, p.DailyChallengeCounts.Length);

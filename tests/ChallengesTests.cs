@@ -120,6 +120,15 @@ public class ChallengesTests : EngineTest
         Assert.True(DateTime.Now - p.DailyChallengeTime < TimeSpan.FromMinutes(1));
         Assert.StartsWith("0/", tab.DailyChallenges[0].ProgressBar.Label.text);
         Assert.Equal(2, Events("DailyChallengeReset"));
+
+        // With the Pistol and weapon 5 owned, weapon 1 is the first not owned: the Pistol alone is drawn.
+        p.UnlockWeaponAnimated(5, 0, 0, Vector3.zero);
+        for (int i = 0; i < 10; i++)
+        {
+            p.DailyChallengeTime = DateTime.Now.AddDays(-1);
+            Program.Execute("wait 1");
+            Assert.All(p.DailyChallengeWeapons, weapon => Assert.True(weapon <= 0));
+        }
         Assert.Empty(Engine.Exceptions);
     }
 }
