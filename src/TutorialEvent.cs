@@ -26,6 +26,12 @@ public class TutorialEvent : UIEvent
             onTutorialActivated();
         }
 
+        if (Player.Instance.TutorialProgress[(int)tutorialType] >= TutorialSystem.Instance.TutorialLibrary.Tutorials[(int)tutorialType].Steps.Length)
+        {
+            MarkAsResolved();
+            return;
+        }
+
         if (tutorialType == TutorialSystem.TutorialType.WeaponUpgrade || tutorialType == TutorialSystem.TutorialType.Challenges)
             TutorialSystem.Instance.AdvanceTabState();
 

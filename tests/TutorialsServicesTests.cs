@@ -117,6 +117,12 @@ public class TutorialsServicesTests : EngineTest
         Assert.Equal(TutorialSystem.TutorialType.Challenges, TutorialSystem.Instance.CurTutorial);
         Assert.Equal("ChallengesTabBtn", TutorialSystem.Instance.TutorialArrow.transform.parent.name);
         Assert.All(BaseScreen.Instance.TabButtons, button => Assert.True(button.gameObject.activeSelf));
+        // A swipe to the Armory and back queues it again; finished by then, that one resolves at once.
+        foreach (string command in new[] { "press BaseScreen.NextTab", "wait 1", "press BaseScreen.PrevTab", "wait 1", "press BaseScreen.OnTabBtn 2", "wait 1", Continue, "wait 1" })
+        {
+            Program.Execute(command);
+        }
+        Assert.False(TutorialSystem.Instance.TutorialShown);
 
         ToMenuWith(("areaLevels", "5"), ("tutorialProgress", "6,3,8,9,0,0,0,2"), ("tutorialTabState", 2), ("softCurrency", 5000), ("weaponUpgrades", "4"));
         Walk("press MissionContent.OpenFreeCrate", "press FreeCrateScreen.OnMainBtn;wait 1");
