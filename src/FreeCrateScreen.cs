@@ -253,7 +253,6 @@ public class FreeCrateScreen : UIScreen {
   }
 
   private void OnCrateClosed () {
-    isOpening = false;
     Finish();
   }
 

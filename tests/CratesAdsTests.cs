@@ -138,8 +138,13 @@ public class CratesAdsTests : EngineTest
         Assert.Equal(new[] { 1, 2, 3, 4, 101 }, LocalNotificationUnity.Pending.Keys);
         Assert.Equal(Player.FreeCrateTime.AddHours(6), LocalNotificationUnity.Pending[1].Time);
 
+        // Back again once the crate has closed, while the screen fades out, opens no second crate.
+        softCurrency = Player.SoftCurrency;
+        Program.Execute("key Escape");
+        for (int i = 0; i < 300 && UISystem.Instance.CurScreen == screen; i++) Engine.Step();
         Program.Execute("key Escape");
         Program.Execute("wait 2");
+        Assert.Equal(softCurrency, Player.SoftCurrency);
         Assert.IsType<BaseScreen>(UISystem.Instance.CurScreen);
         Assert.False(map.FreeCrateBtn.activeSelf);
         Assert.StartsWith("05:59:5", map.FreeCrateDescription2.text);
@@ -209,7 +214,8 @@ public class CratesAdsTests : EngineTest
         Assert.Equal("Ad failed to show", screen.WaitingForAdRewardWindow.ErrorWindow.Title.text);
         Assert.False(screen.WaitingForAdRewardWindow.WaitingWindow.Visible);
 
-        Program.Execute("press ConfirmationWindow.OnOkBtn");
+        // Escape on a one-button dialog is its button.
+        Program.Execute("key Escape");
         Program.Execute("wait 2");
         Assert.IsType<BaseScreen>(UISystem.Instance.CurScreen);
         Assert.Equal(softCurrency, Player.SoftCurrency);
