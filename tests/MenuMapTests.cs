@@ -270,9 +270,12 @@ public class MenuMapTests : EngineTest
     {
         Play.ToMenu(DataPath);
         Program.Execute("key Escape");
-        Program.Execute("press ConfirmationWindow.OnCancelBtn");
+        Program.Execute("wait 0.5");
+        // Escape on the dialog is its No; it hides after its fade.
+        Program.Execute("key Escape");
         Program.Execute("wait 0.5");
         Assert.False(Engine.QuitRequested);
+        Assert.False(((SplashScreen)UISystem.Instance.CurScreen).QuitWindow.Visible);
         Program.Execute("key Escape");
         Program.Execute("press ConfirmationWindow.OnOkBtn");
         Assert.True(Engine.QuitRequested);
