@@ -15,10 +15,12 @@ public class PlayFabWrapper : MonoBehaviour
     static readonly string[] IntKeys = { "playerExists", "softCurrency", "hardCurrency", "premiumCurrency", "weapon0Id", "weapon1Id",
         "lastAccessedWeapon", "reachedAreaId", "day", "totalMissionsPlayed", "nextCrateMissionCount", "locationUnderAttack",
         "cappedAreaNotificationShown", "freeCrateReportedToAnalytics", "specialOfferShown", "specialOfferId", "specialOfferPurchased",
-        "isPayer", "totalPurchases", "deviceNotificationsSuggested", "deviceNotificationsDenied", "debugLocalNotificationStep", "tutorialTabState" };
+        "isPayer", "totalPurchases", "deviceNotificationsSuggested", "deviceNotificationsDenied", "debugLocalNotificationStep", "tutorialTabState",
+        "dailyChallengesCompleted", "generalChallengesCompleted" };
     static readonly string[] FloatKeys = { "curXP", "xpFromMissions", "xpFromCrates", "xpFromUpgrades", "xpFromChallenges", "specialOfferDiscount" };
     static readonly string[] StringKeys = { "weapons", "weaponLevels", "weaponUpgrades", "areaLevels", "crateRewardList", "locationUnderAttackTime",
-        "freeCrateTime", "specialOfferTime", "lastPurchaseTime", "installDate", "notifications", "tutorialProgress", "saveDate" };
+        "freeCrateTime", "specialOfferTime", "lastPurchaseTime", "installDate", "notifications", "tutorialProgress", "saveDate",
+        "dailyChallengeIds", "dailyChallengeWeapons", "dailyChallengeCounts", "dailyChallengeTime", "generalChallengeCounts", "generalChallengeTiers" };
 
     /// <summary>
     /// onDone gets whether the save was taken from the cloud; after an error it comes when the
@@ -54,6 +56,17 @@ public class PlayFabWrapper : MonoBehaviour
                     () => { this.CloudSaveUI.HideConflictWindow(); LoadSave(cloudSave); onDone(true); });
             }, fail);
         }, fail);
+    }
+
+    /// <summary>
+    /// While a token is stored, the cloud gets each local save (Player.Save calls it).
+    /// </summary>
+    public static void Upload()
+    {
+        if (PlayerPrefs.HasKey("facebookToken"))
+        {
+            PlayFab.SetSave(PlayerPrefs.GetString("facebookToken"), LocalSave(), () => { }, error => Debug.Log(error));
+        }
     }
 
     static Dictionary<string, string> LocalSave()

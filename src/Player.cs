@@ -396,6 +396,7 @@ public class Player : MonoBehaviour
         PlayerPrefs.SetInt("generalChallengesCompleted", generalChallengesCompleted);
 
         PlayerPrefs.Save();
+        PlayFabWrapper.Upload();
     }
 
     /// <summary>

@@ -7,8 +7,9 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 // The cloud-save jobs from the Menu scene builder: login from the Settings buttons and the splash
-// screen's (upload when the cloud has none, the conflict window when it differs), again at launch with
-// a stored token, logout, and the error window when the sign-in or the store fails.
+// screen's (upload when the cloud has none, the conflict window when it differs), the upload of each
+// save while logged in, login again at launch with a stored token, logout, and the error window when
+// the sign-in or the store fails.
 public class CloudSaveTests : EngineTest
 {
     static Dictionary<string, string> CloudSave()
@@ -35,6 +36,9 @@ public class CloudSaveTests : EngineTest
     {
         Play.ToMenu(DataPath, returning: true);
         LoginFromSettingsTab();
+        // A mission played while logged in is saved to the cloud too: the relaunch finds no conflict.
+        Player.Instance.IncreaseDay(true);
+        Program.Execute("wait 1");
         SettingsContent settings = Object.FindObjectOfType<SettingsContent>();
         Assert.Equal(PlayerPrefs.GetInt("softCurrency").ToString(), CloudSave()["softCurrency"]);
         Assert.True(settings.CloudSaveLogoutBtn.gameObject.activeSelf && !settings.CloudSaveLoginBtn.gameObject.activeSelf);
@@ -56,6 +60,8 @@ public class CloudSaveTests : EngineTest
     public void LoginWithADifferentCloudSaveOpensTheConflictAndEachChoiceGivesItsSave(bool useCloud)
     {
         Play.ToMenu(DataPath, returning: true);
+        Player.Instance.ChallengeAddKill(3, 0);
+        Player.Instance.Save();
         LoginFromSettingsTab();
         // Another device: a new player, not logged in.
         Program.Execute("quit");
@@ -67,7 +73,7 @@ public class CloudSaveTests : EngineTest
         if (useCloud) Press("CloudSaveConflict.OnUseCloudSave");
         else Press("CloudSaveConflict.OnUseLocalSave", "CloudSaveError.OnOkBtn");
 
-        Assert.Equal(useCloud ? 1 : 0, Player.Instance.Day);
+        Assert.Equal((useCloud ? 1 : 0, useCloud ? 3 : 0), (Player.Instance.Day, Player.Instance.GeneralChallengeCounts[0]));
         Assert.Equal(useCloud ? "1" : "0", CloudSave()["day"]);
         Assert.Equal(useCloud, UISystem.Instance.CurScreen is BaseScreen);
         Assert.Empty(Engine.Exceptions);
