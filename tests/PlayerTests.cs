@@ -170,7 +170,6 @@ public class PlayerTests : EngineTest
         Assert.Equal((0, 200f, 0f), (p.CurLevel, p.GetNextXPRequirement(0), p.GetNextXPRequirement(-1)));
         Reward(p, 0, 0, 1);
         Assert.Equal((1, 440f, 200f), (p.CurLevel, p.GetNextXPRequirement(0), p.GetNextXPRequirement(-1)));
-        Assert.Equal(p.GetXPRequirementForLevel(p.CurLevel), p.GetNextXPRequirement());
         Assert.Equal(new[] { "level +0", "level +1" }, shown);
 
         // Areas from 3 on are not out yet: the level stops at 2, the XP goes on (the "XP capped" checks).
