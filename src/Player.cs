@@ -256,6 +256,22 @@ public class Player : MonoBehaviour
         }
     }
 
+    // What changed since the last save (a tutorial finished with its Continue button) is kept when
+    // the app leaves. The save date stays, so the cloud save, whose upload may not land before the
+    // app ends, is not taken for another device's.
+    private void OnApplicationPause(bool paused)
+    {
+        if (paused)
+        {
+            Save(false);
+        }
+    }
+
+    private void OnApplicationQuit()
+    {
+        Save(false);
+    }
+
     #region Saving
 
     /// <summary>
@@ -333,7 +349,7 @@ public class Player : MonoBehaviour
         generalChallengesCompleted = PlayerPrefs.GetInt("generalChallengesCompleted", 0);
     }
 
-    public void Save()
+    public void Save(bool newDate = true)
     {
         PlayerPrefsX.SetBool("playerExists", true);
 
@@ -384,7 +400,7 @@ public class Player : MonoBehaviour
         PlayerPrefs.SetString("tutorialProgress", string.Join(",", tutorialProgress));
         PlayerPrefs.SetInt("tutorialTabState", tutorialTabState);
         // Cloud save compares saves by this date.
-        SaveDate("saveDate", DateTime.Now);
+        if (newDate) SaveDate("saveDate", DateTime.Now);
 
         PlayerPrefs.SetString("dailyChallengeIds", string.Join(",", dailyChallengeIds));
         PlayerPrefs.SetString("dailyChallengeWeapons", string.Join(",", dailyChallengeWeapons));

@@ -127,7 +127,7 @@ public class PlayerTests : EngineTest
     }
 
     [Fact]
-    public void ASavedStateComesBackOnLoadAndAtTheNextStartAndAnUnsavedChangeIsDropped()
+    public void ASavedStateComesBackOnLoadAndAtTheNextStartAndAnUnsavedChangeIsDroppedByLoadButKeptByAQuit()
     {
         Player p = Start();
         Reward(p, 500, 30, 250);
@@ -150,6 +150,10 @@ public class PlayerTests : EngineTest
         p.Load();
         Assert.Equal(saved, State(p));
 
+        // A quit saves what changed since (a tutorial finished with its Continue button).
+        p.TutorialProgress[(int)TutorialSystem.TutorialType.Challenges] = 2;
+        saved = State(p);
+        Application.Quit();
         Engine.Reset(DataPath);
         Assert.Equal(saved, State(Start()));
     }
