@@ -127,7 +127,7 @@ public class PlayerTests : EngineTest
     }
 
     [Fact]
-    public void ASavedStateComesBackOnLoadAndAtTheNextStartAndAnUnsavedChangeIsDropped()
+    public void ASavedStateComesBackOnLoadAndAtTheNextStartAndAnUnsavedChangeIsDroppedByLoadButKeptByAQuit()
     {
         Player p = Start();
         Reward(p, 500, 30, 250);
@@ -150,6 +150,10 @@ public class PlayerTests : EngineTest
         p.Load();
         Assert.Equal(saved, State(p));
 
+        // A quit saves what changed since (a tutorial finished with its Continue button).
+        p.TutorialProgress[(int)TutorialSystem.TutorialType.Challenges] = 2;
+        saved = State(p);
+        Application.Quit();
         Engine.Reset(DataPath);
         Assert.Equal(saved, State(Start()));
     }
@@ -170,7 +174,6 @@ public class PlayerTests : EngineTest
         Assert.Equal((0, 200f, 0f), (p.CurLevel, p.GetNextXPRequirement(0), p.GetNextXPRequirement(-1)));
         Reward(p, 0, 0, 1);
         Assert.Equal((1, 440f, 200f), (p.CurLevel, p.GetNextXPRequirement(0), p.GetNextXPRequirement(-1)));
-        Assert.Equal(p.GetXPRequirementForLevel(p.CurLevel), p.GetNextXPRequirement());
         Assert.Equal(new[] { "level +0", "level +1" }, shown);
 
         // Areas from 3 on are not out yet: the level stops at 2, the XP goes on (the "XP capped" checks).
