@@ -16,15 +16,20 @@ public static partial class Program
 {
     const string Usage = "commands: wait S | key KeyCode | press Type.Method [args] | show Type.Member... | drag DX DY | quit";
 
+    // The device's answers the options set (stubs/Device); see SetDevice.
+    static readonly string[] DeviceOptions = { "--obb missing", "--obb fails", "--storage off", "--permission ask", "--permission deny", "--permission never" };
+
     public static int Main(string[] args)
     {
         string data = "host-data";
+        System.Collections.Generic.List<string> device = new System.Collections.Generic.List<string>();
         for (int i = 0; i < args.Length; i++)
         {
             if (args[i] == "--data" && i + 1 < args.Length) data = args[++i];
-            else { Console.Error.WriteLine("usage: dotnet run --project host [-- --data DIR]"); return 2; }
+            else if (i + 1 < args.Length && Array.IndexOf(DeviceOptions, args[i] + " " + args[i + 1]) >= 0) device.Add(args[i] + " " + args[++i]);
+            else { Console.Error.WriteLine("usage: dotnet run --project host [-- [--data DIR] [--obb missing|fails] [--storage off] [--permission ask|deny|never]]"); return 2; }
         }
-        Start(data);
+        Start(data, device.ToArray());
         PrintState();
         string line;
         while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
@@ -48,11 +53,13 @@ public static partial class Program
 
     /// <summary>
     /// A fresh world in dataPath with the registered scenes and the preloaded assets; build index 0 is
-    /// loaded and its first frame run. Tests start the game through this too.
+    /// loaded and its first frame run, on a device set by the host's options (e.g. "--obb missing").
+    /// Tests start the game through this too.
     /// </summary>
-    public static void Start(string dataPath)
+    public static void Start(string dataPath, params string[] device)
     {
         Engine.Reset(dataPath);
+        foreach (string option in device) SetDevice(option);
         RegisterScenes();
         Preload();
         if (Scenes.IsRegistered(0))
@@ -63,6 +70,30 @@ public static partial class Program
         else
         {
             Console.WriteLine("host: no scene is registered yet, so no scene starts");
+        }
+    }
+
+    // --obb missing: no main OBB on storage, FetchOBB delivers it; --obb fails: nor does the fetch;
+    // --storage off: no external storage; --permission ask|deny|never: the storage read permission is
+    // not granted, and a request is answered granted, denied, or denied and never ask again.
+    static void SetDevice(string option)
+    {
+        switch (option)
+        {
+            case "--obb fails":
+                GooglePlayObbDownloadManager.FetchDelivers = false;
+                goto case "--obb missing";
+            case "--obb missing":
+                GooglePlayObbDownloadManager.ObbPresent = false;
+                break;
+            case "--storage off":
+                GooglePlayObbDownloadManager.StorageAvailable = false;
+                break;
+            default:
+                AndroidPermissionsManager.NotGranted.Add("android.permission.READ_EXTERNAL_STORAGE");
+                AndroidPermissionsManager.RequestAnswer = option == "--permission ask" ? AndroidPermissionsManager.Answer.Grant
+                    : option == "--permission deny" ? AndroidPermissionsManager.Answer.Deny : AndroidPermissionsManager.Answer.DenyAndNeverAskAgain;
+                break;
         }
     }
 

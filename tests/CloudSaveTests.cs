@@ -57,10 +57,9 @@ public class CloudSaveTests : EngineTest
     {
         Play.ToMenu(DataPath, returning: true);
         LoginFromSettingsTab();
-        // Another device: a new player, not logged in.
+        // Another device (data folder): a new player, not logged in.
         Program.Execute("quit");
-        File.Delete(Path.Combine(DataPath, "PlayerPrefs.json"));
-        Play.ToMenu(DataPath);
+        Play.ToMenu(DataPath + "2");
 
         Press("SplashScreen.CloudSaveBtn", "CloudSaveLogin.OnFacebookBtn");
         Assert.True(Object.FindObjectOfType<CloudSaveConflict>().Visible);

@@ -1,14 +1,21 @@
 using StandIn;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
-// The start: the launch to the menu, and a first mission played, won, and back in the menu.
+// The start: the launch to the menu (through the OBB fetch and the intro when the OBB is missing), and a
+// first mission played, won, and back in the menu.
 public class StartTests : EngineTest
 {
     [Fact]
     public void LaunchShowsTheSplashScreenToANewPlayerAndTheBaseScreenToAReturningOne()
     {
-        Play.ToMenu(DataPath);
+        // The first launch with the OBB missing: fetched, then the intro, then the menu.
+        Program.Start(DataPath, "--obb missing");
+        Program.Execute("wait 1.5");
+        Assert.Equal("Intro", SceneManager.GetActiveScene().name);
+        Program.Execute("wait 1");
+        Assert.Equal(1, GooglePlayObbDownloadManager.FetchCount);
         Assert.IsType<SplashScreen>(UISystem.Instance.CurScreen);
 
         Play.ToMenu(DataPath, returning: true);

@@ -1,4 +1,4 @@
-// Stand-in for the PlayFab cloud store: keeps each user's save (a string map) in the data folder; answers on a later frame.
+// Stand-in for the PlayFab cloud store: keeps each user's save (a string map) in host-cloud beside the data folder, shared by all data folders; answers on a later frame.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -17,7 +17,7 @@ public static class PlayFab
 
     internal static string PathOf(string token)
     {
-        return Path.Combine(Application.persistentDataPath, "PlayFab-" + token + ".json");
+        return Path.GetFullPath(Path.Combine(Application.persistentDataPath, "..", "host-cloud", "PlayFab-" + token + ".json"));
     }
 
     // Answers the user's save, or null when there is none.
@@ -37,6 +37,7 @@ public static class PlayFab
             if (Fail) onError("Cloud save is not available.");
             else
             {
+                Directory.CreateDirectory(Path.GetDirectoryName(PathOf(token)));
                 File.WriteAllText(PathOf(token), JsonSerializer.Serialize(save));
                 onSaved();
             }

@@ -19,7 +19,7 @@ public class GooglePlayObbDownloadManager
     // The main OBB file is on storage: GetMainOBBPath writes it (empty) if missing and returns its path; when false it returns null.
     // As on the device, the file cannot be seen (null) while the storage read permission is not granted (AndroidPermissionsManager).
     internal static bool ObbPresent = true;
-    // FetchOBB "downloads" the file (sets ObbPresent) when true.
+    // FetchOBB "downloads" the file (sets ObbPresent, when the fetch ends) when true.
     internal static bool FetchDelivers = true;
     // How many times the game asked for a fetch.
     internal static int FetchCount;
@@ -63,8 +63,14 @@ public class GooglePlayObbDownloadManager
         {
             FetchCount++;
             Debug.Log("GooglePlayObbDownloader: FetchOBB");
-            if (FetchDelivers)
-                ObbPresent = true;
+            // The downloader comes to the front: the app loses focus, and gets it back when the fetch ends.
+            StandIn.Engine.Pause(true);
+            SdkLater.Run(1, delegate
+            {
+                if (FetchDelivers)
+                    ObbPresent = true;
+                StandIn.Engine.Pause(false);
+            });
         }
 
         public string GetExpansionFilePath()

@@ -1,7 +1,8 @@
-// Stand-in for UnityEngine.WWW: there is no network; a request finishes at once with an error,
-// unless a test serves the URL through WWW.Served.
+// Stand-in for UnityEngine.WWW: there is no network; a request finishes at once with the file
+// <data folder>/www/<url's host>/<url's path> (or what a test serves through WWW.Served), else with an error.
 using System;
 using System.Collections.Generic;
+using System.IO;
 
 namespace UnityEngine
 {
@@ -18,7 +19,10 @@ namespace UnityEngine
         {
             m_Url = url;
             string served;
+            Uri uri;
+            string file = Uri.TryCreate(url, UriKind.Absolute, out uri) ? Path.Combine(Application.persistentDataPath, "www", uri.Host, uri.AbsolutePath.TrimStart('/')) : null;
             if (url != null && Served.TryGetValue(url, out served)) { m_Text = served; m_Error = null; }
+            else if (file != null && File.Exists(file)) { m_Text = File.ReadAllText(file); m_Error = null; }
             else { m_Text = ""; m_Error = "Cannot resolve destination host"; }
         }
 
