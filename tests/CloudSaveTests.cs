@@ -63,10 +63,9 @@ public class CloudSaveTests : EngineTest
         Player.Instance.ChallengeAddKill(3, 0);
         Player.Instance.Save();
         LoginFromSettingsTab();
-        // Another device: a new player, not logged in.
+        // Another device (data folder): a new player, not logged in.
         Program.Execute("quit");
-        File.Delete(Path.Combine(DataPath, "PlayerPrefs.json"));
-        Play.ToMenu(DataPath);
+        Play.ToMenu(DataPath + "2");
 
         Press("SplashScreen.CloudSaveBtn", "CloudSaveLogin.OnFacebookBtn");
         Assert.True(Object.FindObjectOfType<CloudSaveConflict>().Visible);
