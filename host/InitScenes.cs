@@ -26,6 +26,8 @@ public static partial class Program
         audio.DebriefingProgressionBarFill = Blank<AudioClip>("BarFill", 3);
         audio.WatchAdSounds = Blank<AudioClip>("WatchAd", 3);
         Scenes.Wire();
+        // The retry button shows only after a failed fetch.
+        init.LoadingRetryBtn.SetActive(false);
         Finish();
     }
 

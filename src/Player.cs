@@ -257,19 +257,18 @@ public class Player : MonoBehaviour
     }
 
     // What changed since the last save (a tutorial finished with its Continue button) is kept when
-    // the app leaves. The save date stays, so the cloud save, whose upload may not land before the
-    // app ends, is not taken for another device's.
+    // the app leaves.
     private void OnApplicationPause(bool paused)
     {
         if (paused)
         {
-            Save(false);
+            Save();
         }
     }
 
     private void OnApplicationQuit()
     {
-        Save(false);
+        Save();
     }
 
     #region Saving
@@ -349,7 +348,7 @@ public class Player : MonoBehaviour
         generalChallengesCompleted = PlayerPrefs.GetInt("generalChallengesCompleted", 0);
     }
 
-    public void Save(bool newDate = true)
+    public void Save()
     {
         PlayerPrefsX.SetBool("playerExists", true);
 
@@ -400,7 +399,7 @@ public class Player : MonoBehaviour
         PlayerPrefs.SetString("tutorialProgress", string.Join(",", tutorialProgress));
         PlayerPrefs.SetInt("tutorialTabState", tutorialTabState);
         // Cloud save compares saves by this date.
-        if (newDate) SaveDate("saveDate", DateTime.Now);
+        SaveDate("saveDate", DateTime.Now);
 
         PlayerPrefs.SetString("dailyChallengeIds", string.Join(",", dailyChallengeIds));
         PlayerPrefs.SetString("dailyChallengeWeapons", string.Join(",", dailyChallengeWeapons));

@@ -1,4 +1,4 @@
-// Stand-in for the PlayFab cloud store: keeps each user's save (a string map) in host-cloud beside the data folder, shared by all data folders; answers on a later frame.
+// Stand-in for the PlayFab cloud store: keeps each user's save (a string map) in host-cloud beside the data folder, shared by all data folders; a save is stored when sent, and every request answers on a later frame.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -32,15 +32,17 @@ public static class PlayFab
 
     public static void SetSave(string token, Dictionary<string, string> save, Action onSaved, Action<string> onError)
     {
+        // The request reaches the server as it is sent, so a save sent as the app quits is kept.
+        if (!Fail)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(PathOf(token)));
+            File.WriteAllText(PathOf(token), JsonSerializer.Serialize(save));
+        }
+        bool failed = Fail;
         SdkLater.Run(1, () =>
         {
-            if (Fail) onError("Cloud save is not available.");
-            else
-            {
-                Directory.CreateDirectory(Path.GetDirectoryName(PathOf(token)));
-                File.WriteAllText(PathOf(token), JsonSerializer.Serialize(save));
-                onSaved();
-            }
+            if (failed) onError("Cloud save is not available.");
+            else onSaved();
         });
     }
 }

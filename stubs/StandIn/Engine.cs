@@ -55,7 +55,6 @@ namespace StandIn
             Input.Reset();
             UnityEngine.Random.Reset();
             Screen.Reset();
-            WWW.Served.Clear();
             Application.s_DataPath = dataPath;
             Application.s_TargetFrameRate = -1;
             PlayerPrefs.Load();

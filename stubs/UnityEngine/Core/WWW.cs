@@ -1,16 +1,12 @@
 // Stand-in for UnityEngine.WWW: there is no network; a request finishes at once with the file
-// <data folder>/www/<url's host>/<url's path> (or what a test serves through WWW.Served), else with an error.
+// <data folder>/www/<url's host>/<url's path>, else with an error.
 using System;
-using System.Collections.Generic;
 using System.IO;
 
 namespace UnityEngine
 {
     public class WWW : IDisposable
     {
-        // url -> response text; cleared at Engine.Reset.
-        internal static readonly Dictionary<string, string> Served = new Dictionary<string, string>();
-
         readonly string m_Url;
         readonly string m_Text;
         readonly string m_Error;
@@ -18,11 +14,9 @@ namespace UnityEngine
         public WWW(string url)
         {
             m_Url = url;
-            string served;
             Uri uri;
             string file = Uri.TryCreate(url, UriKind.Absolute, out uri) ? Path.Combine(Application.persistentDataPath, "www", uri.Host, uri.AbsolutePath.TrimStart('/')) : null;
-            if (url != null && Served.TryGetValue(url, out served)) { m_Text = served; m_Error = null; }
-            else if (file != null && File.Exists(file)) { m_Text = File.ReadAllText(file); m_Error = null; }
+            if (file != null && File.Exists(file)) { m_Text = File.ReadAllText(file); m_Error = null; }
             else { m_Text = ""; m_Error = "Cannot resolve destination host"; }
         }
 
