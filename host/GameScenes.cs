@@ -58,10 +58,12 @@ public static partial class Program
         debriefing.ProgressBar = Add<ProgressBarContinuous>("ProgressBar", debriefing, typeof(CanvasGroup));
         Own(debriefing, nameof(debriefing.NextLevelBar), nameof(debriefing.WeaponUpgradeBar), nameof(debriefing.WatchAdBtn), nameof(debriefing.WaitingForAdRewardWindow));
         Own(debriefing.WaitingForAdRewardWindow, nameof(WaitingForAdReward.WaitingWindow), nameof(WaitingForAdReward.ErrorWindow));
-        // The settings' cloud save keeps its own loading window.
+        // The settings' cloud save keeps its own windows, as the Menu's does.
         SettingsScreen settings = (SettingsScreen)system.Screens[1];
         Own(settings, nameof(settings.CloudSaveUI));
-        Own(settings.CloudSaveUI, nameof(CloudSaveUI.LoadingWindow));
+        CloudSaveUI cloudSave = settings.CloudSaveUI;
+        Own(cloudSave, nameof(cloudSave.LoginWindow), nameof(cloudSave.LoadingWindow), nameof(cloudSave.PromptWindow), nameof(cloudSave.ConflictWindow), nameof(cloudSave.ErrorWindow), nameof(cloudSave.LogoutWindow));
+        Own(cloudSave.ConflictWindow, nameof(CloudSaveConflict.ConfirmationWindow));
         game.StatsBar = Add<StatsBar>("StatsBar", game);
         Own(game.StatsBar, nameof(StatsBar.LevelBar), nameof(StatsBar.HealthMoraleMoneyInfo));
         Own(game.StatsBar.HealthMoraleMoneyInfo, nameof(HealthMoraleMoneyInfo.LevelBar));
