@@ -58,12 +58,9 @@ public static partial class Program
         debriefing.ProgressBar = Add<ProgressBarContinuous>("ProgressBar", debriefing, typeof(CanvasGroup));
         Own(debriefing, nameof(debriefing.NextLevelBar), nameof(debriefing.WeaponUpgradeBar), nameof(debriefing.WatchAdBtn), nameof(debriefing.WaitingForAdRewardWindow));
         Own(debriefing.WaitingForAdRewardWindow, nameof(WaitingForAdReward.WaitingWindow), nameof(WaitingForAdReward.ErrorWindow));
-        // The settings' cloud save keeps its own windows, as the Menu's does.
+        // The game's settings have no cloud save (its buttons are hidden below).
         SettingsScreen settings = (SettingsScreen)system.Screens[1];
-        Own(settings, nameof(settings.CloudSaveUI));
-        CloudSaveUI cloudSave = settings.CloudSaveUI;
-        Own(cloudSave, nameof(cloudSave.LoginWindow), nameof(cloudSave.LoadingWindow), nameof(cloudSave.PromptWindow), nameof(cloudSave.ConflictWindow), nameof(cloudSave.ErrorWindow), nameof(cloudSave.LogoutWindow));
-        Own(cloudSave.ConflictWindow, nameof(CloudSaveConflict.ConfirmationWindow));
+        Scenes.LeaveEmpty(settings, nameof(settings.CloudSaveUI));
         game.StatsBar = Add<StatsBar>("StatsBar", game);
         Own(game.StatsBar, nameof(StatsBar.LevelBar), nameof(StatsBar.HealthMoraleMoneyInfo));
         Own(game.StatsBar.HealthMoraleMoneyInfo, nameof(HealthMoraleMoneyInfo.LevelBar));
@@ -120,6 +117,8 @@ public static partial class Program
 
         Tutorial(ui, true);
         Scenes.Wire();
+        Hidden(settings.CloudSaveLoginBtn);
+        Hidden(settings.CloudSaveLogoutBtn);
         Finish();
     }
 }

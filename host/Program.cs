@@ -14,7 +14,7 @@ using Object = UnityEngine.Object;
 
 public static partial class Program
 {
-    const string Usage = "commands: wait S | key KeyCode | press [Name/]Type.Method [args] | show [Name/]Type.Member... | drag DX DY | quit";
+    const string Usage = "commands: wait S | key KeyCode | press [Name/]Type.Method [args] | show [Name/]Type.Member... | drag DX DY | background | foreground | quit";
 
     // The device's answers the options set (stubs/Device); see SetDevice.
     static readonly string[] DeviceOptions = { "--obb missing", "--obb fails", "--storage off", "--permission ask", "--permission deny", "--permission never" };
@@ -138,6 +138,13 @@ public static partial class Program
                 break;
             case "drag":
                 Drag(float.Parse(Arg(parts, 1), CultureInfo.InvariantCulture), float.Parse(Arg(parts, 2), CultureInfo.InvariantCulture));
+                break;
+            case "background":
+                Engine.Pause(true);
+                break;
+            case "foreground":
+                Engine.Pause(false);
+                Engine.Step();
                 break;
             case "quit":
                 Application.Quit();

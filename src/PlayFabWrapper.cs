@@ -4,12 +4,16 @@ using System.Globalization;
 using UnityEngine;
 
 /// <summary>
-/// Cloud save: signs in with Facebook, stores the token under "facebookToken", and syncs Player's
-/// saved keys with the PlayFab save of that user; a conflict is left to the player.
+/// Cloud save: signs in with Facebook, syncs Player's saved keys with the PlayFab save of that user (a
+/// conflict is left to the player), and once that is settled stores the token under "facebookToken".
 /// </summary>
 public class PlayFabWrapper : MonoBehaviour
 {
     public CloudSaveUI CloudSaveUI;
+
+    // Whether this run's login has settled (the cloud had no save, the saves were equal, or the player
+    // chose); until then no save is uploaded, even with a stored token.
+    static bool settled;
 
     // The keys Player.Save writes, by PlayerPrefs type (PlayerPrefsX bools are ints).
     static readonly string[] IntKeys = { "playerExists", "softCurrency", "hardCurrency", "premiumCurrency", "weapon0Id", "weapon1Id",
@@ -30,14 +34,15 @@ public class PlayFabWrapper : MonoBehaviour
     {
         Action<bool> done = fromCloud => { this.CloudSaveUI.HideLoadingWindow(); onDone(fromCloud); };
         Action<string> fail = error => { this.CloudSaveUI.HideLoadingWindow(); this.CloudSaveUI.ShowErrorWindow(0, "Cloud Save", error, () => onDone(false)); };
+        settled = false;
         this.CloudSaveUI.ShowLoadingWindow("Please wait...");
         FacebookLogin.LogIn(token =>
         {
-            PlayerPrefs.SetString("facebookToken", token);
+            Action settle = () => { PlayerPrefs.SetString("facebookToken", token); settled = true; };
             PlayFab.GetSave(token, cloudSave =>
             {
                 Dictionary<string, string> localSave = LocalSave();
-                Action useLocal = () => PlayFab.SetSave(token, localSave, () => done(false), fail);
+                Action useLocal = () => PlayFab.SetSave(token, localSave, () => { settle(); done(false); }, fail);
                 if (cloudSave == null)
                 {
                     useLocal();
@@ -47,23 +52,25 @@ public class PlayFabWrapper : MonoBehaviour
                 if (local.date == cloud.date && local.totalMissionsPlayed == cloud.totalMissionsPlayed
                     && local.locationsUnlocked == cloud.locationsUnlocked && local.weaponsUnlocked == cloud.weaponsUnlocked)
                 {
+                    settle();
                     done(false);
                     return;
                 }
                 this.CloudSaveUI.HideLoadingWindow();
                 this.CloudSaveUI.ShowConflictWindow(local, cloud,
                     () => { this.CloudSaveUI.HideConflictWindow(); this.CloudSaveUI.ShowLoadingWindow("Please wait..."); useLocal(); },
-                    () => { this.CloudSaveUI.HideConflictWindow(); LoadSave(cloudSave); onDone(true); });
+                    () => { this.CloudSaveUI.HideConflictWindow(); settle(); LoadSave(cloudSave); onDone(true); });
             }, fail);
         }, fail);
     }
 
     /// <summary>
-    /// While a token is stored, the cloud gets each local save (Player.Save calls it).
+    /// While a token is stored and this run's login has settled, the cloud gets each local save
+    /// (Player.Save calls it).
     /// </summary>
     public static void Upload()
     {
-        if (PlayerPrefs.HasKey("facebookToken"))
+        if (settled && PlayerPrefs.HasKey("facebookToken"))
         {
             PlayFab.SetSave(PlayerPrefs.GetString("facebookToken"), LocalSave(), () => { }, error => Debug.Log(error));
         }

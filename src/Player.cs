@@ -257,10 +257,10 @@ public class Player : MonoBehaviour
     }
 
     // What changed since the last save (a tutorial finished with its Continue button) is kept when
-    // the app leaves.
+    // the app leaves; a mission being played is saved by its end instead, so nothing of it is kept.
     private void OnApplicationPause(bool paused)
     {
-        if (paused)
+        if (paused && !InMission)
         {
             Save();
         }
@@ -268,8 +268,14 @@ public class Player : MonoBehaviour
 
     private void OnApplicationQuit()
     {
-        Save();
+        if (!InMission)
+        {
+            Save();
+        }
     }
+
+    // The mission's scene is loaded (its enemy manager set) and it has not ended.
+    bool InMission { get { return enemyManager2D != null && GameManager.Instance.IsGameInProgress; } }
 
     #region Saving
 

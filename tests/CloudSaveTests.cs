@@ -69,6 +69,9 @@ public class CloudSaveTests : EngineTest
 
         Press("SplashScreen.CloudSaveBtn", "CloudSaveLogin.OnFacebookBtn");
         Assert.True(Object.FindObjectOfType<CloudSaveConflict>().Visible);
+        // Until the choice the login is unsettled: a save leaves the cloud as it was and no token is stored.
+        Player.Instance.Save();
+        Assert.Equal(("1", false), (CloudSave()["day"], PlayerPrefs.HasKey("facebookToken")));
         if (useCloud) Press("CloudSaveConflict.OnUseCloudSave");
         else Press("CloudSaveConflict.OnUseLocalSave", "CloudSaveError.OnOkBtn");
 
@@ -92,7 +95,7 @@ public class CloudSaveTests : EngineTest
 
         Press("CloudSaveError.OnOkBtn");
         Assert.False(ui.LoginWindow.Visible || File.Exists(PlayFab.PathOf("local-user")));
-        Assert.Equal(!signIn, Object.FindObjectOfType<SettingsScreen>().CloudSaveLogoutBtn.gameObject.activeSelf);
+        Assert.False(Object.FindObjectOfType<SettingsScreen>().CloudSaveLogoutBtn.gameObject.activeSelf);
         Assert.Empty(Engine.Exceptions);
     }
 }

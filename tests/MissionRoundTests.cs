@@ -144,7 +144,7 @@ public class MissionRoundTests : EngineTest
         Program.Execute("wait 0.5");
         Program.Execute("press PauseScreen.SettingsBtn");
         Program.Execute("wait 0.5");
-        Assert.IsType<SettingsScreen>(UISystem.Instance.CurScreen);
+        Assert.False(Assert.IsType<SettingsScreen>(UISystem.Instance.CurScreen).CloudSaveLoginBtn.gameObject.activeSelf);
         Program.Execute("key Escape");
         Program.Execute("wait 0.5");
         Assert.IsType<PauseScreen>(UISystem.Instance.CurScreen);

@@ -155,6 +155,13 @@ public class PlayerTests : EngineTest
         saved = State(p);
         Application.Quit();
         Engine.Reset(DataPath);
+        Assert.Equal(saved, State(p = Start()));
+
+        // While a mission is played (its enemy manager set, not ended) a quit keeps nothing of it.
+        p.EnemyManager2D = new GameObject("Game").AddComponent<EnemyManager2D>();
+        p.IsPayer = !p.IsPayer;
+        Application.Quit();
+        Engine.Reset(DataPath);
         Assert.Equal(saved, State(Start()));
     }
 
