@@ -347,6 +347,8 @@ public class AdManager : MonoBehaviour
     //interstitials
     private void InterstitialAdLoadFailedEvent(IronSourceError error)
     {
+        // A failed load ends the request, so a later tick of the schedule can ask again.
+        isInterstitialLoading = false;
     }
 
     private void InterstitialAdShowSucceededEvent()
@@ -367,6 +369,7 @@ public class AdManager : MonoBehaviour
         if (onInterstitialCallback != null)
         {
             onInterstitialCallback(true);
+            onInterstitialCallback = null;
         }
         AudioManager.Instance.ToggleMuteSoundInternally(0);
     }
@@ -376,6 +379,7 @@ public class AdManager : MonoBehaviour
         if (onInterstitialCallback != null)
         {
             onInterstitialCallback(true);
+            onInterstitialCallback = null;
         }
         AudioManager.Instance.ToggleMuteSoundInternally(0);
     }

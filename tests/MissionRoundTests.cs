@@ -71,6 +71,10 @@ public class MissionRoundTests : EngineTest
         StartMission();
         FieldInfo due = typeof(AdManager).GetField("nextInterstitalTime", BindingFlags.NonPublic | BindingFlags.Instance);
         due.SetValue(AdManager.Instance, DateTime.Now.AddSeconds(60));
+        // The first load finds no ad; the schedule asks again.
+        IronSource.InterstitialLoadFails = true;
+        Program.Execute("wait 1.5");
+        IronSource.InterstitialLoadFails = false;
         int day = Player.Instance.Day;
         for (int i = 0; i < 12 && GameManager.Instance.IsGameInProgress; i++) Program.Execute("wait 10");
         Program.Execute("wait 2");
