@@ -117,8 +117,8 @@ public class AudioManager : MonoBehaviour
 
 	private void Awake()
 	{
-		// A second instance does not replace the first. It still runs Start and subscribes to
-		// sceneLoaded itself.
+		// A second instance does not replace the first. It still runs Start, but only the first
+		// subscribes to sceneLoaded.
 		if (instance == null)
 		{
 			instance = this;
@@ -143,7 +143,10 @@ public class AudioManager : MonoBehaviour
 		Mixer.SetFloat("MusicLowpass", 5000);
 		EffectsMixer.SetFloat("WeatherVolume", muteVolume);
 
-		SceneManager.sceneLoaded += OnSceneLoaded;
+		if (instance == this)
+		{
+			SceneManager.sceneLoaded += OnSceneLoaded;
+		}
 
 		MenuMusic.clip = MenuMusicClip[0];
 		MenuMusic.Play();
@@ -154,6 +157,11 @@ public class AudioManager : MonoBehaviour
 		// The action clip is only assigned here. It plays later, in SelectMusicType(1).
 		curActionTrack = Random.Range(0, ActionMusicClip.Length);
 		ActionMusic.clip = ActionMusicClip[curActionTrack];
+	}
+
+	private void OnDestroy()
+	{
+		SceneManager.sceneLoaded -= OnSceneLoaded;
 	}
 
 	void OnSceneLoaded(Scene scene, LoadSceneMode mode)
@@ -197,8 +205,15 @@ public class AudioManager : MonoBehaviour
 
 			StartCoroutine(TransitionComplete(type));
 
-			// Stops the other track chain so that only one coroutine keeps changing clips.
-			StopCoroutine(curActionTrackEnumerator);
+			// Stops both track chains so that only one coroutine keeps changing clips.
+			if (curActionTrackEnumerator != null)
+			{
+				StopCoroutine(curActionTrackEnumerator);
+			}
+			if (curMenuTrackEnumerator != null)
+			{
+				StopCoroutine(curMenuTrackEnumerator);
+			}
 			curMenuTrackEnumerator = StartCoroutine(MenuClipComplete(MenuMusic.clip.length));
 		}
 		else
@@ -212,6 +227,10 @@ public class AudioManager : MonoBehaviour
 			StartCoroutine(TransitionComplete(type));
 
 			StopCoroutine(curMenuTrackEnumerator);
+			if (curActionTrackEnumerator != null)
+			{
+				StopCoroutine(curActionTrackEnumerator);
+			}
 			curActionTrackEnumerator = StartCoroutine(ActionClipComplete(ActionMusic.clip.length));
 		}
 	}
@@ -382,8 +401,15 @@ public class AudioManager : MonoBehaviour
 
 	public void HeartBeat(bool needed = true)
 	{
-		// Plays the source's own clip at a 1.25 volume scale.
-		HeartBeatSource.PlayOneShot(HeartBeatSource.clip, 1.25f);
+		// Plays the source's own clip at a 1.25 volume scale, or stops it.
+		if (needed)
+		{
+			HeartBeatSource.PlayOneShot(HeartBeatSource.clip, 1.25f);
+		}
+		else
+		{
+			OnHeartBeatTween();
+		}
 	}
 
 	void OnHeartBeatTween()

@@ -153,12 +153,27 @@ public class TutorialsServicesTests : EngineTest
         Assert.Equal(-40f, sound, 3);
         Assert.Equal(40f * Mathf.Log10(0.25f), music, 3);
         Assert.True(audio.MenuMusic.playing);
+        // Each music type selected again replaces its chain of one-second tracks: one change a second.
+        int Plays(AudioSource source, float seconds)
+        {
+            int before = AudioSource.Played.Count(r => r.Source == source);
+            Program.Execute(System.FormattableString.Invariant($"wait {seconds}"));
+            return AudioSource.Played.Count(r => r.Source == source) - before;
+        }
+        audio.SelectMusicType(0);
+        Assert.InRange(Plays(audio.MenuMusic, 4.5f), 4, 5);
+        // A second manager that runs until the scene changes leaves the music to the first.
+        AudioManager second = new GameObject("AudioManager").AddComponent<AudioManager>();
+        foreach (System.Reflection.FieldInfo field in typeof(AudioManager).GetFields()) field.SetValue(second, field.GetValue(audio));
 
         Program.Execute("press MissionButton.ToggleSelect");
         Program.Execute("press MissionContent.OnPlayBtn");
         Program.Execute("wait 5");
         Assert.True(audio.ActionMusic.playing && !audio.MenuMusic.playing);
         Assert.Same(audio.ActionSnapshot, UnityEngine.Audio.AudioMixerSnapshot.Current);
+        Assert.Single(AudioSource.Played, r => r.Clip == audio.Stinger1);
+        audio.SelectMusicType(1);
+        Assert.InRange(Plays(audio.ActionMusic, 4.5f), 4, 5);
 
         Play.WinMission();
         Program.Execute("wait 5");
