@@ -44,9 +44,13 @@ public class RandomSoundPool : MonoBehaviour
 
             if (st == 0)
             {
-                // The sample source is reused as the first source of clip 0 and keeps whatever
-                // clip it already holds.
+                // The sample source is reused as the first source of clip 0 and is given clip 0,
+                // as the copies are.
                 sources[st][0] = SampleAudioSource;
+                if (Sounds[st] != null)
+                {
+                    SampleAudioSource.clip = Sounds[st];
+                }
             }
 
             for (int i = 0; i < Count; i++)

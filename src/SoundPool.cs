@@ -32,8 +32,12 @@ public class SoundPool : MonoBehaviour
         }
 
         sources = new AudioSource[Count];
-        // The sample itself is slot 0 and is not given Sound here, unlike the copies.
+        // The sample itself is slot 0 and is given Sound, as the copies are.
         sources[0] = SampleAudioSource;
+        if (Sound != null)
+        {
+            SampleAudioSource.clip = Sound;
+        }
         for (int i = 1; i < Count; i++)
         {
             AudioSource source = Instantiate(SampleAudioSource) as AudioSource;
@@ -65,7 +69,7 @@ public class SoundPool : MonoBehaviour
 
         for (int i = 0; i < Count; i++)
         {
-            // Unlike Initialize, this also sets the clip on the sample source in slot 0.
+            // As in Initialize, this also sets the clip on the sample source in slot 0.
             sources[i].clip = Sound;
         }
     }

@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.Analytics;
 using Xunit;
 
-// The tutorials walked step by step, music and volumes, analytics, the safe area, the bug-report screenshot.
+// The tutorials walked step by step, music and volumes, a sound pool, analytics, the safe area, the bug-report screenshot.
 public class TutorialsServicesTests : EngineTest
 {
     const string Fire = "press PlayerController.PullTrigger;press PlayerController.ReleaseTrigger;wait 0.3";
@@ -179,6 +179,22 @@ public class TutorialsServicesTests : EngineTest
         Program.Execute("wait 5");
         Assert.True(audio.MenuMusic.playing && !audio.ActionMusic.playing);
         Assert.Same(audio.MenuSnapshot, UnityEngine.Audio.AudioMixerSnapshot.Current);
+    }
+
+    [Fact]
+    public void ARandomSoundPoolPlaysTheClipAskedFromEachOfItsSources()
+    {
+        GameObject go = new GameObject("Pool");
+        go.SetActive(false);
+        RandomSoundPool pool = go.AddComponent<RandomSoundPool>();
+        pool.SampleAudioSource = new GameObject("Sample").AddComponent<AudioSource>();
+        pool.Sounds = new[] { new AudioClip("Clip0", 1f), new AudioClip("Clip1", 1f) };
+        pool.Count = 2;
+        go.SetActive(true);
+        Engine.Step();
+        pool.Play(0);
+        pool.Play(0);
+        Assert.Equal(new[] { "Clip0", "Clip0" }, AudioSource.Played.Select(r => r.ToString()));
     }
 
     [Fact]
