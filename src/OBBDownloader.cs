@@ -20,8 +20,7 @@ public class OBBDownloader : MonoBehaviour
 	public bool InitDownloader(InitScene initScene)
 	{
 
-		// A null argument keeps the stored InitScene, but the error branch below uses the argument
-		// itself.
+		// A null argument keeps the stored InitScene, which the error branch below uses.
 		if (initScene != null)
 		{
 
@@ -37,7 +36,7 @@ public class OBBDownloader : MonoBehaviour
 			Debug.Log("Downloader not available");
 
 			//show error message
-			initScene.ShowError("Downloader not available!", null);
+			this.initScene.ShowError("Downloader not available!", null);
 			// On false, m_obbDownloader stays unset, so the other methods must not be called.
 			return false;
 		}
@@ -81,7 +80,7 @@ public class OBBDownloader : MonoBehaviour
 				{
 					// Opening the file, then disposing it at once, only checks that it is
 					// readable. Any of the exceptions below means permission is needed.
-					using (var fileStream = new FileStream(mainPath, FileMode.Open))
+					using (var fileStream = new FileStream(mainPath, FileMode.Open, FileAccess.Read))
 					{
 					} // Close and dispose.
 				}
@@ -101,7 +100,7 @@ public class OBBDownloader : MonoBehaviour
 			}
 			catch (System.UnauthorizedAccessException)
 			{
-				// Permission to read/write is needed
+				// Permission to read is needed
 				Debug.Log("Permission needed, UnauthorizedAccess error when accessing main obb path");
 				isPermissionNeeded = true;
 			}

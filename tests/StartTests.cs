@@ -21,6 +21,14 @@ public class StartTests : EngineTest
         Play.ToMenu(DataPath, returning: true);
         Assert.IsType<BaseScreen>(UISystem.Instance.CurScreen);
         Assert.Empty(Engine.Exceptions);
+
+        // The downloader gone when asked again with no scene given: its error shows on the launch's scene.
+        Program.Start(DataPath, "--obb fails");
+        Program.Execute("wait 1");
+        GooglePlayObbDownloadManager.DownloaderAvailable = false;
+        InitScene init = UnityEngine.Object.FindObjectOfType<InitScene>();
+        Assert.False(init.OBBDownloader.InitDownloader(null));
+        Assert.Equal("Downloader not available!", init.ErrorWindow.ErrorMessage.text);
     }
 
     [Fact]
