@@ -93,8 +93,12 @@ public class MyTouchPad : MonoBehaviour, IPointerDownHandler, IPointerUpHandler,
 
         // The local value is used; the dpiRatio set here is never read in the shown code.
         float defaultDPI = 132f;
-        // Screen.dpi can be 0 on some devices, making DeltaInInches infinite or NaN.
-        curDPI = Screen.dpi;
+        // Screen.dpi can be 0 on some devices; curDPI then keeps its default of 96, so
+        // DeltaInInches stays finite.
+        if (Screen.dpi > 0f)
+        {
+            curDPI = Screen.dpi;
+        }
         dpiRatio = defaultDPI / curDPI;
         
         // Positions are measured from the pad's pivot in screen space.

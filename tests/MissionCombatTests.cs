@@ -116,6 +116,14 @@ public class MissionCombatTests : EngineTest
         Program.Execute("drag -140 0");
         Program.Execute("wait 0.2");
         Assert.Equal(-1f, Aim().x - from.x, 1);
+
+        // A screen that reports no dpi aims as one of 96 dpi.
+        ToMission(DataPath, data: () => Screen.s_Dpi = 0f);
+        from = Aim();
+        Program.Execute("drag 29 0");
+        Program.Execute("wait 0.2");
+        Assert.Equal(29 / 87f * 326 / 96f, Aim().x - from.x, 1);
+        Assert.Equal(0f, Aim().y - from.y, 1);
         Assert.Empty(Engine.Exceptions);
     }
 
