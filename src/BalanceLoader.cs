@@ -94,6 +94,7 @@ public class BalanceLoader : MonoBehaviour
                 SaveToLocal(dataType, www.text);
             }
         }        
+        www.Dispose();
     }
 
     // Save downloaded csv for next boot
@@ -422,7 +423,7 @@ public class BalanceLoader : MonoBehaviour
                 string amountText = tier.Amount[j].ToString();
                 // This will separate the values by thousands eg. 12,500 -> 12<half size> </half size>[thin space]500
                 // Regex from https://stackoverflow.com/questions/4260940/regex-for-every-third-character-in-string
-                amountText = Regex.Replace(amountText, ".{3}", "<size=30%> </size>$0", RegexOptions.RightToLeft);
+                amountText = Regex.Replace(amountText, "(?<=.).{3}", "<size=30%> </size>$0", RegexOptions.RightToLeft);
 
                 // Trim excess space designated for 12th digit
                 amountText = amountText.Trim();
@@ -454,7 +455,7 @@ public class BalanceLoader : MonoBehaviour
                 string amountText = tier.Amount[j].ToString();
                 // This will separate the values by thousands eg. 12,500 -> 12<half size> </half size>[thin space]500
                 // Regex from https://stackoverflow.com/questions/4260940/regex-for-every-third-character-in-string
-                amountText = Regex.Replace(amountText, ".{3}", "<size=30%> </size>$0", RegexOptions.RightToLeft);
+                amountText = Regex.Replace(amountText, "(?<=.).{3}", "<size=30%> </size>$0", RegexOptions.RightToLeft);
 
                 // Trim excess space designated for 12th digit
                 amountText = amountText.Trim();

@@ -35,7 +35,10 @@ public class BulletImpactSoundSystem : MonoBehaviour
 
     void OnDestroy()
     {
-        instance = null;
+        if (instance == this)
+        {
+            instance = null;
+        }
     }
 
     public void PlayGroundImpactSound(Vector3 pos)

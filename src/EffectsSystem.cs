@@ -423,6 +423,7 @@ public class EffectsSystem : MonoBehaviour
             // The stored image is then copied onto the cleared texture through the old-gore
             // material.
             Graphics.Blit(bitmap, RTGore, OldGoreBlittingMaterial);
+            Destroy(bitmap);
         }
         else
         {

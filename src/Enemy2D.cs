@@ -294,6 +294,9 @@ public class Enemy2D : Enemy
 
     public override void TakeExplosiveDamage(float damage)
     {
+        // Explosive damage counts as area 0, as survivor damage does, so an earlier head hit
+        // doesn't make its kill a headshot.
+        lastAreaHit = 0;
         life -= damage;
         if (life <= 0F)
         {

@@ -154,6 +154,10 @@ public bool IsPaused {
 
     public void QuitLevel()
     {
+        // Cancels a pending win or fail screen, as StartGame does, so it can't switch the UI after
+        // the level is left.
+        StopAllCoroutines();
+
         isGameInProgress = false;
         Player.Instance.SelectedAreaId = -1;
 

@@ -227,6 +227,14 @@ public class Purchaser : MonoBehaviour, IStoreListener
                 // ... buy the product.
                 storeController.InitiatePurchase(product);
             }
+            else if (purchaseInitiator != null)
+            {
+                purchaseInitiator.BuyError("Purchase error", "The product is not available to purchase on the store.", false);
+            }
+        }
+        else if (purchaseInitiator != null)
+        {
+            purchaseInitiator.BuyError("Purchase error", "The system purchasing feature is unavailable.", false);
         }
     }
 

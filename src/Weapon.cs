@@ -445,7 +445,8 @@ public class Weapon : MonoBehaviour {
 	}
 
 	public virtual void Resupply () {
-		AmmoLeft = FinalTotalAmmoCount;
+		// The total includes the rounds in the magazine, as in Init.
+		AmmoLeft = FinalTotalAmmoCount - MagazineAmmoLeft;
 		AmmoText.text = MagazineAmmoLeft + " - " + AmmoLeft;
 	}
 

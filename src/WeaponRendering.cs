@@ -39,5 +39,6 @@ public class WeaponRendering : MonoBehaviour {
 
     void OnDestroy() {
         renderTexture.Release();
+        Destroy(renderTexture);
     }
 }
