@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.Analytics;
 using Xunit;
 
-// The tutorials walked step by step, music and volumes, analytics, the safe area, the bug-report screenshot.
+// The tutorials walked step by step, music and volumes, a sound pool, analytics, the safe area, the bug-report screenshot.
 public class TutorialsServicesTests : EngineTest
 {
     const string Fire = "press PlayerController.PullTrigger;press PlayerController.ReleaseTrigger;wait 0.3";
@@ -153,17 +153,48 @@ public class TutorialsServicesTests : EngineTest
         Assert.Equal(-40f, sound, 3);
         Assert.Equal(40f * Mathf.Log10(0.25f), music, 3);
         Assert.True(audio.MenuMusic.playing);
+        // Each music type selected again replaces its chain of one-second tracks: one change a second.
+        int Plays(AudioSource source, float seconds)
+        {
+            int before = AudioSource.Played.Count(r => r.Source == source);
+            Program.Execute(System.FormattableString.Invariant($"wait {seconds}"));
+            return AudioSource.Played.Count(r => r.Source == source) - before;
+        }
+        audio.SelectMusicType(0);
+        Assert.InRange(Plays(audio.MenuMusic, 4.5f), 4, 5);
+        // A second manager that runs until the scene changes leaves the music to the first.
+        AudioManager second = new GameObject("AudioManager").AddComponent<AudioManager>();
+        foreach (System.Reflection.FieldInfo field in typeof(AudioManager).GetFields()) field.SetValue(second, field.GetValue(audio));
 
         Program.Execute("press MissionButton.ToggleSelect");
         Program.Execute("press MissionContent.OnPlayBtn");
         Program.Execute("wait 5");
         Assert.True(audio.ActionMusic.playing && !audio.MenuMusic.playing);
         Assert.Same(audio.ActionSnapshot, UnityEngine.Audio.AudioMixerSnapshot.Current);
+        Assert.Single(AudioSource.Played, r => r.Clip == audio.Stinger1);
+        audio.SelectMusicType(1);
+        Assert.InRange(Plays(audio.ActionMusic, 4.5f), 4, 5);
 
         Play.WinMission();
         Program.Execute("wait 5");
         Assert.True(audio.MenuMusic.playing && !audio.ActionMusic.playing);
         Assert.Same(audio.MenuSnapshot, UnityEngine.Audio.AudioMixerSnapshot.Current);
+    }
+
+    [Fact]
+    public void ARandomSoundPoolPlaysTheClipAskedFromEachOfItsSources()
+    {
+        GameObject go = new GameObject("Pool");
+        go.SetActive(false);
+        RandomSoundPool pool = go.AddComponent<RandomSoundPool>();
+        pool.SampleAudioSource = new GameObject("Sample").AddComponent<AudioSource>();
+        pool.Sounds = new[] { new AudioClip("Clip0", 1f), new AudioClip("Clip1", 1f) };
+        pool.Count = 2;
+        go.SetActive(true);
+        Engine.Step();
+        pool.Play(0);
+        pool.Play(0);
+        Assert.Equal(new[] { "Clip0", "Clip0" }, AudioSource.Played.Select(r => r.ToString()));
     }
 
     [Fact]
