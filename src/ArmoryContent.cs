@@ -420,7 +420,7 @@ public class ArmoryContent : UIScreenContent
 			}
 		}
 		// Early progress limits how many weapons the scroll shows: one below area level 3, two
-		// below level 4. Otherwise the override stays unset, -1 when never set on an earlier show.
+		// below level 4. Otherwise the override is -1, lifting a limit set on an earlier show.
 		if (Player.Instance.AreaLevels[0] < 3)
 		{
 			itemCountOverride = 1;
@@ -429,6 +429,11 @@ public class ArmoryContent : UIScreenContent
 		else if (Player.Instance.AreaLevels[0] < 4)
 		{
 			itemCountOverride = 2;
+			WeaponScroll.ItemCountOverride = itemCountOverride;
+		}
+		else if (itemCountOverride >= 0)
+		{
+			itemCountOverride = -1;
 			WeaponScroll.ItemCountOverride = itemCountOverride;
 		}
 		Refresh(true);
@@ -921,6 +926,7 @@ public class ArmoryContent : UIScreenContent
 				purchaseNotificationTween.Kill(false);
 			}
 			purchaseNotificationDirection = 1;
+			PurchaseNotification.gameObject.SetActive(true);
 			purchaseNotificationTween = PurchaseNotification.DOFade(1f, 0.25f).OnComplete(delegate
 			{
 				purchaseNotificationDirection = 0;

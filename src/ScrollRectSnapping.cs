@@ -31,7 +31,7 @@ public class ScrollRectSnapping : MonoBehaviour, IEndDragHandler, IBeginDragHand
     public bool SnapComplete { get { return snapComplete; } }
     public ScrollRect ScrollRect { get { return scrollRect; } }
 
-    public int ItemCountOverride { get { return itemCountOverride; } set { itemCountOverride = value; ResetItemCount(); } }
+    public int ItemCountOverride { get { return itemCountOverride; } set { itemCountOverride = value; if (scrollRect != null) { ResetItemCount(); } } }
 
     private void Awake()
     {
@@ -153,9 +153,9 @@ public class ScrollRectSnapping : MonoBehaviour, IEndDragHandler, IBeginDragHand
             distanceAndTime.y = 0.75f;
         }
 
-        // Projects where inertia would stop, in normalized units; dividing by content minus
-        // viewport width is the scrollable range, which is zero with one page.
-        float endNormalizePos = scrollRect.horizontalNormalizedPosition - (distanceAndTime.x / (scrollContentWidth - scrollRectWidth));
+        // Projects where inertia would stop, in normalized units; content minus viewport width is
+        // the scrollable range, taken as at least 1 since it is zero with one page.
+        float endNormalizePos = scrollRect.horizontalNormalizedPosition - (distanceAndTime.x / Mathf.Max(scrollContentWidth - scrollRectWidth, 1f));
 
         // Inertia is turned off so the scroll rect doesn't fight the snap tween; OnCompleteSnap
         // restores it.
@@ -165,7 +165,7 @@ public class ScrollRectSnapping : MonoBehaviour, IEndDragHandler, IBeginDragHand
         // Rounds to the nearest page, e.g. 0.6 with 6 pages gives page 3, then recomputes its
         // exact normalized position.
         int targetId = Mathf.RoundToInt(endNormalizePos * (realItemCount - 1));
-        endNormalizePos = (targetId * scrollRectWidth) / (scrollContentWidth - scrollRectWidth);
+        endNormalizePos = (targetId * scrollRectWidth) / Mathf.Max(scrollContentWidth - scrollRectWidth, 1f);
         curId = targetId;
 
         if (scrollTween != null)
@@ -203,7 +203,7 @@ public class ScrollRectSnapping : MonoBehaviour, IEndDragHandler, IBeginDragHand
 
             StartWeaponAnimation(id);
 
-            float targetNormalized = (id * scrollRectWidth) / (scrollContentWidth - scrollRectWidth);
+            float targetNormalized = (id * scrollRectWidth) / Mathf.Max(scrollContentWidth - scrollRectWidth, 1f);
 
             if (scrollTween != null)
             {
@@ -224,7 +224,7 @@ public class ScrollRectSnapping : MonoBehaviour, IEndDragHandler, IBeginDragHand
 
             StartWeaponAnimation(id);
 
-            float targetNormalized = (id * scrollRectWidth) / (scrollContentWidth - scrollRectWidth);
+            float targetNormalized = (id * scrollRectWidth) / Mathf.Max(scrollContentWidth - scrollRectWidth, 1f);
 
             if (scrollTween != null)
             {
@@ -256,11 +256,12 @@ public class ScrollRectSnapping : MonoBehaviour, IEndDragHandler, IBeginDragHand
 
     /// <summary>
     /// Simulates the scroll rect's per-frame velocity decay until speed falls to 1, returning
-    /// travel distance and time; it runs one step per current frame length.
+    /// travel distance and time; it runs one step per current unscaled frame length, as the scroll
+    /// rect does.
     /// </summary>
     private Vector2 CalcDistanceAndTime(float velocity, float deceleration)
     {
-        float ddt = Time.deltaTime;
+        float ddt = Time.unscaledDeltaTime;
 
         float del = velocity;
         float t = 0.0f,

@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using System.Threading;
 using StandIn;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -78,6 +79,38 @@ public class ArmoryShopTests : EngineTest
         Assert.Equal((1, 55 - 45), (Player.Instance.CheckWeapon(3), Player.Instance.PremiumCurrency));
         Assert.Equal("1,1,0,1", PlayerPrefs.GetString("weapons").Substring(0, 7));
         Assert.Equal(1, PlayerPrefs.GetInt("weapon1Id"));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // The carousel (J19): one weapon below area level 3, all once the level is past 4 with no new Menu scene
+    // (a cloud save loaded, say); a drag released while paused (time scale 0) ends, and snaps on when time
+    // runs again; a limit set before the carousel's Awake waits for it.
+    [Fact]
+    public void CarouselFollowsTheAreaLevelAndSnapsOnAfterADragReleasedWhilePaused()
+    {
+        ToMenu(Grown + "areaLevels=2 lastAccessedWeapon=0");
+        ArmoryContent armory = Tab<ArmoryContent>(BaseScreenTabs.Armory);
+        Assert.False(armory.NextWeaponButton.interactable);
+        Tab<MissionContent>(BaseScreenTabs.Mission);
+        Player.Instance.AreaLevels[0] = 5;
+        Tab<ArmoryContent>(BaseScreenTabs.Armory);
+        Assert.True(armory.NextWeaponButton.interactable);
+
+        ScrollRectSnapping carousel = armory.WeaponScroll;
+        Time.timeScale = 0f;
+        Program.Execute("wait 0.1");
+        carousel.OnBeginDrag(null);
+        carousel.ScrollRect.velocity = new Vector2(-1500f, 0f);
+        Thread release = new Thread(() => carousel.OnEndDrag(null)) { IsBackground = true };
+        release.Start();
+        Assert.True(release.Join(TimeSpan.FromSeconds(10)), "the release never ends");
+        Time.timeScale = 1f;
+        Program.Execute("wait 2");
+        Assert.NotEqual("Pistol", armory.WeaponName.text);
+
+        GameObject inactive = new GameObject("Carousel");
+        inactive.SetActive(false);
+        inactive.AddComponent<ScrollRectSnapping>().ItemCountOverride = 1;
         Assert.Empty(Engine.Exceptions);
     }
 
