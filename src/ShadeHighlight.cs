@@ -106,6 +106,7 @@ public class ShadeHighlight : MonoBehaviour {
 	
 	public void Move() {
 		nextPositionQueued = false;
+		nextRectTransform = null;
 		Collapse();
 	}
 	

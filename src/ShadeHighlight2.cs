@@ -58,10 +58,9 @@ public class ShadeHighlight2 : MonoBehaviour {
 			
 		Vector2 size = rectTransform.rect.size - (Vector2.one * 2);
 		
-		// Slides to the new target instead of collapsing; expanding on arrival uses
-		// nextRectTransform.
+		// Slides to the new target instead of collapsing, then expands around it.
 		ShadeOrigin.DOAnchorPos(pos, 0.25f).OnComplete(delegate () {
-			Expand (nextRectTransform);
+			Expand (rectTransform);
 		});
 		
 		ShadeOrigin.DOSizeDelta(size, 0.25f).OnComplete(delegate () {
@@ -90,7 +89,7 @@ public class ShadeHighlight2 : MonoBehaviour {
 	}
 
 	public void Expand (RectTransform rectTransform) {
-		Vector2 size = nextRectTransform.rect.size - (Vector2.one * 2);
+		Vector2 size = rectTransform.rect.size - (Vector2.one * 2);
 		ShadeOrigin.DOSizeDelta(size, 0.25f).OnComplete (delegate () {
 			nextPositionQueued = false;
 		});

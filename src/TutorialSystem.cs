@@ -130,7 +130,7 @@ public class TutorialSystem : MonoBehaviour
         tutorialShown = true;
         curTutorial = type;
         onTutorialHidden = onHidden;
-        stepCompleted = false;
+        stepCompleted = true;
 
         ContainerCanvasGroup.gameObject.SetActive(true);
         ContainerCanvasGroup.alpha = 0;
@@ -207,6 +207,8 @@ public class TutorialSystem : MonoBehaviour
         }
 
         ContainerCanvasGroup.DOFade(1, 0.25f).SetUpdate(true);
+        // Input counts only from here on, once the first step shows.
+        stepCompleted = false;
     }
 
     /// <summary>
@@ -366,7 +368,7 @@ public class TutorialSystem : MonoBehaviour
                         });
                         TutorialLogo.DOScale(1.5f, 0.25f).SetUpdate(true).OnComplete(() =>
                         {
-                            TutorialLogo.DOScale(1f, 0.25f);
+                            TutorialLogo.DOScale(1f, 0.25f).SetUpdate(true);
                         });
 
                         if (step.ContinueBtn)
@@ -408,7 +410,7 @@ public class TutorialSystem : MonoBehaviour
     /// </summary>
     public void SkipTutorialStep()
     {
-        if (tutorialShown)
+        if (tutorialShown && !stepCompleted)
         {
             Player.Instance.TutorialProgress[(int)curTutorial]++;
             CompleteTutorialStep(false);
@@ -500,6 +502,7 @@ public class TutorialSystem : MonoBehaviour
     private void OnTutorialHidden()
     {
         tutorialShown = false;
+        temporaryHidden = false;
         ContainerCanvasGroup.gameObject.SetActive(false);
         if (onTutorialHidden != null)
         {

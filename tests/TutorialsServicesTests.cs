@@ -4,6 +4,7 @@ using StandIn;
 using TORVONO;
 using UnityEngine;
 using UnityEngine.Analytics;
+using UnityEngine.UI;
 using Xunit;
 
 // The tutorials walked step by step, music and volumes, analytics, the safe area, the bug-report screenshot.
@@ -92,6 +93,8 @@ public class TutorialsServicesTests : EngineTest
             Program.Execute("wait 0.1");
         }
         Assert.Equal(TutorialSystem.TutorialType.RanOutOfAmmo, TutorialSystem.Instance.CurTutorial);
+        // A tap on the button within the half second before the step shows does not count for it.
+        Program.Execute("press GameScreen.OnFastForward");
         Walk("press GameScreen.OnFastForward");
         Assert.Empty(Engine.Exceptions);
     }
@@ -133,8 +136,45 @@ public class TutorialsServicesTests : EngineTest
         {
             Program.Execute(command);
         }
+        // The free crate's tutorial ended on a hidden step; this one's window shows.
+        Program.Execute("wait 1");
+        Assert.True(TutorialSystem.Instance.TutorialShownCritical);
         Walk(Continue);
         Assert.StartsWith("5,", PlayerPrefs.GetString("weaponUpgrades"));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // The tutorial's highlight, hidden between steps, shows again on the target it had; the simpler one
+    // slides on to a new target and takes its size.
+    [Fact]
+    public void HighlightsShowTheirNextTargetAfterBeingHiddenOrSlidOn()
+    {
+        Play.ToMenu(DataPath, returning: true);
+        ShadeHighlight shade = TutorialSystem.Instance.ShadeHighlight;
+        RectTransform target = (RectTransform)BaseScreen.Instance.TabButtons[0].transform;
+        foreach (bool shown in new[] { true, false, true })
+        {
+            if (shown) shade.Move(target, false, null);
+            else shade.Move();
+            Program.Execute("wait 1");
+            Assert.Equal(shown, shade.Frame.activeSelf);
+        }
+
+        GameObject root = new GameObject("Highlight2", typeof(RectTransform));
+        root.SetActive(false);
+        RectTransform Child(string name) => (RectTransform)new GameObject(name, typeof(RectTransform), typeof(Image)).transform;
+        ShadeHighlight2 shade2 = root.AddComponent<ShadeHighlight2>();
+        (shade2.ShadeOrigin, shade2.Shade, shade2.Dot) = (Child("Origin"), Child("Shade").GetComponent<Image>(), Child("Dot").GetComponent<Image>());
+        RectTransform first = Child("First"), next = Child("Next");
+        first.SetParent(root.transform, false);
+        next.SetParent(root.transform, false);
+        next.sizeDelta = new Vector2(300f, 60f);
+        root.SetActive(true);
+        shade2.Move(first);
+        Program.Execute("wait 1");
+        shade2.Move2(next);
+        Program.Execute("wait 1");
+        Assert.Equal(new Vector2(298f, 58f), shade2.ShadeOrigin.sizeDelta);
         Assert.Empty(Engine.Exceptions);
     }
 
