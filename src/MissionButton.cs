@@ -52,7 +52,7 @@ public class MissionButton : MonoBehaviour
 
     void OnDestroy()
     {
-        CurrentlySelected = null;
+        if (CurrentlySelected == this) { CurrentlySelected = null; }
         MissionContent = null;
     }
 
@@ -92,9 +92,9 @@ public class MissionButton : MonoBehaviour
 
     public void ChangeType(int id, int type, int value = -1, int maxValue = 5, float value2 = -1, float maxValue2 = 5)
     {
-        // Repeated calls for an area already current return early, so its pulsing icon tween is
-        // not restarted.
-        if (missionType == type && missionType == 2)
+        // A repeated call for an area already current returns early, unless it marks the area
+        // finished, so its pulsing icon tween is not restarted.
+        if (missionType == type && missionType == 2 && value <= 0)
         {
             return;
         }

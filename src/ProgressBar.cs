@@ -177,9 +177,9 @@ public class ProgressBar : MonoBehaviour
         else
         {
             int end = Mathf.Min(Labels.Length, labels.Length);
-            // Reversal is over the shorter of the two lengths, so with 3 labels and 5 slots the
-            // labels fill slots 2, 1, 0.
-            int max = end - 1;
+            // Label i goes to slot max - i, as the items do, so with 3 labels and 5 slots the
+            // labels fill slots 4, 3, 2.
+            int max = Labels.Length - 1;
 
             for (int i = 0; i < end; i++)
             {

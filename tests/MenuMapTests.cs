@@ -113,6 +113,12 @@ public class MenuMapTests : EngineTest
         Assert.Equal("This location is locked", info.TitleLabel.text);
         Assert.Equal(3, info.Goal0Stat.RegularCount);
         Assert.Equal("150/200", info.Goal1Stat.Label.text);
+        // Filled from the right, a bar's labels start there too, as its items do.
+        ProgressBar bar = info.Goal0Stat;
+        bar.DirectionRight = false;
+        bar.Labels = bar.Items.Select(item => new GameObject("Label").AddComponent<TMPro.TextMeshProUGUI>()).ToArray();
+        bar.SetLabels(new[] { "1", "2" });
+        Assert.Equal(("1", "2"), (bar.Labels[^1].text, bar.Labels[^2].text));
         Program.Execute("key Escape");
         Program.Execute("wait 0.5");
         Assert.False(info.Visible);
@@ -128,6 +134,9 @@ public class MenuMapTests : EngineTest
         Assert.False(Map.UnlockNewLocation.Visible);
         Assert.Equal(1, PlayerPrefs.GetInt("reachedAreaId"));
         Assert.Equal(2, Map.MissionButtons[1].MissionType);
+        // The current area marked finished (a positive value) is no longer pulsing and clickable.
+        Map.MissionButtons[1].ChangeType(1, 2, 1);
+        Assert.False(Map.MissionButtons[1].GetComponent<UnityEngine.UI.Button>().interactable);
 
         // The last button stands for the extraction point, after the last area.
         Returning(("reachedAreaId", 39), ("areaLevels", Levels(10, 10)), ("curXP", 1e6f), ("locationUnderAttackTime", DateTime.Now.ToBinary().ToString()));
