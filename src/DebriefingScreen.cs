@@ -509,7 +509,7 @@ public class DebriefingScreen : UIScreen
 				float progress = 1f;
 
 				NextLevelSlot.text = "Level " + lastLevel;
-				NextLevelDescription.text = "<sprite=\"Icons\" name=\"Currency_XP\"> " + Mathf.RoundToInt(xpMissing) + " to Level " + lastLevel;
+				NextLevelDescription.text = "<sprite=\"Icons\" name=\"Currency_XP\"> " + Mathf.RoundToInt(xpMissing) + " to Level " + curLevel;
 
 				// This plays in two stages. First the bar fills to 1 for the previous level, then
 				// the slot shows the new level, then the bar resets to 0 and fills to the share of
@@ -986,7 +986,7 @@ public class DebriefingScreen : UIScreen
 				float progress = 1f;
 
 				NextLevelSlot.text = "Level " + lastLevel;
-				NextLevelDescription.text = "<sprite=\"Icons\" name=\"Currency_XP\"> " + Mathf.RoundToInt(xpMissing) + " to Level " + lastLevel;
+				NextLevelDescription.text = "<sprite=\"Icons\" name=\"Currency_XP\"> " + Mathf.RoundToInt(xpMissing) + " to Level " + curLevel;
 
 				DOVirtual.Float(NextLevelBar.GetValues(), progress, animDuration, NextLevelBar.SetValue).SetEase(Ease.InOutCubic).SetDelay(lastDuration += animDuration * 3f).SetId("debriefing");
 				DOVirtual.DelayedCall(lastDuration, PlayProgressBarFill1Sound).Play().SetId("debriefing");

@@ -1299,11 +1299,11 @@ public class MissionContent : UIScreenContent
 			{
 				if (touches[iter].phase == TouchPhase.Began)
 				{
-					// Input.mousePosition is checked here rather than the touch position. This
-					// rule is what keeps swipes from starting on the play button.
+					// The touch's own position is checked, which keeps swipes from starting on
+					// the play button.
 					bool isInButton = RectTransformUtility.RectangleContainsScreenPoint(
 						PlayButtonAreaTransform,
-						Input.mousePosition,
+						touches[iter].position,
 						UICamera);
 					
 					// Only allow from outside play button

@@ -110,11 +110,11 @@ public class SOIAP : MonoBehaviour
 
 		String scString = scAmount.ToString();
 		// Scanning right to left inserts a small space before each three-digit group counted from
-		// the end, so 12500 becomes 12, a small space, then 500.
-		scString = Regex.Replace(scString, ".{3}", "<size=30%> </size>$0", RegexOptions.RightToLeft);
+		// the end but the first, so 12500 becomes 12, a small space, then 500.
+		scString = Regex.Replace(scString, "(?<=.).{3}", "<size=30%> </size>$0", RegexOptions.RightToLeft);
 		scString = scColor + scString.Trim() + "</color>";
 		String pcString = pcAmount.ToString();
-		pcString = Regex.Replace(pcString, ".{3}", "<size=30%> </size>$0", RegexOptions.RightToLeft);
+		pcString = Regex.Replace(pcString, "(?<=.).{3}", "<size=30%> </size>$0", RegexOptions.RightToLeft);
 		pcString = pcColor + pcString.Trim() + "</color>";
 
 		Value.text = BalanceLoader.SoftCurrencySprite + scString + " " + BalanceLoader.PremiumCurrencySprite + pcString;
