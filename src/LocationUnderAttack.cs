@@ -99,8 +99,9 @@ public class LocationUnderAttack : MonoBehaviour
 
 	public void Hide(bool instant = false)
 	{
-		// Ignored until the inner window is fully visible, so the hide callback cannot run early.
-		if (this.Window.alpha < 1)
+		// Ignored until the inner window is fully visible, so the hide callback cannot run early,
+		// and while this window fades out, so it runs once.
+		if (this.Window.alpha < 1 || this.canvasGroup.alpha < 1)
 			return;
 
 		if (instant)

@@ -58,10 +58,14 @@ public class UIScreenContent : MonoBehaviour
 
         BeforeShow();
 
+        // Kills a running fade so a Show during a fade out cannot turn the object off later.
+        canvasGroup.DOKill();
+
         if (insta)
         {
             canvasGroup.alpha = 1;
             screenContentEventCallback(1, this);
+            isShown = true;
         }
         else
         {
@@ -131,8 +135,6 @@ public class UIScreenContent : MonoBehaviour
         else
         {
             screenContentEventCallback(1, this);
-            // An instant show never reaches this branch, so IsShown stays false after Show(...,
-            // true).
             isShown = true;
         }
     }

@@ -70,6 +70,14 @@ public class MenuMapTests : EngineTest
         Program.Execute("wait 0.5");
         Assert.IsType<SettingsContent>(BaseScreen.Instance.CurTab);
 
+        // A tab shown again while it fades out stays shown.
+        UIScreenContent tab = BaseScreen.Instance.CurTab;
+        tab.Hide(true);
+        Program.Execute("wait 0.1");
+        tab.Show(true);
+        Program.Execute("wait 0.5");
+        Assert.True(tab.gameObject.activeSelf && tab.IsShown);
+
         Returning(("tutorialTabState", 1));
         Assert.Equal(new[] { true, true, false, false, true }, TabButtons());
         Returning(("tutorialTabState", 2));
@@ -155,6 +163,16 @@ public class MenuMapTests : EngineTest
         Program.Execute("wait 0.5");
         Assert.Equal(attacked, Player.Instance.SelectedAreaId);
         Assert.True(Map.LegendOwnedUnderAttack.activeSelf);
+
+        // Escape again during the notice's fade-out closes it no second time.
+        int hidden = 0;
+        Map.LocationUnderAttack.Init(attacked, () => hidden++);
+        Program.Execute("wait 1");
+        Program.Execute("key Escape");
+        Program.Execute("wait 0.1");
+        Program.Execute("key Escape");
+        Program.Execute("wait 0.5");
+        Assert.Equal(1, hidden);
         Program.Execute("press MissionContent.OnPlayBtn");
         Program.Execute("wait 1");
         BackToMenu(won: true);
