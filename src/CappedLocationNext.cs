@@ -55,6 +55,10 @@ public class CappedLocationNext : MonoBehaviour
 
     public void Hide(bool instant = false)
     {
+        // Ignored while fading in or out, so the hide callback runs once.
+        if (this.canvasGroup.alpha < 1)
+            return;
+
         if (instant)
             this.gameObject.SetActive(false);
         else

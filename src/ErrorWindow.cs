@@ -43,6 +43,8 @@ public class ErrorWindow : MonoBehaviour
 
     private void Hide()
     {
+        // Kills a fade still running from an earlier press, so OnHidden runs once.
+        CanvasGroup.DOKill();
         var tween = CanvasGroup.DOFade(0f, 0.25f);
         tween.OnComplete(OnHidden);
     }

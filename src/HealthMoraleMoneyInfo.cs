@@ -163,6 +163,8 @@ public class HealthMoraleMoneyInfo : MonoBehaviour
         // Show may be called before Awake has run on an inactive object.
         if (this.canvasGroup == null)
             Awake();
+        // Kills a running fade so a Show during a fade out cannot turn the object off later.
+        this.canvasGroup.DOKill();
         this.canvasGroup.alpha = 0;
         this.canvasGroup.DOFade(1, 0.25f);
         AudioManager.Instance.SetMusicEffect(true);

@@ -32,6 +32,8 @@ public class PurchaseInitiated : MonoBehaviour
 	public void Show()
 	{
 		gameObject.SetActive(true);
+		// Kills a running fade so a Show during a fade out cannot turn the object off later.
+		this.canvasGroup.DOKill();
 		this.canvasGroup.alpha = 0f;
 		this.canvasGroup.DOFade(1f, .25f);
 		AudioManager.Instance.SetMusicEffect(true);
@@ -54,5 +56,10 @@ public class PurchaseInitiated : MonoBehaviour
 	private void OnHidden()
 	{
 		gameObject.SetActive(false);
+	}
+
+	private void OnDestroy()
+	{
+		this.Rotator.DOKill();
 	}
 }

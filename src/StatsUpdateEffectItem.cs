@@ -42,6 +42,8 @@ public class StatsUpdateEffectItem : MonoBehaviour
         // Starts at double size and invisible; it fades in after 0.125 s and shrinks to normal
         // size while flying.
         transform.localScale = new Vector3(2, 2, 2);
+        // A pooled icon may still have the fade of its previous flight running.
+        canvasGroup.DOKill();
         canvasGroup.alpha = 0;
 
          

@@ -129,6 +129,8 @@ public class TurnOnNotifications : MonoBehaviour
 		this.source = source;
 
 		gameObject.SetActive(true);
+		// Kills a running fade so a Show during a fade out cannot turn the object off later.
+		canvasGroup.DOKill();
 		canvasGroup.alpha = 0.0f;
 		canvasGroup.DOFade(1.0f, 0.25f);
 

@@ -57,10 +57,10 @@ public class UIScreen : MonoBehaviour
     {
         BeforeShow();
 
-        // Instant show skips AfterShow, while instant hide still calls AfterHide.
         if (insta)
         {
             canvasGroup.alpha = 1;
+            AfterShow();
             screenEventCallback(1);
         }
         else
