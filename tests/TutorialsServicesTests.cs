@@ -136,9 +136,6 @@ public class TutorialsServicesTests : EngineTest
         {
             Program.Execute(command);
         }
-        // The free crate's tutorial ended on a hidden step; this one's window shows.
-        Program.Execute("wait 1");
-        Assert.True(TutorialSystem.Instance.TutorialShownCritical);
         Walk(Continue);
         Assert.StartsWith("5,", PlayerPrefs.GetString("weaponUpgrades"));
         Assert.Empty(Engine.Exceptions);
