@@ -350,9 +350,8 @@ public class Shotgun : Weapon
             {
                 CrosshairSizeTween.Kill();
             }
-            // The alpha starts at StartDamage, which is 0.25, so changing that constant also
-            // changes this flash. The size starts 1.5x the minimum dispersion and eases back in.
-            Crosshair.Alpha = StartDamage;
+            // The size starts 1.5x the minimum dispersion and eases back in.
+            Crosshair.Alpha = 0.25f;
             Crosshair.Size = FinalStatMinDispersion * 1.5f;
             CrosshairAlphaTween = DOTween.To(() => Crosshair.Alpha, x => Crosshair.Alpha = x, 0.75f, CrosshairAimingTime).SetEase(Ease.OutQuart).OnKill(() => CrosshairAlphaTween = null);
             CrosshairSizeTween = DOTween.To(() => Crosshair.Size, x => Crosshair.Size = x, FinalStatMinDispersion, CrosshairAimingTime).SetEase(Ease.OutQuart).OnKill(() => CrosshairSizeTween = null);
@@ -421,9 +420,9 @@ public class Shotgun : Weapon
     {
         base.Update();
 
-        // State 2 snaps the spread multiplier to the height-based value. State 1 eases toward it
-        // at a rate of 10 per second.
-        if (GlobalState == 2)
+        // Once shown, the spread multiplier snaps to the height-based value. While taking out, it
+        // eases toward it at a rate of 10 per second.
+        if (GlobalState == GlobalStateShown)
         {
             // This uses the same height mapping as the damage scale, but with the spread
             // constants.
@@ -432,7 +431,7 @@ public class Shotgun : Weapon
             float valueNew = StartScale + ratio * spanScale;            
             Crosshair.DistanceSize = valueNew;
         }
-        else if (GlobalState == 1)
+        else if (GlobalState == GlobalStateTakingOut)
         {
             float valueY = (Crosshair.transform.position.y - EnemyManager2D.StartY);
             float ratio = valueY / EnemyManager2D.SpanYInitial;
