@@ -308,28 +308,28 @@ public class Weapon : MonoBehaviour {
 		if (leveled) {
 			damageUpgrade = 5.0f * weaponLibraryItem.DamageUpgrade[0] + weaponLibraryItem.DamageUpgrade[1];
 		} else {
-			damageUpgrade = (float) damageUpgradeLevel * weaponLibraryItem.DamageUpgrade[0];
+			damageUpgrade = damageUpgradeLevel * weaponLibraryItem.DamageUpgrade[0];
 		}
 
 		float accuracyUpgrade = 0.0f;
 		if (leveled) {
 			accuracyUpgrade = 5.0f * weaponLibraryItem.AccuracyUpgrade[0] + weaponLibraryItem.AccuracyUpgrade[1];
 		} else {
-			accuracyUpgrade = (float) accuracyUpgradeLevel * weaponLibraryItem.AccuracyUpgrade[0];
+			accuracyUpgrade = accuracyUpgradeLevel * weaponLibraryItem.AccuracyUpgrade[0];
 		}
 
 		float reloadSpeedUpgrade = 0.0f;
 		if (leveled) {
 			reloadSpeedUpgrade = 5.0f * weaponLibraryItem.ReloadSpeedUpgrade[0] + weaponLibraryItem.ReloadSpeedUpgrade[1];
 		} else {
-			reloadSpeedUpgrade = (float) reloadSpeedUpgradeLevel * weaponLibraryItem.ReloadSpeedUpgrade[0];
+			reloadSpeedUpgrade = reloadSpeedUpgradeLevel * weaponLibraryItem.ReloadSpeedUpgrade[0];
 		}
 
 		int totalAmmoUpgrade = 0;
 		if (leveled) {
 			totalAmmoUpgrade = 5 * weaponLibraryItem.TotalAmmoUpgrade[0] + weaponLibraryItem.TotalAmmoUpgrade[1];
 		} else {
-			totalAmmoUpgrade = (int) totalAmmoUpgradeLevel * weaponLibraryItem.TotalAmmoUpgrade[0];
+			totalAmmoUpgrade = totalAmmoUpgradeLevel * weaponLibraryItem.TotalAmmoUpgrade[0];
 		}
 
 		float baseCritMultiplier = weaponLibraryItem.BaseCritMultiplier;
@@ -752,9 +752,9 @@ public class Weapon : MonoBehaviour {
 		}
 
 		Projectile projectile = new Projectile (this, crit, damage, damageHeadshot, position);
-		float doScreenShake = EnemyManager2D.CheckHit (position, projectile);
+		float damageDealt = EnemyManager2D.CheckHit (position, projectile);
 
-		if (crit && doScreenShake > 0.0f) {
+		if (crit && damageDealt > 0.0f) {
 			CriticalHitNotificationSystem.Instance.Add (position);
 			AudioManager.Instance.PlayCriticalSound ();
 		}
