@@ -116,18 +116,18 @@ public class PlayerController : MonoBehaviour
     private void CalculateScreenSize()
     {
         float screenAspect = (float)Screen.width / (float)Screen.height;
-        float cameraHeight = MainCamera.orthographicSize;
-        // Despite the name this is the half width: orthographic size is half the view height, so
-        // times aspect gives half the width. At size 5 on a 16:9 screen it is about 8.89.
-        float cameraHalfHeight = cameraHeight * screenAspect;
+        float cameraHalfHeight = MainCamera.orthographicSize;
+        // Orthographic size is half the view height, so times aspect gives half the width. At
+        // size 5 on a 16:9 screen it is about 8.89.
+        float cameraHalfWidth = cameraHalfHeight * screenAspect;
 
-        float cameraWorldHeight = cameraHeight * 2;
-        float cameraWorldWidth = cameraHalfHeight * 2;
+        float cameraWorldHeight = cameraHalfHeight * 2;
+        float cameraWorldWidth = cameraHalfWidth * 2;
         // Treats 100 pixels as one world unit, the same factor used to turn the background size
         // back into world units below.
         float cameraPixelHeight = cameraWorldHeight * 100;
         float cameraPixelWidth = cameraWorldWidth * 100;
-        crosshairLimits = new Rect(-cameraHalfHeight, -cameraHeight, cameraWorldWidth, cameraWorldHeight);
+        crosshairLimits = new Rect(-cameraHalfWidth, -cameraHalfHeight, cameraWorldWidth, cameraWorldHeight);
         crosshairHalfScrollableArea = new Vector2(crosshairLimits.width * 0.5f, crosshairLimits.height * 0.5f);
 
         // Background pixels the view doesn't cover. A 1024 high background under a size 5 camera
@@ -147,7 +147,7 @@ public class PlayerController : MonoBehaviour
         float scrollThreshold = 4;
         // A full-size normalized drag moves the crosshair four half-extents of the view. The
         // sensitivity multiplier is applied on top of this each frame.
-        scrollDistance = new Vector2(cameraHalfHeight, cameraHeight) * scrollThreshold;
+        scrollDistance = new Vector2(cameraHalfWidth, cameraHalfHeight) * scrollThreshold;
     }
 
     private void Update() {
@@ -245,18 +245,18 @@ public class PlayerController : MonoBehaviour
             posY = -crosshairPos.y * weapon.PosY2Modifier;
         }
 
-        float y;
+        float posZ;
 
         if (crosshairPos.y <= 0) {
-            y = crosshairPos.y * weapon.PosZ1Modifier;
+            posZ = crosshairPos.y * weapon.PosZ1Modifier;
         } else {
-            y = crosshairPos.y * weapon.PosZ2Modifier;
+            posZ = crosshairPos.y * weapon.PosZ2Modifier;
         }
 
         // Normal and iron-sight pivot rotations are the same value; only the positions and the
         // dummy offsets differ between the two states.
         Quaternion pivotNormalRotation = Quaternion.LookRotation(weaponTargetVector - CharacterPivot.position);
-        Vector3 pivotNormalPosition = new Vector3(posX, posY, y);
+        Vector3 pivotNormalPosition = new Vector3(posX, posY, posZ);
         Quaternion pivotIronSightRotation = Quaternion.LookRotation(weaponTargetVector - CharacterPivot.position);
         Vector3 pivotIronSightPosition = Vector3.zero;
 
