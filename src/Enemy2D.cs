@@ -7,7 +7,6 @@ using UnityEngine.UI;
 /// </summary>
 public class Enemy2D : Enemy
 {
-    // --- Değişkenler ---
     [HideInInspector]
     public Sprite maskSprites;
     
@@ -54,7 +53,6 @@ public class Enemy2D : Enemy
         mySpriteRenderer = GetComponent<SpriteRenderer>();
         myAnimator = GetComponent<Animator>();
 
-        // Bekleme için şeffafla başla
         Color color = mySpriteRenderer.color;
         // Alpha starts at zero so the enemy stays invisible until its spawn time has passed and
         // the fade-in begins.
@@ -69,7 +67,6 @@ public class Enemy2D : Enemy
     public void Init(EnemyManager2D enemyManager, float timeToSpawn, float x, float y, float speedX, float speedY, float speedZ, float bottom,
         float difficulty, float life, int damage, int reward)
     {
-        // Zırh çarpanları
         lHelmetMultiplier0 = EnemyLibrary.Instance.EnemyLHelmetMulitplier0;
         lHelmetMultiplier1 = EnemyLibrary.Instance.EnemyLHelmetMulitplier1;
         hHelmetMultiplier0 = EnemyLibrary.Instance.EnemyHHelmetMulitplier0;
@@ -116,7 +113,6 @@ public class Enemy2D : Enemy
                 break;
 
             case STATE_SHOWING_UP:
-                // Şeffaflık mantığı
                 Color color = mySpriteRenderer.color;
                 // The fade-in takes about one second because alpha grows by deltaTime, and walking
                 // starts on the frame alpha reaches one.
@@ -133,8 +129,8 @@ public class Enemy2D : Enemy
                 {
                     // Speed is scaled by the current size, so enemies move slower near the top and
                     // faster as they come closer.
-                    float s = EnemyManager2D.Rescale(transform.localPosition.y);
-                    transform.localPosition += speed * Time.deltaTime * s;
+                    float scale = EnemyManager2D.Rescale(transform.localPosition.y);
+                    transform.localPosition += speed * Time.deltaTime * scale;
                     
                     // Passing the bottom line damages the player and removes the enemy on this
                     // frame, so the scale is not updated after that.
@@ -144,7 +140,7 @@ public class Enemy2D : Enemy
                     }
                     else
                     {
-                        transform.localScale = new Vector3(s, s, 1.0F);
+                        transform.localScale = new Vector3(scale, scale, 1.0F);
                     }
 
                     if (Time.time > nextRoar)
@@ -247,10 +243,9 @@ public class Enemy2D : Enemy
             Die(false);
         }
 
-        float z = EnemyManager2D.Rescale(transform.localPosition.y);
+        float scale = EnemyManager2D.Rescale(transform.localPosition.y);
         
-        // Efektler
-        EffectsSystem.Instance.CreateBloodParticles(hitPos - transform.forward * 5F, z, 
+        EffectsSystem.Instance.CreateBloodParticles(hitPos - transform.forward * 5F, scale, 
             lastAreaHit >= 10 && state == STATE_DYING, 
             lastAreaHit == 11 || lastAreaHit == 1);
         
@@ -273,20 +268,19 @@ public class Enemy2D : Enemy
     {
         // Survivor damage always counts as area 0, so a survivor kill is never a headshot and Die
         // is told it was a friendly kill.
-        float floatDamage = (float)damage;
         lastAreaHit = 0;
 
-        life -= floatDamage;
+        life -= damage;
         if (life <= 0F)
         {
             life = 0F;
             Die(true);
         }
 
-        float z = EnemyManager2D.Rescale(transform.localPosition.y);
+        float scale = EnemyManager2D.Rescale(transform.localPosition.y);
         
         EffectsSystem.Instance.CreateBloodParticles(transform.position - transform.forward * 5F +
-            transform.up * Random.Range(.05F, .1F) + transform.right * Random.Range(-.05F, +.05F), z, false, false);
+            transform.up * Random.Range(.05F, .1F) + transform.right * Random.Range(-.05F, +.05F), scale, false, false);
         
         EffectsSystem.Instance.BlitDecal(-1, new Vector2(transform.position.x + Random.Range(-.05F, +.05F), 
             transform.position.y + Random.Range(.05F, .1F)), Quaternion.identity, transform.localScale);
@@ -304,8 +298,8 @@ public class Enemy2D : Enemy
             Die(false);
         }
 
-        float z = EnemyManager2D.Rescale(transform.localPosition.y);
-        EffectsSystem.Instance.CreateBloodParticles(transform.position - transform.forward * 5F, z, false, false);
+        float scale = EnemyManager2D.Rescale(transform.localPosition.y);
+        EffectsSystem.Instance.CreateBloodParticles(transform.position - transform.forward * 5F, scale, false, false);
         EffectsSystem.Instance.BlitDecal(-1, new Vector2(transform.position.x, transform.position.y), 
             Quaternion.identity, transform.localScale);
     }
@@ -318,7 +312,7 @@ public class Enemy2D : Enemy
         myAnimator.SetInteger("Die", dieAnimation);
 
         // A head-area kill gives double reward; for example a reward of 50 gives 100.
-        int r = lastAreaHit >= 10 ? reward * 2 : reward;
+        int score = lastAreaHit >= 10 ? reward * 2 : reward;
         
         if (!friendlies)
         {
@@ -330,7 +324,7 @@ public class Enemy2D : Enemy
         }
         AudioManager.Instance.PlayKillSound(lastAreaHit >= 10);
         
-        Player.Instance.AddScore(r);
+        Player.Instance.AddScore(score);
         Player.Instance.AddKills(1, lastAreaHit >= 10, Player.Instance.CurWeapon.IsIronSighted1);
         Player.Instance.ChallengeAddKill(1, Player.Instance.CurWeapon.Id);
         
@@ -344,7 +338,7 @@ public class Enemy2D : Enemy
     {
         // The break-in damage goes to the player before the enemy is removed and counted as dead,
         // so the round can still finish after this.
-        Player.Instance.TakeDamage((Enemy)this, RealDamageBreakIn);
+        Player.Instance.TakeDamage(this, RealDamageBreakIn);
         Remove();
     }
 
