@@ -106,23 +106,23 @@ public class EnemyManager2D : EnemyManager
     protected override int SpawnEnemies()
     {
         int locationId = Player.Instance.LastAreaId;
-        int power = Player.Instance.GetAreaLevel(locationId);
+        int level = Player.Instance.GetAreaLevel(locationId);
         EnemyAreaSpawn areaSpawn = EnemyLibrary.Instance.Spawns[locationId];
         
         int dynamicMaxLevel = 10; 
         
-        int eliteLevel = power; 
-        bool isElite = power >= dynamicMaxLevel; 
+        int eliteLevel = level; 
+        bool isElite = level >= dynamicMaxLevel; 
         float randomVariance = Random.Range(-1f, 1f); 
         
-        if (power >= dynamicMaxLevel)
+        if (level >= dynamicMaxLevel)
         {
             // At level 10 and above the mission level becomes 9 plus a random shift of up to ±2.5
             // rounded; it can fall below 10, and missionId is then clamped to 0..9.
-            power = dynamicMaxLevel - 1 + Mathf.RoundToInt(randomVariance * dynamicMaxLevel / 4f);
-            eliteLevel = power;
+            level = dynamicMaxLevel - 1 + Mathf.RoundToInt(randomVariance * dynamicMaxLevel / 4f);
+            eliteLevel = level;
         }
-        int missionId = Mathf.Clamp(power, 0, dynamicMaxLevel - 1);
+        int missionId = Mathf.Clamp(level, 0, dynamicMaxLevel - 1);
 
         if (eliteLevel >= dynamicMaxLevel)
         {
@@ -138,10 +138,7 @@ public class EnemyManager2D : EnemyManager
             difficulty = areaSpawn.MissionDifficulty[missionId];
         }
         
-        // =====================================================================
-        // MISSION DISTRIBUTION
-        // =====================================================================
-        float numeratorSum = 0.0F;
+        float weightSum = 0.0F;
         float localWeight = 0.0F;
         // LocalDifficulty holds ten weights per row; area 0 uses the first row and every other
         // area uses the second row.
@@ -149,23 +146,21 @@ public class EnemyManager2D : EnemyManager
         float[] locData = EnemyLibrary.Instance.LocalDifficulty;
         for (int i = 0; i < 10; i++)
         {
-            numeratorSum += locData[rowOffset + i];
+            weightSum += locData[rowOffset + i];
         }
         // This mission's share of the area's target count is its weight divided by the sum of the
         // row.
-        localWeight = locData[rowOffset + missionId] / numeratorSum;
+        localWeight = locData[rowOffset + missionId] / weightSum;
 
         float targetCount = areaSpawn.TargetCount;
         float totalEnemiesInMission = targetCount * localWeight;
 
-        // 1. Copy HP Array
         float[] powers = new float[areaSpawn.EnemyPower.Length];
         for (int i = 0; i < areaSpawn.EnemyPower.Length; i++)
         {
             powers[i] = areaSpawn.EnemyPower[i];
         }
 
-        // 2. Elit Düşman Tespiti
         float avgPower = 0.0F;
         float hpSum = 0.0F;
         for (int i = 0; i < powers.Length; i++)
@@ -174,19 +169,18 @@ public class EnemyManager2D : EnemyManager
         }
             avgPower = hpSum / powers.Length;
 
-        // --- ELITE REDISTRIBUTION LOGIC ---
-        int count2 = powers.Length;
+        int powerCount = powers.Length;
         if (isElite)
         {
             System.Collections.Generic.List<float> elitePowers = new System.Collections.Generic.List<float>();
-            for (int i = 0; i < count2; i++)
+            for (int i = 0; i < powerCount; i++)
                 if (powers[i] > avgPower) elitePowers.Add(powers[i]);
 
             // In elite waves the strong enemy powers are shuffled among the strong slots, so
             // strong types swap power values while weaker types keep theirs.
             UsefulStuff.ShuffleArrayBest(elitePowers);
 
-            for (int i = 0; i < count2; i++)
+            for (int i = 0; i < powerCount; i++)
             {
                 if (powers[i] > avgPower)
                 {
@@ -196,7 +190,6 @@ public class EnemyManager2D : EnemyManager
             }
         }
 
-        // 3. Kilitleme Sistemi
         int highHpEnemyCount = 0;
         for (int i = 0; i < powers.Length; i++)
         {
@@ -222,7 +215,6 @@ public class EnemyManager2D : EnemyManager
             }
         }
 
-        // 5. HIZ-HP Formülü
         float totalSum = 0.0F;
         for (int i = 0; i < powers.Length; i++)
         {
@@ -249,7 +241,6 @@ public class EnemyManager2D : EnemyManager
             }
         }
 
-        // 6. Düşman Sayılarını Hesapla
         int[] howManyWillSpawn = new int[powers.Length];
         for (int i = 0; i < powers.Length; i++)
         {
@@ -258,23 +249,21 @@ public class EnemyManager2D : EnemyManager
             howManyWillSpawn[i] = Mathf.RoundToInt((enemyWeights[i] / totalW) * totalEnemiesInMission);
         }
 
-        // 7. Dalga Aralıkları
         int steps = powers.Length; 
-        System.Collections.Generic.List<float> scaler = new System.Collections.Generic.List<float>();
+        System.Collections.Generic.List<float> startDelays = new System.Collections.Generic.List<float>();
         // Each type gets a start delay of up to half the mission time; the slots 0, 0.5/n, ... are
         // shuffled and then cut to 50–100% of their value.
-        float canli = 0.5F / steps;
+        float delayStep = 0.5F / steps;
         for (int i = 0; i < steps; i++)
         {
-            scaler.Add(canli * i);
+            startDelays.Add(delayStep * i);
         }
-        UsefulStuff.ShuffleArrayBest(scaler);
+        UsefulStuff.ShuffleArrayBest(startDelays);
         for (int i = 0; i < steps; i++)
         {
-            scaler[i] = Random.Range(scaler[i] * 0.5F, scaler[i]);
+            startDelays[i] = Random.Range(startDelays[i] * 0.5F, startDelays[i]);
         }
 
-        // 8. Süreleri Hazırla
         float time = areaSpawn.MissionTime[missionId];
         float timeVariance = Random.Range(0f, 0.125f);
         // The mission time is made up to 12.5% longer at random.
@@ -288,7 +277,7 @@ public class EnemyManager2D : EnemyManager
             int enemyId = areaSpawn.EnemyId[i];
             int spawnCount = howManyWillSpawn[i];
 
-            float startTime = scaler[i] * time;
+            float startTime = startDelays[i] * time;
             float remainingTime = time - startTime;
             // With a spawn count of zero the interval is infinite, but the loop below does not
             // run.
@@ -320,10 +309,10 @@ public class EnemyManager2D : EnemyManager
         missionId = Mathf.Clamp(missionId, 0, maxLevel - 1);
         
         float difficulty = areaSpawn.MissionDifficulty[missionId];
-        float numeratorSum = 0.0F;
+        float weightSum = 0.0F;
         float localWeight = 0.0F;
-        for (int i = 0; i < maxLevel; i++) numeratorSum += 1.0F + i * 0.2F;
-        localWeight = (missionId * 0.2F + 1.0F) / numeratorSum;
+        for (int i = 0; i < maxLevel; i++) weightSum += 1.0F + i * 0.2F;
+        localWeight = (missionId * 0.2F + 1.0F) / weightSum;
 
         float targetCount = areaSpawn.TargetCount;
         float totalEnemiesInMission = targetCount * localWeight;
@@ -375,9 +364,9 @@ public class EnemyManager2D : EnemyManager
         missionTime += missionTime * Random.Range(0f, 0.5f);
         Player.Instance.DebugTimeInMissions += missionTime + 30f;
 
-        int count2 = areaSpawn.EnemyId.Length;
+        int enemyTypeCount = areaSpawn.EnemyId.Length;
         int totalEnemiesInScene = 0;
-        for (int i = 0; i < count2; i++) {
+        for (int i = 0; i < enemyTypeCount; i++) {
             int spawnCount = howManyWillSpawn[i];
             totalEnemiesInScene += spawnCount;
         }
@@ -386,7 +375,7 @@ public class EnemyManager2D : EnemyManager
 
     private void InitRandomEnemy(int index, float spawnTime, int enemyId, Enemy enemyPrefab)
     {
-        EnemyLibraryEnemyStats stats = EnemyLibrary.Instance.Stats[(int)enemyId];
+        EnemyLibraryEnemyStats stats = EnemyLibrary.Instance.Stats[enemyId];
         Enemy enemy = Instantiate<Enemy>(enemyPrefab);
 
         float x1 = Random.Range(startX1, startX2);
@@ -449,13 +438,12 @@ public class EnemyManager2D : EnemyManager
                 Sprite sprite = e.maskSprites;
                 Texture2D texture = sprite.texture;
                 Rect textureRect = sprite.textureRect;
-                Sprite enemySprite = e.maskSprites;
                 Transform enemyTransform = e.transform;
                 Vector3 wp = new Vector3(crosshairPos.x, crosshairPos.y, enemyTransform.position.z);
                 // The crosshair is turned into sprite pixels: local position times pixels per
                 // unit, measured from the pivot inside the sprite's texture rect.
                 Vector3 lp = enemyTransform.InverseTransformPoint(wp);
-                Vector3 pixelPos = lp * enemySprite.pixelsPerUnit;
+                Vector3 pixelPos = lp * sprite.pixelsPerUnit;
                 Vector2 pivot = textureRect.min + sprite.pivot;
                 Vector2 textureCoords = pivot + (Vector2)pixelPos;
                 Color col = Color.black;
@@ -506,20 +494,20 @@ public class EnemyManager2D : EnemyManager
     {
         bool success = false;
         int numTries = 0;
-        bool continueTrying = false;
+        bool stopTrying = false;
         Enemy enemy = null;
 
         if (enemyList.Count <= 0)
             return false;
 
-        while (!continueTrying)
+        while (!stopTrying)
         {
             numTries++;
 
             // Up to eleven random picks look for a hittable enemy; if none is found the shot
             // counts as failed even when a hittable enemy exists.
-            int index = Random.Range((int)0, (int)(enemyList.Count));
-            enemy = (Enemy)enemyList[index];
+            int index = Random.Range(0, enemyList.Count);
+            enemy = enemyList[index];
 
             if (enemy != null && enemy.CanBeHitChecked)
                 break;
