@@ -58,20 +58,20 @@ public class EnemyManager : MonoBehaviour
     {
         int count = EnemyOnScreenCount;
         int index = Random.Range(0, count);
-        int num = 0;
+        int onScreenIndex = 0;
         int size = enemyList.Count;
 
         for (int i = 0; i < size; i++)
         {
             if (enemyList[i].CanBeHitChecked)
             {
-                if (num == index)
+                if (onScreenIndex == index)
                 {
                     return enemyList[i];
                 }
                 else
                 {
-                    num++;
+                    onScreenIndex++;
                 }
             }
         }

@@ -32,8 +32,8 @@ public class EnemySpawnProgress : MonoBehaviour
 	{
 		// The bar fills as enemies spawn. For example, 3 waiting out of 12 gives 1 - 0.25 = 0.75.
 		// total must be nonzero.
-		float spawnedPercent = ((float)waitingForSpawn / (float)total);
-		curValue = 1f - spawnedPercent;
+		float waitingFraction = ((float)waitingForSpawn / (float)total);
+		curValue = 1f - waitingFraction;
 		
 		barTransform.DOAnchorMax(new Vector2(curValue, anchorMaxY), 0.25f);
 		
