@@ -36,7 +36,7 @@ public class EffectsSystem : MonoBehaviour
 
     private int sceneVariantId = 0;
 
-    private int bloodRandomId;
+    private int bloodSpriteId;
 
     private Material damageMaterial;
 
@@ -303,10 +303,10 @@ public class EffectsSystem : MonoBehaviour
         {
             // Blood sprites cycle in order instead of at random, so consecutive splats always
             // differ when there are two or more.
-            bloodRandomId += 1;
-            bloodRandomId %= BloodSprites.Length;
+            bloodSpriteId += 1;
+            bloodSpriteId %= BloodSprites.Length;
             Vector3 pos = position;
-            BlitSprite(BloodSprites[bloodRandomId], decalColor, pos + Vector3.forward, Quaternion.identity, scale);
+            BlitSprite(BloodSprites[bloodSpriteId], decalColor, pos + Vector3.forward, Quaternion.identity, scale);
         }
         else
         {
@@ -376,7 +376,7 @@ public class EffectsSystem : MonoBehaviour
         // ReadPixels copies from the active render texture, so RTGore is made active for the read
         // and reset afterwards.
         RenderTexture.active = RTGore;
-        texture2D.ReadPixels(new Rect(0f, 0f, (float)RTGore.width, (float)RTGore.height), 0, 0, false);
+        texture2D.ReadPixels(new Rect(0f, 0f, RTGore.width, RTGore.height), 0, 0, false);
         texture2D.Apply();
         RenderTexture.active = null;
         byte[] bytes = texture2D.EncodeToPNG();
@@ -401,11 +401,11 @@ public class EffectsSystem : MonoBehaviour
         string path = Application.persistentDataPath + "/Gore" + Player.Instance.LastAreaId.ToString("D2") + ".png";
         if (File.Exists(path))
         {
-            byte[] array = File.ReadAllBytes(path);
+            byte[] bytes = File.ReadAllBytes(path);
             // The 2x2 size is a placeholder; LoadImage resizes the texture to the PNG's
             // dimensions.
             bitmap = new Texture2D(2, 2, TextureFormat.RGBA32, false);
-            bitmap.LoadImage(array);
+            bitmap.LoadImage(bytes);
         }
         if (bitmap != null)
         {

@@ -9,8 +9,8 @@ public class FireSelector : MonoBehaviour
 	
 	private Image image;
 	
-	private Color c0 = new Color(1f, 1f, 1f, 0.25f);
-	private Color c1 = new Color(1f, 1f, 1f, 1f);
+	private Color inactiveColor = new Color(1f, 1f, 1f, 0.25f);
+	private Color activeColor = new Color(1f, 1f, 1f, 1f);
 	
 	void Awake()
 	{
@@ -25,7 +25,7 @@ public class FireSelector : MonoBehaviour
 		{
 			Dots[i].gameObject.SetActive((i == 0 && fullAuto) || (i == 1 && burst) || (i == 2 && single));
 			Images[i].SetActive(i == curMode);
-			Dots[i].color = i == curMode ? c1 : c0;
+			Dots[i].color = i == curMode ? activeColor : inactiveColor;
 		}
 		// The background is lighter (alpha 0.25) when exactly one mode is available and darker
 		// (0.5) otherwise.
@@ -47,7 +47,7 @@ public class FireSelector : MonoBehaviour
 		for (int i = 0; i < 3; i++)
 		{
 			Images[i].SetActive(i == curMode);
-			Dots[i].color = i == curMode ? c1 : c0;
+			Dots[i].color = i == curMode ? activeColor : inactiveColor;
 		}
 	}
 }
