@@ -15,7 +15,7 @@ public class AnimLight : MonoBehaviour
     {
         // Intensity is 0.33 at y = 0 and grows by 0.33 for every 0.25 units of the target's
         // height.
-        float i = 0.33F + Target.localPosition.y / 0.25F * 0.33F;
-        light1.intensity = Multiplier * i;
+        float intensity = 0.33F + Target.localPosition.y / 0.25F * 0.33F;
+        light1.intensity = Multiplier * intensity;
     }
 }

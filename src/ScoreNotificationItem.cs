@@ -13,7 +13,7 @@ public class ScoreNotificationItem : MonoBehaviour {
 	
 	private CanvasGroup canvasGroup;
 	
-	static Color Color1 = new Color(1, 1, 1, 0.75f);
+	static Color ImageStartColor = new Color(1, 1, 1, 0.75f);
 	
 	void Awake () {
 		canvasGroup = GetComponent<CanvasGroup>();
@@ -29,7 +29,7 @@ public class ScoreNotificationItem : MonoBehaviour {
 		Message.transform.localScale = new Vector3(0.25f, 0.25f, 1f);
 		Message.transform.DOScale(new Vector3(1f, 1f, 1f), 0.1f);
 		
-		Image.color = Color1;
+		Image.color = ImageStartColor;
 		Image.DOFade(0, 0.25f).SetDelay(0.2f);
 
 		Image.transform.localScale = Vector3.one;

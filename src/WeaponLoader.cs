@@ -55,14 +55,14 @@ public class WeaponLoader : MonoBehaviour {
             // Weapon ids are positions in WeaponLibrary.Order; the entry found there names the
             // prefab under Resources/Weapons. A missing prefab makes Instantiate throw.
             int id = Player.Instance.WeaponLibrary.Order[weapon0Id];
-            Weapon wp = Resources.Load<Weapon>("Weapons/" + id);
-            weapon0 = Instantiate(wp) as Weapon;
+            Weapon prefab = Resources.Load<Weapon>("Weapons/" + id);
+            weapon0 = Instantiate(prefab);
         }
 
         if (weapon1Id >= 0) {
             int id = Player.Instance.WeaponLibrary.Order[weapon1Id];
-            Weapon wp = Resources.Load<Weapon>("Weapons/" + id);
-            weapon1 = Instantiate(wp) as Weapon;
+            Weapon prefab = Resources.Load<Weapon>("Weapons/" + id);
+            weapon1 = Instantiate(prefab);
         }
         if (weapon0Id >= 0) {
             weapon0.transform.SetParent(CharacterContainer, false);
