@@ -84,7 +84,7 @@ public class AdManager : MonoBehaviour
     private bool isInterstitialTimeUp;
 
     private Action<bool> onInterstitialCallback;
-    private Action onInterstitialCallback2;
+    private Action onInterstitialOpenedCallback;
 
     // rewarded
     private Action<bool> onRewardedAdRewardedCallback;                  // good or bad, we received the callback
@@ -246,10 +246,10 @@ public class AdManager : MonoBehaviour
     /// Clears all interstitial state so the next cycle starts from scratch, with the next one due
     /// in 4 minutes. Sound stays muted until the show-failed, clicked or closed handler unmutes it.
     /// </summary>
-    public void ShowInterstitial(Action<bool> interstitialCallback, Action interstitialCallback2)
+    public void ShowInterstitial(Action<bool> interstitialCallback, Action interstitialOpenedCallback)
     {
         onInterstitialCallback = interstitialCallback;
-        onInterstitialCallback2 = interstitialCallback2;
+        onInterstitialOpenedCallback = interstitialOpenedCallback;
         isInterstitialReadyToBeCached = false;
         isInterstitialCached = false;
         isInterstitialTimeUp = false;   // for next interstitial
@@ -391,9 +391,9 @@ public class AdManager : MonoBehaviour
 
     private void InterstitialAdOpenedEvent()
     {
-        if (onInterstitialCallback2 != null)
+        if (onInterstitialOpenedCallback != null)
         {
-            onInterstitialCallback2();
+            onInterstitialOpenedCallback();
         }
     }
 
