@@ -30,35 +30,32 @@ public class AppsFlyerWrapper : MonoBehaviour
     public static void LogPurchase(string revenue, string currency, int quantity, string price, string contentId)
     {
         Dictionary<string, string> purchaseEvent = new Dictionary<string, string>();
-        string afRev = revenue;
-        string afCur = currency;
         string afQuantity = quantity.ToString();
-        string afPrice = afRev;
-        string contId = contentId;
-        purchaseEvent.Add(AFInAppEvents.REVENUE, afRev);
-        purchaseEvent.Add(AFInAppEvents.CURRENCY, afCur);
+        string afPrice = revenue;
+        purchaseEvent.Add(AFInAppEvents.REVENUE, revenue);
+        purchaseEvent.Add(AFInAppEvents.CURRENCY, currency);
         purchaseEvent.Add(AFInAppEvents.QUANTITY, afQuantity);
         purchaseEvent.Add(AFInAppEvents.PRICE, afPrice);
-        purchaseEvent.Add(AFInAppEvents.CONTENT_ID, contId);
+        purchaseEvent.Add(AFInAppEvents.CONTENT_ID, contentId);
         if (AppsFlyerWrapper.IsEnabled)
         {
             AppsFlyer.trackRichEvent(AFInAppEvents.PURCHASE, purchaseEvent);
         }
         else
         {
-            print("AppsFlyer " + AFInAppEvents.PURCHASE + ":" + afRev + ", " + afCur + ", " + afQuantity + ", " + afPrice + ", " + contId);
+            print("AppsFlyer " + AFInAppEvents.PURCHASE + ":" + revenue + ", " + currency + ", " + afQuantity + ", " + afPrice + ", " + contentId);
         }
     }
 
     public static void LogTutorialCompletion()
     {
-        Dictionary<string, string> purchaseEvent = new Dictionary<string, string>();
-        purchaseEvent.Add(AFInAppEvents.SUCCESS, "1");
+        Dictionary<string, string> eventValue = new Dictionary<string, string>();
+        eventValue.Add(AFInAppEvents.SUCCESS, "1");
         if (AppsFlyerWrapper.IsEnabled)
         {
             // Custom event name. Any change in spelling reaches the attribution service as a
             // different event.
-            AppsFlyer.trackRichEvent("af_tutorial_completition", purchaseEvent);
+            AppsFlyer.trackRichEvent("af_tutorial_completition", eventValue);
         }
         else
         {
@@ -85,12 +82,12 @@ public class AppsFlyerWrapper : MonoBehaviour
 
     public static void LogVideoWatched()
     {
-        Dictionary<string, string> purchaseEvent = new Dictionary<string, string>();
-        purchaseEvent.Add(AFInAppEvents.SUCCESS, "1");
+        Dictionary<string, string> eventValue = new Dictionary<string, string>();
+        eventValue.Add(AFInAppEvents.SUCCESS, "1");
         if (AppsFlyerWrapper.IsEnabled)
         {
             // Custom event name, matched by exact string on the attribution side.
-            AppsFlyer.trackRichEvent("af_videoWatched", purchaseEvent);
+            AppsFlyer.trackRichEvent("af_videoWatched", eventValue);
         }
         else
         {
@@ -100,11 +97,11 @@ public class AppsFlyerWrapper : MonoBehaviour
 
     public static void LogInterstitialView()
     {
-        Dictionary<string, string> purchaseEvent = new Dictionary<string, string>();
-        purchaseEvent.Add(AFInAppEvents.SUCCESS, "1");
+        Dictionary<string, string> eventValue = new Dictionary<string, string>();
+        eventValue.Add(AFInAppEvents.SUCCESS, "1");
         if (AppsFlyerWrapper.IsEnabled)
         {
-            AppsFlyer.trackRichEvent("af_interstitialView", purchaseEvent);
+            AppsFlyer.trackRichEvent("af_interstitialView", eventValue);
         }
         else
         {
