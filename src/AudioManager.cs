@@ -259,8 +259,7 @@ public class AudioManager : MonoBehaviour
 		// The offset runs from 1 to Length-2 (the upper bound of the int Range is exclusive), so
 		// the same track never repeats. For example, with 4 clips and current track 3, an offset
 		// of 1 or 2 gives track 0 or 1.
-		int id = (curMenuTrack + Random.Range(1, MenuMusicClip.Length - 1)) % MenuMusicClip.Length;
-		curMenuTrack = id;
+		curMenuTrack = (curMenuTrack + Random.Range(1, MenuMusicClip.Length - 1)) % MenuMusicClip.Length;
 
 		MenuMusic.clip = MenuMusicClip[curMenuTrack];
 		MenuMusic.Play();
@@ -273,8 +272,7 @@ public class AudioManager : MonoBehaviour
 		yield return new WaitForSecondsRealtime(time);
 
 		// Same rule as the menu chain: an offset of 1 to Length-2 skips the current track.
-		int id = (curActionTrack + Random.Range(1, ActionMusicClip.Length - 1)) % ActionMusicClip.Length;
-		curActionTrack = id;
+		curActionTrack = (curActionTrack + Random.Range(1, ActionMusicClip.Length - 1)) % ActionMusicClip.Length;
 
 		ActionMusic.clip = ActionMusicClip[curActionTrack];
 		ActionMusic.Play();
@@ -469,7 +467,7 @@ public class AudioManager : MonoBehaviour
 			id = UnityEngine.Random.Range(0, ArmorySounds.Length);
 		}
 
-		UISource.PlayOneShot(ArmorySounds[(int)id], 0.75f);
+		UISource.PlayOneShot(ArmorySounds[id], 0.75f);
 	}
 
 	public void PlayUpgradeSound(int id = -1)
@@ -482,11 +480,11 @@ public class AudioManager : MonoBehaviour
 		// Clip 0 plays louder (0.7) than the others (0.45).
 		if (id == 0)
 		{
-			UISource.PlayOneShot(UpgradesSounds[(int)id], 0.7f);
+			UISource.PlayOneShot(UpgradesSounds[id], 0.7f);
 		}
 		else
 		{
-			UISource.PlayOneShot(UpgradesSounds[(int)id], 0.45f);
+			UISource.PlayOneShot(UpgradesSounds[id], 0.45f);
 		}
 	}
 
@@ -497,7 +495,7 @@ public class AudioManager : MonoBehaviour
 			id = UnityEngine.Random.Range(0, ShopSounds.Length);
 		}
 
-		UISource.PlayOneShot(ShopSounds[(int)id], 0.75f);
+		UISource.PlayOneShot(ShopSounds[id], 0.75f);
 	}
 
 	public void PlayXPSound()
