@@ -60,7 +60,7 @@ public class RandomSoundPool : MonoBehaviour
                     continue;
                 }
 
-                AudioSource source = Instantiate(SampleAudioSource) as AudioSource;
+                AudioSource source = Instantiate(SampleAudioSource);
                 source.transform.SetParent(transform);
                 sources[st][i] = source;
 

@@ -40,7 +40,7 @@ public class SoundPool : MonoBehaviour
         }
         for (int i = 1; i < Count; i++)
         {
-            AudioSource source = Instantiate(SampleAudioSource) as AudioSource;
+            AudioSource source = Instantiate(SampleAudioSource);
             source.transform.SetParent(transform);
             sources[i] = source;
             
