@@ -13,7 +13,7 @@ public class BalanceLoader : MonoBehaviour
     public static string SoftCurrencySprite = "<sprite=\"Icons\" name=\"Currency_Soft\"> ";
     public static string PremiumCurrencySprite = "<sprite=\"Icons\" name=\"Currency_Premium\"> ";
     public string[] DataTypeString = new string[] { "Weapons", "Progression", "Enemies" };
-    string weaponDataSource = " [I]";
+    string balanceDataSource = " [I]";
 	// Use this for initialization
 	void Start ()
     {
@@ -49,7 +49,7 @@ public class BalanceLoader : MonoBehaviour
             text = File.ReadAllText(filePath);
             // This source tag is shared by all three data types. It must be set before
             // LoadAndApplyData, which appends it to the stored version, for example "200618 [L]".
-            weaponDataSource = " [L]";
+            balanceDataSource = " [L]";
             LoadAndApplyData(dataType, text);
         }
     }
@@ -83,7 +83,7 @@ public class BalanceLoader : MonoBehaviour
         {
             // Marks the version as web-sourced before applying. If the download turns out not to
             // be newer, the tag is still changed but the version is not written.
-            weaponDataSource = " [W]";
+            balanceDataSource = " [W]";
 
             // Returns false when the sheet's version is not newer than the applied one, so equal
             // or older downloads never overwrite the saved file.
@@ -128,12 +128,12 @@ public class BalanceLoader : MonoBehaviour
         // Cell A1 holds the version, and only its first space-separated word is compared. A stored
         // "200618 [W]" compares as "200618", so the source tag never affects ordering.
         string version = doc.Rows[0].Cells[0].Text; 
-        string currVersion = version.Split(' ')[0];        
+        string sheetVersion = version.Split(' ')[0];        
         string dataVersion = balanceHolder.BalanceDataVersion.Split(' ')[0];
                 
         // Upgrade data only if version is newer
         // Data versions in format YYMMDD (eg 200618 - June 18, 2020)
-        if (string.Compare(dataVersion, currVersion) >= 0)
+        if (string.Compare(dataVersion, sheetVersion) >= 0)
         {
             print("Weapon balance: Current version newer or up-to-date");
             return false;
@@ -141,55 +141,55 @@ public class BalanceLoader : MonoBehaviour
                 
         // Set before the rows are copied. If the sheet has more rows than Weapons has entries, the
         // copy throws partway and leaves the new version recorded over partly updated stats.
-        balanceHolder.BalanceDataVersion = version + weaponDataSource;
-        List<WeaponBalanceCSVRow> load = doc.Convert<WeaponBalanceCSVRow>().ToList();
+        balanceHolder.BalanceDataVersion = version + balanceDataSource;
+        List<WeaponBalanceCSVRow> rows = doc.Convert<WeaponBalanceCSVRow>().ToList();
                                 
         // Sheet row i maps to weapon index i, so row order in the sheet must match the order of
         // WeaponLibrary.Weapons.
-        for (int i = 0; i < load.Count; i++)
+        for (int i = 0; i < rows.Count; i++)
         {
            // Index 0 and 1 of each two-element column feed the paired 0/1 fields and the Upgrade
            // arrays, so every such column needs at least two values.
-           balanceHolder.Weapons[i].BaseDamage0 = load[i].Damage[0];
-           balanceHolder.Weapons[i].BaseDamage1 = load[i].Damage[1];           
-           balanceHolder.Weapons[i].BaseHeadshotDamage0 = load[i].HeadDamage[0];
-           balanceHolder.Weapons[i].BaseHeadshotDamage1 = load[i].HeadDamage[1];
-           balanceHolder.Weapons[i].BaseAccuracy0 = load[i].Accuracy;
-           balanceHolder.Weapons[i].BaseReloadSpeed = load[i].ReloadSpeed;
-           balanceHolder.Weapons[i].BaseTotalAmmo = load[i].TotalAmmo;
+           balanceHolder.Weapons[i].BaseDamage0 = rows[i].Damage[0];
+           balanceHolder.Weapons[i].BaseDamage1 = rows[i].Damage[1];           
+           balanceHolder.Weapons[i].BaseHeadshotDamage0 = rows[i].HeadDamage[0];
+           balanceHolder.Weapons[i].BaseHeadshotDamage1 = rows[i].HeadDamage[1];
+           balanceHolder.Weapons[i].BaseAccuracy0 = rows[i].Accuracy;
+           balanceHolder.Weapons[i].BaseReloadSpeed = rows[i].ReloadSpeed;
+           balanceHolder.Weapons[i].BaseTotalAmmo = rows[i].TotalAmmo;
 
-           balanceHolder.Weapons[i].DamageUpgrade[0] = load[i].DamageUpgrade[0];
-           balanceHolder.Weapons[i].DamageUpgrade[1] = load[i].DamageUpgrade[1];
+           balanceHolder.Weapons[i].DamageUpgrade[0] = rows[i].DamageUpgrade[0];
+           balanceHolder.Weapons[i].DamageUpgrade[1] = rows[i].DamageUpgrade[1];
 
-           balanceHolder.Weapons[i].AccuracyUpgrade[0] = load[i].AccuracyUpgrade[0];
-           balanceHolder.Weapons[i].AccuracyUpgrade[1] = load[i].AccuracyUpgrade[1];
+           balanceHolder.Weapons[i].AccuracyUpgrade[0] = rows[i].AccuracyUpgrade[0];
+           balanceHolder.Weapons[i].AccuracyUpgrade[1] = rows[i].AccuracyUpgrade[1];
 
-           balanceHolder.Weapons[i].ReloadSpeedUpgrade[0] = load[i].ReloadSpeedUpgrade[0];
-           balanceHolder.Weapons[i].ReloadSpeedUpgrade[1] = load[i].ReloadSpeedUpgrade[1];
+           balanceHolder.Weapons[i].ReloadSpeedUpgrade[0] = rows[i].ReloadSpeedUpgrade[0];
+           balanceHolder.Weapons[i].ReloadSpeedUpgrade[1] = rows[i].ReloadSpeedUpgrade[1];
 
-           balanceHolder.Weapons[i].TotalAmmoUpgrade[0] = load[i].TotalAmmoUpgrade[0];
-           balanceHolder.Weapons[i].TotalAmmoUpgrade[1] = load[i].TotalAmmoUpgrade[1];
+           balanceHolder.Weapons[i].TotalAmmoUpgrade[0] = rows[i].TotalAmmoUpgrade[0];
+           balanceHolder.Weapons[i].TotalAmmoUpgrade[1] = rows[i].TotalAmmoUpgrade[1];
 
-           balanceHolder.Weapons[i].BaseCritMultiplier = load[i].CritMultiplier;
-           balanceHolder.Weapons[i].BaseCritChance = load[i].CritChance;
+           balanceHolder.Weapons[i].BaseCritMultiplier = rows[i].CritMultiplier;
+           balanceHolder.Weapons[i].BaseCritChance = rows[i].CritChance;
 
-           balanceHolder.Weapons[i].BaseAssistedReloadSpeed = load[i].AssistedReload;
-           balanceHolder.Weapons[i].BaseMagazineSize = load[i].MagazineSize;
+           balanceHolder.Weapons[i].BaseAssistedReloadSpeed = rows[i].AssistedReload;
+           balanceHolder.Weapons[i].BaseMagazineSize = rows[i].MagazineSize;
 
-           balanceHolder.Weapons[i].CritMultiplierUpgrade[0] = load[i].CritMultiplierUpgrade[0];
-           balanceHolder.Weapons[i].CritMultiplierUpgrade[1] = load[i].CritMultiplierUpgrade[1];
+           balanceHolder.Weapons[i].CritMultiplierUpgrade[0] = rows[i].CritMultiplierUpgrade[0];
+           balanceHolder.Weapons[i].CritMultiplierUpgrade[1] = rows[i].CritMultiplierUpgrade[1];
 
-           balanceHolder.Weapons[i].CritChanceUpgrade[0] = load[i].CritChanceUpgrade[0];
-           balanceHolder.Weapons[i].CritChanceUpgrade[1] = load[i].CritChanceUpgrade[1];
+           balanceHolder.Weapons[i].CritChanceUpgrade[0] = rows[i].CritChanceUpgrade[0];
+           balanceHolder.Weapons[i].CritChanceUpgrade[1] = rows[i].CritChanceUpgrade[1];
 
-           balanceHolder.Weapons[i].AssistedReloadSpeedUpgrade[0] = load[i].AssistedReloadUpgrade[0];
-           balanceHolder.Weapons[i].AssistedReloadSpeedUpgrade[1] = load[i].AssistedReloadUpgrade[1];
+           balanceHolder.Weapons[i].AssistedReloadSpeedUpgrade[0] = rows[i].AssistedReloadUpgrade[0];
+           balanceHolder.Weapons[i].AssistedReloadSpeedUpgrade[1] = rows[i].AssistedReloadUpgrade[1];
 
-           balanceHolder.Weapons[i].MagazineSizeUpgrade[0] = load[i].MagazineSizeUpgrade[0];
-           balanceHolder.Weapons[i].MagazineSizeUpgrade[1] = load[i].MagazineSizeUpgrade[1];
+           balanceHolder.Weapons[i].MagazineSizeUpgrade[0] = rows[i].MagazineSizeUpgrade[0];
+           balanceHolder.Weapons[i].MagazineSizeUpgrade[1] = rows[i].MagazineSizeUpgrade[1];
 
-           balanceHolder.Weapons[i].Recoil = load[i].Recoil;
-           balanceHolder.Weapons[i].RecoilCompensation = load[i].RecoilCompensation;
+           balanceHolder.Weapons[i].Recoil = rows[i].Recoil;
+           balanceHolder.Weapons[i].RecoilCompensation = rows[i].RecoilCompensation;
         }
 
         return true;
@@ -201,111 +201,111 @@ public class BalanceLoader : MonoBehaviour
                 
         Document doc = Document.Load(text);
         string version = doc.Rows[0].Cells[0].Text;
-        string currVersion = version.Split(' ')[0];
+        string sheetVersion = version.Split(' ')[0];
         string dataVersion = balanceHolder.BalanceDataVersion.Split(' ')[0];
 
         // Upgrade data only if version is newer
         // Data versions in format YYMMDD (eg 200618 - June 18, 2020)
-        if (string.Compare(dataVersion, currVersion) >= 0)
+        if (string.Compare(dataVersion, sheetVersion) >= 0)
         {
             print("Progression balance: Current version newer or up-to-date");
             return false;
         }
                 
-        balanceHolder.BalanceDataVersion = version + weaponDataSource;
+        balanceHolder.BalanceDataVersion = version + balanceDataSource;
 
         int levelCount = 40;
         balanceHolder.LevelXP = new float[levelCount];
         // Row 2 holds XP per level, with column 0 as the label and columns 1 to 40 as levels 1 to
         // 40. Every gain row below follows the same layout.
-        Row xp = doc.Rows[2];
+        Row row = doc.Rows[2];
         for(int i = 0; i < levelCount; i++)
         {
-            balanceHolder.LevelXP[i] = xp.Cells[i + 1].Convert<float>();
+            balanceHolder.LevelXP[i] = row.Cells[i + 1].Convert<float>();
         }
 
         // Earned Items Template
         levelCount = 40;
 
         balanceHolder.MissionXPGain = new float[levelCount];
-        xp = doc.Rows[4];
+        row = doc.Rows[4];
         for (int i = 0; i < levelCount; i++)
         {
-            balanceHolder.MissionXPGain[i] = xp.Cells[i + 1].Convert<float>();
+            balanceHolder.MissionXPGain[i] = row.Cells[i + 1].Convert<float>();
         }
 
         balanceHolder.LootCrateXPGain = new float[levelCount];
-        xp = doc.Rows[5];
+        row = doc.Rows[5];
         for (int i = 0; i < levelCount; i++)
         {
-            balanceHolder.LootCrateXPGain[i] = xp.Cells[i + 1].Convert<float>();
+            balanceHolder.LootCrateXPGain[i] = row.Cells[i + 1].Convert<float>();
         }
 
         balanceHolder.FreeCrateXPGain = new float[levelCount];
-        xp = doc.Rows[6];
+        row = doc.Rows[6];
         for (int i = 0; i < levelCount; i++)
         {
-            balanceHolder.FreeCrateXPGain[i] = xp.Cells[i + 1].Convert<float>();
+            balanceHolder.FreeCrateXPGain[i] = row.Cells[i + 1].Convert<float>();
         }
 
         balanceHolder.LocationUnderAttackXPGain = new float[levelCount];
-        xp = doc.Rows[7];
+        row = doc.Rows[7];
         for (int i = 0; i < levelCount; i++)
         {
-            balanceHolder.LocationUnderAttackXPGain[i] = xp.Cells[i + 1].Convert<float>();
+            balanceHolder.LocationUnderAttackXPGain[i] = row.Cells[i + 1].Convert<float>();
         }
 
         balanceHolder.OldLocationXPGain = new float[levelCount];
-        xp = doc.Rows[8];
+        row = doc.Rows[8];
         for (int i = 0; i < levelCount; i++)
         {
-            balanceHolder.OldLocationXPGain[i] = xp.Cells[i + 1].Convert<float>();
+            balanceHolder.OldLocationXPGain[i] = row.Cells[i + 1].Convert<float>();
         }
 
         // New Earned Items Template                
 
         balanceHolder.LootCrateHCGain = new int[levelCount];
-        xp = doc.Rows[10];
+        row = doc.Rows[10];
         for (int i = 0; i < levelCount; i++)
         {
             // Currency gains are rounded up, so 12.1 becomes 13, and a fractional cell never
             // yields 0 unless it is 0 or below.
-            balanceHolder.LootCrateHCGain[i] = Mathf.CeilToInt(xp.Cells[i + 1].Convert<float>());
+            balanceHolder.LootCrateHCGain[i] = Mathf.CeilToInt(row.Cells[i + 1].Convert<float>());
         }
 
         balanceHolder.FreeCrateHCGain = new int[levelCount];
-        xp = doc.Rows[11];
+        row = doc.Rows[11];
         for (int i = 0; i < levelCount; i++)
         {
-            balanceHolder.FreeCrateHCGain[i] = Mathf.CeilToInt(xp.Cells[i + 1].Convert<float>());
+            balanceHolder.FreeCrateHCGain[i] = Mathf.CeilToInt(row.Cells[i + 1].Convert<float>());
         }
 
         balanceHolder.MissionSCGain = new int[levelCount];
-        xp = doc.Rows[13];
+        row = doc.Rows[13];
         for (int i = 0; i < levelCount; i++)
         {
-            balanceHolder.MissionSCGain[i] = Mathf.CeilToInt(xp.Cells[i + 1].Convert<float>());
+            balanceHolder.MissionSCGain[i] = Mathf.CeilToInt(row.Cells[i + 1].Convert<float>());
         }
 
         balanceHolder.LootCrateSCGain = new int[levelCount];
-        xp = doc.Rows[14];
+        row = doc.Rows[14];
         for (int i = 0; i < levelCount; i++)
         {
-            balanceHolder.LootCrateSCGain[i] = Mathf.CeilToInt(xp.Cells[i + 1].Convert<float>());
+            balanceHolder.LootCrateSCGain[i] = Mathf.CeilToInt(row.Cells[i + 1].Convert<float>());
         }
 
         balanceHolder.FreeCrateSCGain = new int[levelCount];
-        xp = doc.Rows[15];
+        row = doc.Rows[15];
         for (int i = 0; i < levelCount; i++)
         {
-            balanceHolder.FreeCrateSCGain[i] = Mathf.CeilToInt(xp.Cells[i + 1].Convert<float>());
+            balanceHolder.FreeCrateSCGain[i] = Mathf.CeilToInt(row.Cells[i + 1].Convert<float>());
         }
 
         balanceHolder.LocationUnderAttackSCGain = new int[levelCount];
-        xp = doc.Rows[16];
+        row = doc.Rows[16];
         for (int i = 0; i < levelCount; i++)
         {
-            balanceHolder.LocationUnderAttackSCGain[i] = Mathf.CeilToInt(xp.Cells[i + 1].Convert<float>());
+            balanceHolder.LocationUnderAttackSCGain[i] = Mathf.CeilToInt(row.Cells[i + 1].Convert<float>());
         }
 
         // Weapon Upgrade Costs and XP Gain
@@ -316,10 +316,10 @@ public class BalanceLoader : MonoBehaviour
             balanceHolder.WeaponUpgradeCost[i].IntStat = new int[6];
             // Rows 19 to 38 give one row per weapon. Two leading columns are skipped, so the six
             // values are read from columns 2 to 7.
-            xp = doc.Rows[19 + i];
+            row = doc.Rows[19 + i];
             for (int j = 0; j < 6; j++)
             {
-                balanceHolder.WeaponUpgradeCost[i].IntStat[j] = Mathf.FloorToInt(xp.Cells[j + 1 + 1].Convert<float>());
+                balanceHolder.WeaponUpgradeCost[i].IntStat[j] = Mathf.FloorToInt(row.Cells[j + 1 + 1].Convert<float>());
             }
         }
 
@@ -330,18 +330,18 @@ public class BalanceLoader : MonoBehaviour
             balanceHolder.WeaponUpgradeXPGain[i].FloatStat = new float[6];
             // The same rows 19 to 38 are read again as floats. Cost is floored to int here, while
             // XP gain keeps the fraction.
-            xp = doc.Rows[19 + i];
+            row = doc.Rows[19 + i];
             for (int j = 0; j < 6; j++)
             {
-                balanceHolder.WeaponUpgradeXPGain[i].FloatStat[j] = xp.Cells[j + 1 + 1].Convert<float>();
+                balanceHolder.WeaponUpgradeXPGain[i].FloatStat[j] = row.Cells[j + 1 + 1].Convert<float>();
             }
         }
                 
         levelCount = 40;        
 
         balanceHolder.WeaponPurchaseCost = new int[20];
-        xp = doc.Rows[40];
-        int pi = 1;
+        row = doc.Rows[40];
+        int slot = 1;
         // Slot 0 is always free. Each positive cell among the 40 in row 40 fills the next slot
         // from 1 onward, and zero cells, which the sheet uses for skins, are skipped. At most 19
         // positive cells fit in the 20-slot array.
@@ -349,9 +349,9 @@ public class BalanceLoader : MonoBehaviour
         for (int i = 0; i < levelCount; i++)
         {
             // Check if weapon purchase cost is not 0, 0 div is skin purchase cost
-            if (xp.Cells[i + 1].Convert<float>() > 0)
+            if (row.Cells[i + 1].Convert<float>() > 0)
             {
-                balanceHolder.WeaponPurchaseCost[pi++] = Mathf.FloorToInt(xp.Cells[i + 1].Convert<float>());
+                balanceHolder.WeaponPurchaseCost[slot++] = Mathf.FloorToInt(row.Cells[i + 1].Convert<float>());
             }
         }
 
@@ -359,10 +359,10 @@ public class BalanceLoader : MonoBehaviour
         //StartingXP
         levelCount = 40;
         balanceHolder.StartingXP = new float[levelCount];
-        xp = doc.Rows[42];
+        row = doc.Rows[42];
         for (int i = 0; i < levelCount; i++)
         {
-            balanceHolder.StartingXP[i] = xp.Cells[i + 1].Convert<float>();
+            balanceHolder.StartingXP[i] = row.Cells[i + 1].Convert<float>();
         }
 
         //StartingHC
@@ -411,10 +411,10 @@ public class BalanceLoader : MonoBehaviour
             IAPTier tier = new IAPTier();
             tier.StartingLocation = doc.Rows[49 + i].Cells[2].Convert<int>();
             tier.Amount = new int[amountCount];
-            Row ccur = doc.Rows[49 + i];
+            Row tierRow = doc.Rows[49 + i];
             for (int j = 0; j < amountCount; j++)
             {
-                tier.Amount[j] = ccur.Cells[3 + j].Convert<int>();                
+                tier.Amount[j] = tierRow.Cells[3 + j].Convert<int>();                
             }
 
             tier.Value = new string[amountCount];
@@ -443,10 +443,10 @@ public class BalanceLoader : MonoBehaviour
             IAPTier tier = new IAPTier();
             tier.StartingLocation = doc.Rows[58 + i].Cells[2].Convert<int>();
             tier.Amount = new int[amountCount];
-            Row ccur = doc.Rows[58 + i];
+            Row tierRow = doc.Rows[58 + i];
             for (int j = 0; j < amountCount; j++)
             {
-                tier.Amount[j] = ccur.Cells[3 + j].Convert<int>();                
+                tier.Amount[j] = tierRow.Cells[3 + j].Convert<int>();                
             }
 
             tier.Value = new string[amountCount];
@@ -586,18 +586,18 @@ public class BalanceLoader : MonoBehaviour
 
         Document doc = Document.Load(text);
         string version = doc.Rows[0].Cells[0].Text;
-        string currVersion = version.Split(' ')[0];
+        string sheetVersion = version.Split(' ')[0];
         string dataVersion = balanceHolder.BalanceDataVersion.Split(' ')[0];
         
         // Upgrade data only if version is newer
         // Data versions in format YYMMDD (eg 200618 - June 18, 2020)
-        if (string.Compare(dataVersion, currVersion) >= 0)
+        if (string.Compare(dataVersion, sheetVersion) >= 0)
         {            
             print("Enemies balance: Current version newer or up-to-date");
             return false;
         }
                 
-        balanceHolder.BalanceDataVersion = version + weaponDataSource;
+        balanceHolder.BalanceDataVersion = version + balanceDataSource;
 
         #region Global Stats
         // Rows 1 and 2 give life and damage for 20 enemy stat entries in columns 1 to 20. Stats
