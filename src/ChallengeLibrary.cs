@@ -105,15 +105,15 @@ public class ChallengeLibrary : ScriptableObject
             {
                 // Weapon index is in [0, latestWeaponId); a latestWeaponId of 0 or less always
                 // yields 0.
-                int random = UnityEngine.Random.Range(0, latestWeaponId);
-                challengeIds[i] = 5 + random * 2;
-                latestWeaponChallengeIds.Add(random);
+                int weaponIndex = UnityEngine.Random.Range(0, latestWeaponId);
+                challengeIds[i] = 5 + weaponIndex * 2;
+                latestWeaponChallengeIds.Add(weaponIndex);
             }
             else if (challengeIds[i] == 6)
             {
-                int random = UnityEngine.Random.Range(0, latestWeaponId);
-                challengeIds[i] = 6 + random * 2;
-                latestWeaponChallengeIds.Add(random);
+                int weaponIndex = UnityEngine.Random.Range(0, latestWeaponId);
+                challengeIds[i] = 6 + weaponIndex * 2;
+                latestWeaponChallengeIds.Add(weaponIndex);
             }
             else
             {
@@ -122,8 +122,7 @@ public class ChallengeLibrary : ScriptableObject
             }
         }
 
-        object[] obj = new object[2] { challengeIds, latestWeaponChallengeIds };
-        return obj;
+        return new object[2] { challengeIds, latestWeaponChallengeIds };
     }
 
     /// <summary>
