@@ -26,8 +26,8 @@ public class InitScene : MonoBehaviour
 
 	//some additional variables
 	bool permissionDeniedDontAsk = false;
-	bool loggedToAnalytics0 = false;
-	bool loggedToAnalytics1 = false;
+	bool loggedOBBMessageShown = false;
+	bool loggedOBBContinueButton = false;
 	bool startedLoading = false;
 
 	//whether the build uses a split binary (OBB) or not
@@ -42,10 +42,9 @@ public class InitScene : MonoBehaviour
 		{
 
 			//first, we init the OBBDownloader which does all the process
-			var error = OBBDownloader.InitDownloader(this);
-			// InitDownloader returns true when the downloader is available, so this branch is the
-			// normal path. On false, an error window has already been shown.
-			if (error)
+			var isDownloaderAvailable = OBBDownloader.InitDownloader(this);
+			// On false, an error window has already been shown.
+			if (isDownloaderAvailable)
 			{
 
 				//second, we have to check for storage first
@@ -282,9 +281,9 @@ public class InitScene : MonoBehaviour
 	{
 
 		//check this once first
-		var can = AndroidPermissionsManager.IsPermissionGranted(InitScene.STORAGE_PERMISSION);
+		var isGranted = AndroidPermissionsManager.IsPermissionGranted(InitScene.STORAGE_PERMISSION);
 		// When the permission is already granted, the prompt screen is never shown.
-		if (can)
+		if (isGranted)
 		{
 
 			//initiate with loading
@@ -312,13 +311,13 @@ public class InitScene : MonoBehaviour
 
 				// The flag makes this event log at most once per scene instance, even if the
 				// prompt is shown again after a denial.
-				if (loggedToAnalytics0 == false)
+				if (loggedOBBMessageShown == false)
 				{
 
 					//notify our analytics of these events
 					FlurryWrapper.LogOBBMessageShown();
 					UnityAnalyticsWrapper.LogOBBMessageShown();
-					loggedToAnalytics0 = true;
+					loggedOBBMessageShown = true;
 				}
 			}
 		}
@@ -329,13 +328,13 @@ public class InitScene : MonoBehaviour
 	{
 
 		// Logged once, however many times the user presses continue.
-		if (loggedToAnalytics1 == false)
+		if (loggedOBBContinueButton == false)
 		{
 
 			//notify our analytics of these events
 			FlurryWrapper.LogOBBContinueButton();
 			UnityAnalyticsWrapper.LogOBBContinueButton();
-			loggedToAnalytics1 = true;
+			loggedOBBContinueButton = true;
 		}
 
 		// The three callbacks map to granted, denied with asking still allowed, and denied
