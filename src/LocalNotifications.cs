@@ -145,15 +145,13 @@ public class LocalNotifications : MonoBehaviour
 				// day.
 				if (Intervals[i].Hour >= 22)
 				{
-					TimeSpan Add = new TimeSpan(0, 32 - (Intervals[i].Hour + 1), 60 - Intervals[i].Minute, 0);
-					Intervals[i] += Add;
+					Intervals[i] += new TimeSpan(0, 32 - (Intervals[i].Hour + 1), 60 - Intervals[i].Minute, 0);
 				}
 				else if (Intervals[i].Hour < 8)
 				{
 					// Example: 03:15 adds 8-4=4 hours and 60-15=45 minutes, giving 08:00 the same
 					// day.
-					TimeSpan Add = new TimeSpan(0, 8 - (Intervals[i].Hour + 1), 60 - Intervals[i].Minute, 0);
-					Intervals[i] += Add;
+					Intervals[i] += new TimeSpan(0, 8 - (Intervals[i].Hour + 1), 60 - Intervals[i].Minute, 0);
 				}
 			}
 
@@ -172,13 +170,11 @@ public class LocalNotifications : MonoBehaviour
 
 		if (daily.Hour >= 22)
 		{
-			TimeSpan Add = new TimeSpan(0, 32 - (daily.Hour + 1), 60 - daily.Minute, 0);
-			daily += Add;
+			daily += new TimeSpan(0, 32 - (daily.Hour + 1), 60 - daily.Minute, 0);
 		}
 		else if (daily.Hour < 8)
 		{
-			TimeSpan Add = new TimeSpan(0, 8 - (daily.Hour + 1), 60 - daily.Minute, 0);
-			daily += Add;
+			daily += new TimeSpan(0, 8 - (daily.Hour + 1), 60 - daily.Minute, 0);
 		}
 
 		if ((daily - DateTime.Now).TotalSeconds > 0)
@@ -203,13 +199,11 @@ public class LocalNotifications : MonoBehaviour
 
 			if (daily1day.Hour >= 22)
 			{
-				TimeSpan Add = new TimeSpan(0, 32 - (daily1day.Hour + 1), 60 - daily1day.Minute, 0);
-				daily1day += Add;
+				daily1day += new TimeSpan(0, 32 - (daily1day.Hour + 1), 60 - daily1day.Minute, 0);
 			}
 			else if (daily1day.Hour < 8)
 			{
-				TimeSpan Add = new TimeSpan(0, 8 - (daily1day.Hour + 1), 60 - daily1day.Minute, 0);
-				daily1day += Add;
+				daily1day += new TimeSpan(0, 8 - (daily1day.Hour + 1), 60 - daily1day.Minute, 0);
 			}
 
 			// make sure time not pass
@@ -232,13 +226,11 @@ public class LocalNotifications : MonoBehaviour
 
 			if (daily1day.Hour >= 22)
 			{
-				TimeSpan Add = new TimeSpan(0, 32 - (daily1day.Hour + 1), 60 - daily1day.Minute, 0);
-				daily1day += Add;
+				daily1day += new TimeSpan(0, 32 - (daily1day.Hour + 1), 60 - daily1day.Minute, 0);
 			}
 			else if (daily1day.Hour < 8)
 			{
-				TimeSpan Add = new TimeSpan(0, 8 - (daily1day.Hour + 1), 60 - daily1day.Minute, 0);
-				daily1day += Add;
+				daily1day += new TimeSpan(0, 8 - (daily1day.Hour + 1), 60 - daily1day.Minute, 0);
 			}
 
 			// make sure time not pass
@@ -262,7 +254,7 @@ public class LocalNotifications : MonoBehaviour
 
 		DateTime[] Intervals = new DateTime[4];
 
-		TimeSpan OffsetMatrix = TimeSpan.Zero;
+		TimeSpan offset = TimeSpan.Zero;
 
 		// Each call starts at the current debug step, so only that reminder and the ones after it
 		// are scheduled.
@@ -274,13 +266,11 @@ public class LocalNotifications : MonoBehaviour
 			{
 				if (Intervals[i].Hour >= 22)
 				{
-					TimeSpan Add = new TimeSpan(0, 32 - (Intervals[i].Hour + 1), 60 - Intervals[i].Minute, 0);
-					Intervals[i] += Add;
+					Intervals[i] += new TimeSpan(0, 32 - (Intervals[i].Hour + 1), 60 - Intervals[i].Minute, 0);
 				}
 				else if (Intervals[i].Hour < 8)
 				{
-					TimeSpan Add = new TimeSpan(0, 8 - (Intervals[i].Hour + 1), 60 - Intervals[i].Minute, 0);
-					Intervals[i] += Add;
+					Intervals[i] += new TimeSpan(0, 8 - (Intervals[i].Hour + 1), 60 - Intervals[i].Minute, 0);
 				}
 
 
@@ -291,10 +281,10 @@ public class LocalNotifications : MonoBehaviour
 
 					// The offset pulls the reminder for this step to about one minute from now,
 					// and later reminders keep their spacing behind it; step 0 applies no offset.
-					OffsetMatrix = new TimeSpan(TempOffset.Days, TempOffset.Hours, TempOffset.Minutes - 1, 0) - (DateTime.Now - FreeCrateTime);
+					offset = new TimeSpan(TempOffset.Days, TempOffset.Hours, TempOffset.Minutes - 1, 0) - (DateTime.Now - FreeCrateTime);
 				}
 
-				Intervals[i] -= OffsetMatrix;
+				Intervals[i] -= offset;
 			}
 
 			//don't schedule if negative, which would happen if the player fast-forwarded, claimed the crate yet it didnt get reset properly
@@ -310,13 +300,11 @@ public class LocalNotifications : MonoBehaviour
 
 		if (daily.Hour >= 22)
 		{
-			TimeSpan Add = new TimeSpan(0, 32 - (daily.Hour + 1), 60 - daily.Minute, 0);
-			daily += Add;
+			daily += new TimeSpan(0, 32 - (daily.Hour + 1), 60 - daily.Minute, 0);
 		}
 		else if (daily.Hour < 8)
 		{
-			TimeSpan Add = new TimeSpan(0, 8 - (daily.Hour + 1), 60 - daily.Minute, 0);
-			daily += Add;
+			daily += new TimeSpan(0, 8 - (daily.Hour + 1), 60 - daily.Minute, 0);
 		}
 
 		if ((daily - DateTime.Now).TotalSeconds > 0)
