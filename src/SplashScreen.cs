@@ -99,10 +99,8 @@ public class SplashScreen : UIScreen
         Player.Instance.Save();
         // A first run always starts in area 0, scene variant 0, and loads the 2D area scene.
         Player.Instance.SelectedAreaId = 0;
-        int selectedAreaId = Player.Instance.SelectedAreaId;
-        int lastSceneVariant = 0;
-        Player.Instance.LastSceneVariant = lastSceneVariant;
-        Player.Instance.LastAreaId = selectedAreaId;
+        Player.Instance.LastSceneVariant = 0;
+        Player.Instance.LastAreaId = Player.Instance.SelectedAreaId;
         AudioManager.Instance.PlayClickSound(-1);
         if (AdManager.Instance.ForceInterstitials)
         {
