@@ -515,12 +515,12 @@ public class ArmoryContent : UIScreenContent
 		NextWeaponButton.interactable = false;
 		// Visible weapon count is the player's cap, or the model count when uncapped (cap below
 		// 0). The early-progress override beats both.
-		int num = ((Player.Instance.CappedWeaponCount < 0) ? WeaponModel.childCount : Player.Instance.CappedWeaponCount);
+		int itemCount = ((Player.Instance.CappedWeaponCount < 0) ? WeaponModel.childCount : Player.Instance.CappedWeaponCount);
 		if (itemCountOverride >= 0)
 		{
-			num = itemCountOverride;
+			itemCount = itemCountOverride;
 		}
-		if (curWeaponId + 1 < num)
+		if (curWeaponId + 1 < itemCount)
 		{
 			NextWeaponButton.interactable = true;
 		}
@@ -531,36 +531,35 @@ public class ArmoryContent : UIScreenContent
 		}
 		EquipCurWeaponImage.sprite = WeaponLibrary[curWeaponId].Portrait;
 		EquipCurWeaponImage.SetNativeSize();
-		// flag is the weapon's levelled state; num2 to num5 are the four stat upgrade counts.
-		bool flag = Player.Instance.CheckWeaponLevel(curWeaponId);
-		int num2 = Player.Instance.CheckWeaponUpgrade(curWeaponId, 0);
-		int num3 = Player.Instance.CheckWeaponUpgrade(curWeaponId, 1);
-		int num4 = Player.Instance.CheckWeaponUpgrade(curWeaponId, 2);
-		int num5 = Player.Instance.CheckWeaponUpgrade(curWeaponId, 3);
-		int num6 = num2 + num3 + num4 + num5;
+		bool levelled = Player.Instance.CheckWeaponLevel(curWeaponId);
+		int stat0Upgrades = Player.Instance.CheckWeaponUpgrade(curWeaponId, 0);
+		int stat1Upgrades = Player.Instance.CheckWeaponUpgrade(curWeaponId, 1);
+		int stat2Upgrades = Player.Instance.CheckWeaponUpgrade(curWeaponId, 2);
+		int stat3Upgrades = Player.Instance.CheckWeaponUpgrade(curWeaponId, 3);
+		int upgradeSum = stat0Upgrades + stat1Upgrades + stat2Upgrades + stat3Upgrades;
 		// Star fill shows upgrade progress across all four stats, each counting toward a total of
 		// 20. For example, counts 3, 5, 2 and 0 sum to 10, giving a fill of 0.5. A levelled weapon
 		// always shows a full star instead.
-		float num7 = (float)num6 / 20f;
-		if (flag)
+		float starFill = upgradeSum / 20f;
+		if (levelled)
 		{
 			WeaponStarFill.fillAmount = 1f;
 		}
 		else
 		{
-			WeaponStarFill.fillAmount = num7;
+			WeaponStarFill.fillAmount = starFill;
 		}
-		WeaponStars2.SetValues(flag ? 1 : 0);
+		WeaponStars2.SetValues(levelled ? 1 : 0);
 		WeaponLibraryItem weaponLibraryItem = WeaponLibrary[curWeaponId];
 		WeaponName.text = weaponLibraryItem.Name;
-		stat0Value = WeaponLibrary.CalculateVisStat(curWeaponId, 0, num2, flag);
-		stat1Value = WeaponLibrary.CalculateVisStat(curWeaponId, 1, num3, flag);
-		stat2Value = WeaponLibrary.CalculateVisStat(curWeaponId, 2, num4, flag);
-		stat3Value = WeaponLibrary.CalculateVisStat(curWeaponId, 3, num5, flag);
-		stat0UpgradeValue = WeaponLibrary.NextUpgradeValue(curWeaponId, 0, num2, flag);
-		stat1UpgradeValue = WeaponLibrary.NextUpgradeValue(curWeaponId, 1, num3, flag);
-		stat2UpgradeValue = WeaponLibrary.NextUpgradeValue(curWeaponId, 2, num4, flag);
-		stat3UpgradeValue = WeaponLibrary.NextUpgradeValue(curWeaponId, 3, num5, flag);
+		stat0Value = WeaponLibrary.CalculateVisStat(curWeaponId, 0, stat0Upgrades, levelled);
+		stat1Value = WeaponLibrary.CalculateVisStat(curWeaponId, 1, stat1Upgrades, levelled);
+		stat2Value = WeaponLibrary.CalculateVisStat(curWeaponId, 2, stat2Upgrades, levelled);
+		stat3Value = WeaponLibrary.CalculateVisStat(curWeaponId, 3, stat3Upgrades, levelled);
+		stat0UpgradeValue = WeaponLibrary.NextUpgradeValue(curWeaponId, 0, stat0Upgrades, levelled);
+		stat1UpgradeValue = WeaponLibrary.NextUpgradeValue(curWeaponId, 1, stat1Upgrades, levelled);
+		stat2UpgradeValue = WeaponLibrary.NextUpgradeValue(curWeaponId, 2, stat2Upgrades, levelled);
+		stat3UpgradeValue = WeaponLibrary.NextUpgradeValue(curWeaponId, 3, stat3Upgrades, levelled);
 
 		UpgradeValue0.text = stat0Value.ToString("0.#");
 		UpgradeValue1.text = stat1Value.ToString("0.#");
@@ -594,56 +593,56 @@ public class ArmoryContent : UIScreenContent
 		}
 		if (instant)
 		{
-			UpgradeBar0.SetValues(num2, flag ? 1 : 0);
-			UpgradeBar1.SetValues(num3, flag ? 1 : 0);
-			UpgradeBar2.SetValues(num4, flag ? 1 : 0);
-			UpgradeBar3.SetValues(num5, flag ? 1 : 0);
+			UpgradeBar0.SetValues(stat0Upgrades, levelled ? 1 : 0);
+			UpgradeBar1.SetValues(stat1Upgrades, levelled ? 1 : 0);
+			UpgradeBar2.SetValues(stat2Upgrades, levelled ? 1 : 0);
+			UpgradeBar3.SetValues(stat3Upgrades, levelled ? 1 : 0);
 		}
 		else
 		{
 			// Bar target is (upgrade count + 1 if levelled) / 6, so five upgrades plus the level
 			// fill the bar. For example, 4 upgrades on an unlevelled weapon gives 4/6 ≈ 0.67. This
 			// must stay consistent with what StatBar.SetValues draws on the instant path.
-			float num8 = (float)(num2 + (flag ? 1 : 0)) / 6f;
-			float num9 = (float)(num3 + (flag ? 1 : 0)) / 6f;
-			float num10 = (float)(num4 + (flag ? 1 : 0)) / 6f;
-			float num11 = (float)(num5 + (flag ? 1 : 0)) / 6f;
+			float bar0Target = (stat0Upgrades + (levelled ? 1 : 0)) / 6f;
+			float bar1Target = (stat1Upgrades + (levelled ? 1 : 0)) / 6f;
+			float bar2Target = (stat2Upgrades + (levelled ? 1 : 0)) / 6f;
+			float bar3Target = (stat3Upgrades + (levelled ? 1 : 0)) / 6f;
 			DOTween.To(() => UpgradeBar0.Percent, delegate(float x)
 			{
 				UpgradeBar0.Percent = x;
-			}, num8, 0.25f).SetEase(Ease.Linear).OnUpdate(UpgradeBar0.Refresh);
+			}, bar0Target, 0.25f).SetEase(Ease.Linear).OnUpdate(UpgradeBar0.Refresh);
 			DOTween.To(() => UpgradeBar1.Percent, delegate(float x)
 			{
 				UpgradeBar1.Percent = x;
-			}, num9, 0.25f).SetEase(Ease.Linear).OnUpdate(UpgradeBar1.Refresh);
+			}, bar1Target, 0.25f).SetEase(Ease.Linear).OnUpdate(UpgradeBar1.Refresh);
 			DOTween.To(() => UpgradeBar2.Percent, delegate(float x)
 			{
 				UpgradeBar2.Percent = x;
-			}, num10, 0.25f).SetEase(Ease.Linear).OnUpdate(UpgradeBar2.Refresh);
+			}, bar2Target, 0.25f).SetEase(Ease.Linear).OnUpdate(UpgradeBar2.Refresh);
 			DOTween.To(() => UpgradeBar3.Percent, delegate(float x)
 			{
 				UpgradeBar3.Percent = x;
-			}, num11, 0.25f).SetEase(Ease.Linear).OnUpdate(UpgradeBar3.Refresh);
+			}, bar3Target, 0.25f).SetEase(Ease.Linear).OnUpdate(UpgradeBar3.Refresh);
 		}
 		// A negative first entry in MagazineSizeUpgrade marks the fourth stat as having no perk,
 		// so its perk bar stays empty.
-		bool flag2 = weaponLibraryItem.MagazineSizeUpgrade[0] >= 0;
-		UpgradePerk0.RegularColor = (flag ? ColorPresets.Instance.Yellow : ColorPresets.Instance.Paper);
-		UpgradePerk1.RegularColor = (flag ? ColorPresets.Instance.Yellow : ColorPresets.Instance.Paper);
-		UpgradePerk2.RegularColor = (flag ? ColorPresets.Instance.Yellow : ColorPresets.Instance.Paper);
-		UpgradePerk3.RegularColor = (flag ? ColorPresets.Instance.Yellow : ColorPresets.Instance.Paper);
+		bool magSizeUpgradable = weaponLibraryItem.MagazineSizeUpgrade[0] >= 0;
+		UpgradePerk0.RegularColor = (levelled ? ColorPresets.Instance.Yellow : ColorPresets.Instance.Paper);
+		UpgradePerk1.RegularColor = (levelled ? ColorPresets.Instance.Yellow : ColorPresets.Instance.Paper);
+		UpgradePerk2.RegularColor = (levelled ? ColorPresets.Instance.Yellow : ColorPresets.Instance.Paper);
+		UpgradePerk3.RegularColor = (levelled ? ColorPresets.Instance.Yellow : ColorPresets.Instance.Paper);
 		// The perk bar holds up to two marks: one for a full stat (count 5) and one for a levelled
 		// weapon.
-		UpgradePerk0.SetValues((flag ? 1 : 0) + ((num2 >= 5) ? 1 : 0));
-		UpgradePerk1.SetValues((flag ? 1 : 0) + ((num3 >= 5) ? 1 : 0));
-		UpgradePerk2.SetValues((flag ? 1 : 0) + ((num4 >= 5) ? 1 : 0));
-		UpgradePerk3.SetValues((flag2 ? ((flag ? 1 : 0) + ((num5 >= 5) ? 1 : 0)) : 0));
+		UpgradePerk0.SetValues((levelled ? 1 : 0) + ((stat0Upgrades >= 5) ? 1 : 0));
+		UpgradePerk1.SetValues((levelled ? 1 : 0) + ((stat1Upgrades >= 5) ? 1 : 0));
+		UpgradePerk2.SetValues((levelled ? 1 : 0) + ((stat2Upgrades >= 5) ? 1 : 0));
+		UpgradePerk3.SetValues((magSizeUpgradable ? ((levelled ? 1 : 0) + ((stat3Upgrades >= 5) ? 1 : 0)) : 0));
 		// Maxed needs every stat count to be a positive multiple of 5. For counts in 0..5 that
 		// means all four are exactly 5. A single zero count keeps the weapon unmaxed.
-		curWeaponMaxed = num2 > 0 && num2 % 5 == 0 && num3 > 0 && num3 % 5 == 0 && num4 > 0 && num4 % 5 == 0 && num5 > 0 && num5 % 5 == 0;
+		curWeaponMaxed = stat0Upgrades > 0 && stat0Upgrades % 5 == 0 && stat1Upgrades > 0 && stat1Upgrades % 5 == 0 && stat2Upgrades > 0 && stat2Upgrades % 5 == 0 && stat3Upgrades > 0 && stat3Upgrades % 5 == 0;
 		// Level-up is offered only once, while the weapon is maxed and not yet levelled. After
 		// levelling, the upgrade panel returns with the "Upgraded" label.
-		levelUpAvailable = curWeaponMaxed && !flag;
+		levelUpAvailable = curWeaponMaxed && !levelled;
 		if (levelUpAvailable)
 		{
 			UpgradeButtonsCanvasGroup.alpha = 0f;
@@ -663,13 +662,12 @@ public class ArmoryContent : UIScreenContent
 		int softCurrency = Player.Instance.SoftCurrency;
 		int hardCurrency = Player.Instance.HardCurrency;
 		int premiumCurrency = Player.Instance.PremiumCurrency;
-		int weapon2 = Player.Instance.CheckWeapon(curWeaponId);
-		int num12 = ProgressionBalance.WeaponUnlockLocations[curWeaponId];
-		// flag3 means the unlock area is reached. flag4 means the weapon lies beyond the player's
-		// weapon cap, so it is shown as coming soon.
-		bool flag3 = Player.Instance.ReachedAreaId >= num12;
-		bool flag4 = Player.Instance.CappedWeaponCount >= 0 && curWeaponId >= Player.Instance.CappedWeaponCount;
-		int num13 = ProgressionBalance.WeaponPurchaseCost[curWeaponId];
+		int owned = Player.Instance.CheckWeapon(curWeaponId);
+		int unlockLocation = ProgressionBalance.WeaponUnlockLocations[curWeaponId];
+		// A weapon beyond the player's weapon cap is shown as coming soon.
+		bool unlockReached = Player.Instance.ReachedAreaId >= unlockLocation;
+		bool comingSoon = Player.Instance.CappedWeaponCount >= 0 && curWeaponId >= Player.Instance.CappedWeaponCount;
+		int purchaseCost = ProgressionBalance.WeaponPurchaseCost[curWeaponId];
 		if (upgrading)
 		{
 			BuyBtnGroup.gameObject.SetActive(false);
@@ -681,7 +679,7 @@ public class ArmoryContent : UIScreenContent
 			EquipBtn.gameObject.SetActive(false);
 			BackBtn.gameObject.SetActive(true);
 		}
-		else if (weapon2 > 0)
+		else if (owned > 0)
 		{
 			BuyBtnGroup.gameObject.SetActive(false);
 			BuyHCBtn.gameObject.SetActive(false);
@@ -720,25 +718,25 @@ public class ArmoryContent : UIScreenContent
 		}
 		else
 		{
-			// flag5 controls whether the buy or locked buttons are visible at all. It needs
-			// tutorial entry 3 started, or the purchase tutorial currently showing.
-			bool flag5 = false;
-			int num14 = Player.Instance.TutorialProgress[3];
-			if (num14 > 0 || (num14 <= 0 && TutorialSystem.Instance.TutorialShown && TutorialSystem.Instance.CurTutorial == TutorialSystem.TutorialType.WeaponPurchase))
+			// The buy or locked buttons need tutorial entry 3 started, or the purchase tutorial
+			// currently showing.
+			bool showBuyControls = false;
+			int purchaseTutorialProgress = Player.Instance.TutorialProgress[3];
+			if (purchaseTutorialProgress > 0 || (purchaseTutorialProgress <= 0 && TutorialSystem.Instance.TutorialShown && TutorialSystem.Instance.CurTutorial == TutorialSystem.TutorialType.WeaponPurchase))
 			{
-				flag5 = true;
+				showBuyControls = true;
 			}
 			// Until the tab tutorial reaches state 2, only the first two weapons show buy
 			// controls.
 			if (Player.Instance.TutorialTabState < 2 && curWeaponId > 1)
 			{
-				flag5 = false;
+				showBuyControls = false;
 			}
-			if (flag3 && !flag4)
+			if (unlockReached && !comingSoon)
 			{
-				BuyBtnGroup.gameObject.SetActive(flag5);
-				BuyHCBtn.gameObject.SetActive(flag5);
-				BuyPCBtn.gameObject.SetActive(flag5);
+				BuyBtnGroup.gameObject.SetActive(showBuyControls);
+				BuyHCBtn.gameObject.SetActive(showBuyControls);
+				BuyPCBtn.gameObject.SetActive(showBuyControls);
 				BuyLockedBtn.gameObject.SetActive(false);
 				UpgradeBtn.gameObject.SetActive(false);
 				LevelUpBtn.gameObject.SetActive(false);
@@ -753,8 +751,8 @@ public class ArmoryContent : UIScreenContent
 				if (isNextWeapon)
 				{
 					BuyHCBtnCanvasGroup.alpha = alphaEnabled;
-					BuyHCCostLabel.text = "Buy <sprite=\"Icons\" name=\"Currency_Hard\"> " + num13;
-					if (hardCurrency >= num13)
+					BuyHCCostLabel.text = "Buy <sprite=\"Icons\" name=\"Currency_Hard\"> " + purchaseCost;
+					if (hardCurrency >= purchaseCost)
 					{
 						BuyHCCostLabel.color = colorEnabled;
 					}
@@ -764,8 +762,8 @@ public class ArmoryContent : UIScreenContent
 					}
 					UsefulStuff.SetLeftTopRightBottom(BuyHCCostLabel.rectTransform, 0f, 0f, 0f, 0f);
 					BuyHCUnlockPreviousFirstLabel.SetActive(false);
-					BuyPCCostLabel.text = "Buy <sprite=\"Icons\" name=\"Currency_Premium\"> " + num13;
-					if (premiumCurrency >= num13)
+					BuyPCCostLabel.text = "Buy <sprite=\"Icons\" name=\"Currency_Premium\"> " + purchaseCost;
+					if (premiumCurrency >= purchaseCost)
 					{
 						BuyPCCostLabel.color = colorEnabled;
 					}
@@ -778,8 +776,8 @@ public class ArmoryContent : UIScreenContent
 				{
 					BuyHCBtn.interactable = false;
 					BuyHCBtnCanvasGroup.alpha = alphaDisabled;
-					BuyHCCostLabel.text = "Buy <sprite=\"Icons\" name=\"Currency_Hard\"> " + num13;
-					if (hardCurrency >= num13)
+					BuyHCCostLabel.text = "Buy <sprite=\"Icons\" name=\"Currency_Hard\"> " + purchaseCost;
+					if (hardCurrency >= purchaseCost)
 					{
 						BuyHCCostLabel.color = colorEnabled;
 					}
@@ -789,8 +787,8 @@ public class ArmoryContent : UIScreenContent
 					}
 					UsefulStuff.SetLeftTopRightBottom(BuyHCCostLabel.rectTransform, 0f, 5f, 0f, 25f);
 					BuyHCUnlockPreviousFirstLabel.SetActive(true);
-					BuyPCCostLabel.text = "Buy <sprite=\"Icons\" name=\"Currency_Premium\"> " + num13;
-					if (premiumCurrency >= num13)
+					BuyPCCostLabel.text = "Buy <sprite=\"Icons\" name=\"Currency_Premium\"> " + purchaseCost;
+					if (premiumCurrency >= purchaseCost)
 					{
 						BuyPCCostLabel.color = colorEnabled;
 					}
@@ -805,19 +803,19 @@ public class ArmoryContent : UIScreenContent
 				BuyBtnGroup.SetActive(false);
 				BuyHCBtn.gameObject.SetActive(false);
 				BuyPCBtn.gameObject.SetActive(false);
-				BuyLockedBtn.gameObject.SetActive(flag5);
+				BuyLockedBtn.gameObject.SetActive(showBuyControls);
 				UpgradeBtn.gameObject.SetActive(false);
 				LevelUpBtn.gameObject.SetActive(false);
 				EquipBtn.gameObject.SetActive(false);
 				BackBtn.gameObject.SetActive(false);
-				if (flag4)
+				if (comingSoon)
 				{
 					BuyLockedLabel.text = "<size=65%><sprite=\"Icons\" name=\"Map_LocationLocked\" tint=1></size> <size=75%>Coming soon...</size>";
 				}
 				else
 				{
 					// Unlock locations are stored zero-based; the label shows them one-based.
-					BuyLockedLabel.text = "<size=65%><sprite=\"Icons\" name=\"Map_LocationLocked\" tint=1></size> <size=75%>Reach location " + (num12 + 1) + "</size>";
+					BuyLockedLabel.text = "<size=65%><sprite=\"Icons\" name=\"Map_LocationLocked\" tint=1></size> <size=75%>Reach location " + (unlockLocation + 1) + "</size>";
 				}
 			}
 		}
@@ -829,21 +827,17 @@ public class ArmoryContent : UIScreenContent
 		{
 			LevelUpCostLabel.color = colorDisabled;
 		}
-		int num15 = num2;
-		int num16 = num3;
-		int num17 = num4;
-		int num18 = num5;
 		// The cost table is indexed by the stat's current upgrade count, so the price shown is for
 		// the next step. Entry 5 is also read as the level-up cost. A stat at count 5 therefore
 		// picks up that value here, which is why its label says "FULL" instead of a price.
-		upgradeCost0 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[curWeaponId].IntStat[num15]);
-		upgradeCost1 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[curWeaponId].IntStat[num16]);
-		upgradeCost2 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[curWeaponId].IntStat[num17]);
-		upgradeCost3 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[curWeaponId].IntStat[num18]);
-		UpgradeCost0.text = ((num2 < 5) ? ("<sprite=\"Icons\" name=\"Currency_Soft\"> " + upgradeCost0) : "FULL");
-		UpgradeCost1.text = ((num3 < 5) ? ("<sprite=\"Icons\" name=\"Currency_Soft\"> " + upgradeCost1) : "FULL");
-		UpgradeCost2.text = ((num4 < 5) ? ("<sprite=\"Icons\" name=\"Currency_Soft\"> " + upgradeCost2) : "FULL");
-		UpgradeCost3.text = ((num5 < 5) ? ("<sprite=\"Icons\" name=\"Currency_Soft\"> " + upgradeCost3) : "FULL");
+		upgradeCost0 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[curWeaponId].IntStat[stat0Upgrades]);
+		upgradeCost1 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[curWeaponId].IntStat[stat1Upgrades]);
+		upgradeCost2 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[curWeaponId].IntStat[stat2Upgrades]);
+		upgradeCost3 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[curWeaponId].IntStat[stat3Upgrades]);
+		UpgradeCost0.text = ((stat0Upgrades < 5) ? ("<sprite=\"Icons\" name=\"Currency_Soft\"> " + upgradeCost0) : "FULL");
+		UpgradeCost1.text = ((stat1Upgrades < 5) ? ("<sprite=\"Icons\" name=\"Currency_Soft\"> " + upgradeCost1) : "FULL");
+		UpgradeCost2.text = ((stat2Upgrades < 5) ? ("<sprite=\"Icons\" name=\"Currency_Soft\"> " + upgradeCost2) : "FULL");
+		UpgradeCost3.text = ((stat3Upgrades < 5) ? ("<sprite=\"Icons\" name=\"Currency_Soft\"> " + upgradeCost3) : "FULL");
 		UpgradeCost0.color = colorEnabled;
 		UpgradeCost1.color = colorEnabled;
 		UpgradeCost2.color = colorEnabled;
@@ -858,28 +852,28 @@ public class ArmoryContent : UIScreenContent
 		upgradeButton3CanvasGroup.alpha = alphaEnabled;
 		// A stat at 5 keeps the enabled colour because its label reads "FULL" rather than a price
 		// it cannot afford.
-		if (num2 == 5)
+		if (stat0Upgrades == 5)
 		{
 		}
 		else if (softCurrency < upgradeCost0)
 		{
 			UpgradeCost0.color = colorDisabled;
 		}
-		if (num3 == 5)
+		if (stat1Upgrades == 5)
 		{
 		}
 		else if (softCurrency < upgradeCost1)
 		{
 			UpgradeCost1.color = colorDisabled;
 		}
-		if (num4 == 5)
+		if (stat2Upgrades == 5)
 		{
 		}
 		else if (softCurrency < upgradeCost2)
 		{
 			UpgradeCost2.color = colorDisabled;
 		}
-		if (num5 == 5)
+		if (stat3Upgrades == 5)
 		{
 		}
 		else if (softCurrency < upgradeCost3)
@@ -904,7 +898,7 @@ public class ArmoryContent : UIScreenContent
 		// purchaseNotificationDirection records the running fade: 1 means fading in, -1 fading
 		// out, 0 idle. The check avoids killing and restarting a fade that already heads the same
 		// way. Each completion resets it to 0.
-		if (weapon2 > 0 || hardCurrency < num13 || flag4 || !flag3)
+		if (owned > 0 || hardCurrency < purchaseCost || comingSoon || !unlockReached)
 		{
 			if (purchaseNotificationDirection > -1)
 			{
@@ -919,7 +913,7 @@ public class ArmoryContent : UIScreenContent
 				});
 			}
 		}
-		else if (weapon2 <= 0 && hardCurrency >= num13 && purchaseNotificationDirection < 1)
+		else if (owned <= 0 && hardCurrency >= purchaseCost && purchaseNotificationDirection < 1)
 		{
 			if (purchaseNotificationTween != null)
 			{
@@ -934,11 +928,11 @@ public class ArmoryContent : UIScreenContent
 		}
 		// An upgrade counts as affordable only below 5 and with enough soft currency. When
 		// level-up is offered, only the level-up cost decides the badge.
-		bool flag6 = num2 < 5 && softCurrency >= upgradeCost0;
-		bool flag7 = num3 < 5 && softCurrency >= upgradeCost1;
-		bool flag8 = num4 < 5 && softCurrency >= upgradeCost2;
-		bool flag9 = num5 < 5 && softCurrency >= upgradeCost3;
-		if (!levelUpAvailable && (flag6 || flag7 || flag8 || flag9) || (levelUpAvailable && softCurrency >= levelUpCost))
+		bool stat0Affordable = stat0Upgrades < 5 && softCurrency >= upgradeCost0;
+		bool stat1Affordable = stat1Upgrades < 5 && softCurrency >= upgradeCost1;
+		bool stat2Affordable = stat2Upgrades < 5 && softCurrency >= upgradeCost2;
+		bool stat3Affordable = stat3Upgrades < 5 && softCurrency >= upgradeCost3;
+		if (!levelUpAvailable && (stat0Affordable || stat1Affordable || stat2Affordable || stat3Affordable) || (levelUpAvailable && softCurrency >= levelUpCost))
 		{
 			// The fade restarts only when the state flips or the badge is fully hidden, so a
 			// repeated Refresh does not restart a running tween.
