@@ -994,8 +994,8 @@ public class ArmoryContent : UIScreenContent
 		// a new affordable weapon searched for, on a later call.
 		if (purchaseNotificationId >= 0)
 		{
-			int num = ProgressionBalance.WeaponPurchaseCost[purchaseNotificationId];
-			if (num > hardCurrency)
+			int purchaseCost = ProgressionBalance.WeaponPurchaseCost[purchaseNotificationId];
+			if (purchaseCost > hardCurrency)
 			{
 				purchaseNotificationId = -1;
 				if (Player.Instance.Notifications[1] == 3)
@@ -1010,14 +1010,14 @@ public class ArmoryContent : UIScreenContent
 		}
 		else
 		{
-			int num2 = WeaponLibrary.Weapons.Length;
+			int weaponCount = WeaponLibrary.Weapons.Length;
 			// Picks the lowest-index weapon that is unowned and affordable with hard currency,
 			// then stops. This works only while WeaponPurchaseCost has at least as many entries as
 			// WeaponLibrary.Weapons.
-			for (int i = 0; i < num2; i++)
+			for (int i = 0; i < weaponCount; i++)
 			{
-				int num3 = ProgressionBalance.WeaponPurchaseCost[i];
-				if (num3 <= hardCurrency && Player.Instance.CheckWeapon(i) == 0)
+				int purchaseCost = ProgressionBalance.WeaponPurchaseCost[i];
+				if (purchaseCost <= hardCurrency && Player.Instance.CheckWeapon(i) == 0)
 				{
 					purchaseNotificationId = i;
 					if (Player.Instance.Notifications[1] == 0)
@@ -1032,37 +1032,32 @@ public class ArmoryContent : UIScreenContent
 				}
 			}
 		}
-		bool flag = false;
-		bool flag2 = false;
+		bool slot0Upgradable = false;
+		bool slot1Upgradable = false;
 		// Each equipped slot is checked with the same rule Refresh uses for the upgrade badge.
 		// Either slot alone is enough to raise the upgrade part.
 		if (Player.Instance.Weapon0Id >= 0)
 		{
 			int weapon0Id = Player.Instance.Weapon0Id;
-			WeaponLibraryItem weapon = WeaponLibrary.GetWeapon(weapon0Id);
-			bool flag3 = Player.Instance.CheckWeaponLevel(weapon0Id);
-			int num4 = Player.Instance.CheckWeaponUpgrade(weapon0Id, 0);
-			int num5 = Player.Instance.CheckWeaponUpgrade(weapon0Id, 1);
-			int num6 = Player.Instance.CheckWeaponUpgrade(weapon0Id, 2);
-			int num7 = Player.Instance.CheckWeaponUpgrade(weapon0Id, 3);
-			int num9 = num4;
-			int num10 = num5;
-			int num11 = num6;
-			int num12 = num7;
-			int num13 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[weapon0Id].IntStat[num9]);
-			int num14 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[weapon0Id].IntStat[num10]);
-			int num15 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[weapon0Id].IntStat[num11]);
-			int num16 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[weapon0Id].IntStat[num12]);
-			bool flag4 = num4 > 0 && num4 % 5 == 0 && num5 > 0 && num5 % 5 == 0 && num6 > 0 && num6 % 5 == 0 && num7 > 0 && num7 % 5 == 0;
-			bool flag5 = flag4 && !flag3;
-			int num17 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[weapon0Id].IntStat[5]);
-			bool flag6 = num4 < 5 && softCurrency >= num13;
-			bool flag7 = num5 < 5 && softCurrency >= num14;
-			bool flag8 = num6 < 5 && softCurrency >= num15;
-			bool flag9 = num7 < 5 && softCurrency >= num16;
-			if ((!flag5 && (flag6 || flag7 || flag8 || flag9)) || (flag5 && softCurrency >= num17))
+			bool levelled = Player.Instance.CheckWeaponLevel(weapon0Id);
+			int stat0Upgrades = Player.Instance.CheckWeaponUpgrade(weapon0Id, 0);
+			int stat1Upgrades = Player.Instance.CheckWeaponUpgrade(weapon0Id, 1);
+			int stat2Upgrades = Player.Instance.CheckWeaponUpgrade(weapon0Id, 2);
+			int stat3Upgrades = Player.Instance.CheckWeaponUpgrade(weapon0Id, 3);
+			int cost0 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[weapon0Id].IntStat[stat0Upgrades]);
+			int cost1 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[weapon0Id].IntStat[stat1Upgrades]);
+			int cost2 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[weapon0Id].IntStat[stat2Upgrades]);
+			int cost3 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[weapon0Id].IntStat[stat3Upgrades]);
+			bool maxed = stat0Upgrades > 0 && stat0Upgrades % 5 == 0 && stat1Upgrades > 0 && stat1Upgrades % 5 == 0 && stat2Upgrades > 0 && stat2Upgrades % 5 == 0 && stat3Upgrades > 0 && stat3Upgrades % 5 == 0;
+			bool levelUpOffered = maxed && !levelled;
+			int levelCost = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[weapon0Id].IntStat[5]);
+			bool stat0Affordable = stat0Upgrades < 5 && softCurrency >= cost0;
+			bool stat1Affordable = stat1Upgrades < 5 && softCurrency >= cost1;
+			bool stat2Affordable = stat2Upgrades < 5 && softCurrency >= cost2;
+			bool stat3Affordable = stat3Upgrades < 5 && softCurrency >= cost3;
+			if ((!levelUpOffered && (stat0Affordable || stat1Affordable || stat2Affordable || stat3Affordable)) || (levelUpOffered && softCurrency >= levelCost))
 			{
-				flag = true;
+				slot0Upgradable = true;
 				if (Player.Instance.Notifications[1] == 1)
 				{
 					Player.Instance.Notifications[1] = 3;
@@ -1076,30 +1071,25 @@ public class ArmoryContent : UIScreenContent
 		if (Player.Instance.Weapon1Id >= 0)
 		{
 			int weapon1Id = Player.Instance.Weapon1Id;
-			WeaponLibraryItem weapon2 = WeaponLibrary.GetWeapon(weapon1Id);
-			bool flag10 = Player.Instance.CheckWeaponLevel(weapon1Id);
-			int num18 = Player.Instance.CheckWeaponUpgrade(weapon1Id, 0);
-			int num19 = Player.Instance.CheckWeaponUpgrade(weapon1Id, 1);
-			int num20 = Player.Instance.CheckWeaponUpgrade(weapon1Id, 2);
-			int num21 = Player.Instance.CheckWeaponUpgrade(weapon1Id, 3);
-			int num23 = num18;
-			int num24 = num19;
-			int num25 = num20;
-			int num26 = num21;
-			int num27 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[weapon1Id].IntStat[num23]);
-			int num28 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[weapon1Id].IntStat[num24]);
-			int num29 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[weapon1Id].IntStat[num25]);
-			int num30 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[weapon1Id].IntStat[num26]);
-			bool flag11 = num18 > 0 && num18 % 5 == 0 && num19 > 0 && num19 % 5 == 0 && num20 > 0 && num20 % 5 == 0 && num21 > 0 && num21 % 5 == 0;
-			bool flag12 = flag11 && !flag10;
-			int num31 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[weapon1Id].IntStat[5]);
-			bool flag13 = num18 < 5 && softCurrency >= num27;
-			bool flag14 = num19 < 5 && softCurrency >= num28;
-			bool flag15 = num20 < 5 && softCurrency >= num29;
-			bool flag16 = num21 < 5 && softCurrency >= num30;
-			if ((!flag12 && (flag13 || flag14 || flag15 || flag16)) || (flag12 && softCurrency >= num31))
+			bool levelled = Player.Instance.CheckWeaponLevel(weapon1Id);
+			int stat0Upgrades = Player.Instance.CheckWeaponUpgrade(weapon1Id, 0);
+			int stat1Upgrades = Player.Instance.CheckWeaponUpgrade(weapon1Id, 1);
+			int stat2Upgrades = Player.Instance.CheckWeaponUpgrade(weapon1Id, 2);
+			int stat3Upgrades = Player.Instance.CheckWeaponUpgrade(weapon1Id, 3);
+			int cost0 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[weapon1Id].IntStat[stat0Upgrades]);
+			int cost1 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[weapon1Id].IntStat[stat1Upgrades]);
+			int cost2 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[weapon1Id].IntStat[stat2Upgrades]);
+			int cost3 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[weapon1Id].IntStat[stat3Upgrades]);
+			bool maxed = stat0Upgrades > 0 && stat0Upgrades % 5 == 0 && stat1Upgrades > 0 && stat1Upgrades % 5 == 0 && stat2Upgrades > 0 && stat2Upgrades % 5 == 0 && stat3Upgrades > 0 && stat3Upgrades % 5 == 0;
+			bool levelUpOffered = maxed && !levelled;
+			int levelCost = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[weapon1Id].IntStat[5]);
+			bool stat0Affordable = stat0Upgrades < 5 && softCurrency >= cost0;
+			bool stat1Affordable = stat1Upgrades < 5 && softCurrency >= cost1;
+			bool stat2Affordable = stat2Upgrades < 5 && softCurrency >= cost2;
+			bool stat3Affordable = stat3Upgrades < 5 && softCurrency >= cost3;
+			if ((!levelUpOffered && (stat0Affordable || stat1Affordable || stat2Affordable || stat3Affordable)) || (levelUpOffered && softCurrency >= levelCost))
 			{
-				flag2 = true;
+				slot1Upgradable = true;
 				if (Player.Instance.Notifications[1] == 1)
 				{
 					Player.Instance.Notifications[1] = 3;
@@ -1111,7 +1101,7 @@ public class ArmoryContent : UIScreenContent
 			}
 		}
 		// The upgrade part is cleared only when neither slot has anything affordable.
-		if (!flag && !flag2)
+		if (!slot0Upgradable && !slot1Upgradable)
 		{
 			if (Player.Instance.Notifications[1] == 3)
 			{
