@@ -340,8 +340,7 @@ public class ArmoryContent : UIScreenContent
 
 	private void Start()
 	{
-		float width = (float)Screen.width;
-		swipeDistanceInPixels = width * SwipeDistancePercent;
+		swipeDistanceInPixels = Screen.width * SwipeDistancePercent;
 	}
 
 	/// <summary>
@@ -1268,19 +1267,19 @@ public class ArmoryContent : UIScreenContent
 		}
 		for (int j = 0; j < touches.Length; j++)
 		{
-			Touch touch2 = touches[j];
-			if (touch2.fingerId != touchId)
+			Touch touch = touches[j];
+			if (touch.fingerId != touchId)
 			{
 				continue;
 			}
-			if (touch2.phase == TouchPhase.Ended || touch2.phase == TouchPhase.Canceled)
+			if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled)
 			{
 				touchId = -1;
 				break;
 			}
 			// A horizontal swipe closes the upgrade view. It changes weapon only in paged mode,
 			// because continuous mode leaves that to the scroll rect.
-			float x = touch2.position.x - startPosition.x;
+			float x = touch.position.x - startPosition.x;
 			if (x > swipeDistanceInPixels)
 			{
 				if (upgrading)
@@ -1307,7 +1306,7 @@ public class ArmoryContent : UIScreenContent
 			}
 			// The vertical check runs even after a horizontal swipe in the same frame, so one
 			// diagonal gesture can trigger both.
-			float y = touch2.position.y - startPosition.y;
+			float y = touch.position.y - startPosition.y;
 			if (y > swipeDistanceInPixels)
 			{
 				BaseScreen.Instance.NextTab();
@@ -1327,16 +1326,16 @@ public class ArmoryContent : UIScreenContent
 		// Maps the scroll position onto an item index over (item count - 1) steps. For example,
 		// with 3 items a position of 0.6 gives round(1.2) = 1. The clamp keeps overscroll from
 		// producing an index out of range.
-		int num = ((Player.Instance.CappedWeaponCount >= 0) ? (Player.Instance.CappedWeaponCount - 1) : 19);
+		int lastIndex = ((Player.Instance.CappedWeaponCount >= 0) ? (Player.Instance.CappedWeaponCount - 1) : 19);
 		if (itemCountOverride >= 0)
 		{
-			num = itemCountOverride - 1;
+			lastIndex = itemCountOverride - 1;
 		}
-		int num2 = Mathf.RoundToInt(Mathf.Clamp01(WeaponScroll.ScrollRect.horizontalNormalizedPosition) * (float)num);
+		int index = Mathf.RoundToInt(Mathf.Clamp01(WeaponScroll.ScrollRect.horizontalNormalizedPosition) * lastIndex);
 		// Refresh runs only when the index actually changes, not every frame of scrolling.
-		if (curWeaponId != num2)
+		if (curWeaponId != index)
 		{
-			curWeaponId = num2;
+			curWeaponId = index;
 			Refresh();
 		}
 	}
@@ -1405,30 +1404,30 @@ public class ArmoryContent : UIScreenContent
 
 	public void NextWeapon()
 	{
-		int num = curWeaponId + 1;
+		int id = curWeaponId + 1;
 		int childCount = WeaponModel.childCount;
-		int num2 = ((Player.Instance.CappedWeaponCount < 0) ? childCount : Player.Instance.CappedWeaponCount);
+		int itemCount = ((Player.Instance.CappedWeaponCount < 0) ? childCount : Player.Instance.CappedWeaponCount);
 		if (itemCountOverride >= 0)
 		{
-			num2 = itemCountOverride;
+			itemCount = itemCountOverride;
 		}
 		// Clamps to the last visible item, so pressing next at the end reselects the same weapon.
-		if (num >= num2)
+		if (id >= itemCount)
 		{
-			num = num2 - 1;
+			id = itemCount - 1;
 		}
-		MoveToWeapon(num);
+		MoveToWeapon(id);
 		AudioManager.Instance.PlayArmorySound();
 	}
 
 	public void PrevWeapon()
 	{
-		int num = curWeaponId - 1;
-		if (num < 0)
+		int id = curWeaponId - 1;
+		if (id < 0)
 		{
-			num = 0;
+			id = 0;
 		}
-		MoveToWeapon(num);
+		MoveToWeapon(id);
 		AudioManager.Instance.PlayArmorySound();
 	}
 
@@ -1767,7 +1766,6 @@ public class ArmoryContent : UIScreenContent
 		WeaponHighlight.DOScaleX(1f, 0.25f);
 		WeaponNavigationCanvasGroup.blocksRaycasts = false;
 		WeaponNavigationCanvasGroup.DOFade(0f, 0.25f);
-		bool flag = Player.Instance.CheckWeaponLevel(curWeaponId);
 		// The effect star starts ten times larger and half a turn rotated over the first star
 		// item, then shrinks and turns into place.
 		WeaponStarHighlight.transform.position = WeaponStars2.Items[0].transform.position;
