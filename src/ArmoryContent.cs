@@ -704,8 +704,8 @@ public class ArmoryContent : UIScreenContent
 					UpgradeBtnLabel.text = "Upgrade";
 				}
 			}
-			// The equip button appears only after tutorial progress entry 3 has started.
-			if (Player.Instance.TutorialProgress[3] > 0)
+			// The equip button appears only after the purchase tutorial has started.
+			if (Player.Instance.TutorialProgress[(int)TutorialSystem.TutorialType.WeaponPurchase] > 0)
 			{
 				EquipBtn.gameObject.SetActive(true);
 			}
@@ -717,10 +717,9 @@ public class ArmoryContent : UIScreenContent
 		}
 		else
 		{
-			// The buy or locked buttons need tutorial entry 3 started, or the purchase tutorial
-			// currently showing.
+			// The buy or locked buttons need the purchase tutorial started or currently showing.
 			bool showBuyControls = false;
-			int purchaseTutorialProgress = Player.Instance.TutorialProgress[3];
+			int purchaseTutorialProgress = Player.Instance.TutorialProgress[(int)TutorialSystem.TutorialType.WeaponPurchase];
 			if (purchaseTutorialProgress > 0 || (purchaseTutorialProgress <= 0 && TutorialSystem.Instance.TutorialShown && TutorialSystem.Instance.CurTutorial == TutorialSystem.TutorialType.WeaponPurchase))
 			{
 				showBuyControls = true;
@@ -1664,7 +1663,7 @@ public class ArmoryContent : UIScreenContent
 					UpgradeBtnLabel.text = "Upgrade";
 				}
 			}
-			if (Player.Instance.TutorialProgress[3] > 0)
+			if (Player.Instance.TutorialProgress[(int)TutorialSystem.TutorialType.WeaponPurchase] > 0)
 			{
 				EquipBtn.gameObject.SetActive(true);
 			}
@@ -1693,7 +1692,7 @@ public class ArmoryContent : UIScreenContent
 		{
 			UpgradeBtn.gameObject.SetActive(true);
 		}
-		if (Player.Instance.TutorialProgress[3] > 0)
+		if (Player.Instance.TutorialProgress[(int)TutorialSystem.TutorialType.WeaponPurchase] > 0)
 		{
 			EquipBtn.gameObject.SetActive(true);
 		}
