@@ -72,7 +72,7 @@ public class StatBar : MonoBehaviour
         }
 
         // Filled fraction counts regular plus upgraded segments, e.g. 3 + 1 of 8 items gives 0.5.
-        percent = (float)(RegularCount + UpgradedCount) / (float)Items.Length;
+        percent = (float)(RegularCount + UpgradedCount) / Items.Length;
 
         Refresh();
     }
@@ -246,7 +246,7 @@ public class StatBar : MonoBehaviour
     {
         RegularCount = regular;
 
-        percent = (float)(RegularCount + UpgradedCount) / (float)Items.Length;
+        percent = (float)(RegularCount + UpgradedCount) / Items.Length;
 
         Refresh();
     }
@@ -256,7 +256,7 @@ public class StatBar : MonoBehaviour
         RegularCount = regular;
         UpgradedCount = upgraded;
 
-        percent = (float)(RegularCount + UpgradedCount) / (float)Items.Length;
+        percent = (float)(RegularCount + UpgradedCount) / Items.Length;
 
         Refresh();
     }
@@ -267,7 +267,7 @@ public class StatBar : MonoBehaviour
         UpgradedCount = upgraded;
         UpgradeableCount = upgradeable;
 
-        percent = (float)(RegularCount + UpgradedCount) / (float)Items.Length;
+        percent = (float)(RegularCount + UpgradedCount) / Items.Length;
 
         Refresh();
     }
@@ -291,7 +291,7 @@ public class StatBar : MonoBehaviour
 
         // Percent is re-snapped to whole segments, so 0.85 is stored as 0.8. Unlike the SetValues
         // methods, this does not call Refresh.
-        percent = (float)(RegularCount + UpgradedCount) / (float)Items.Length;
+        percent = (float)(RegularCount + UpgradedCount) / Items.Length;
     }
 
     public void SetLabels(string[] labels)

@@ -173,7 +173,7 @@ public class WeaponPurchaseExperimental : MonoBehaviour
 		// Example: price 1000 with 600 hard currency gives 1 - 0.6 = 0.4, so at least 40% must be
 		// premium. A player with more hard currency than the price gets a negative ratio, which
 		// the floor below raises.
-		float realCostRatio = 1.0f - (float)Player.Instance.HardCurrency / (float)this.curWeaponCost;
+		float realCostRatio = 1.0f - (float)Player.Instance.HardCurrency / this.curWeaponCost;
 		realCostRatio = Mathf.Max(realCostRatio, 0.25f); // hardcoded, do not allow to buy guns for 100% hard currency
 
 		if (value < realCostRatio)
@@ -191,7 +191,7 @@ public class WeaponPurchaseExperimental : MonoBehaviour
 		// The red bar starts at the fraction of the premium share the player can afford. Example:
 		// 200 premium owned against a 400 share anchors it at 0.5. A value of 1 or more pushes it
 		// past the right edge.
-		float redBarCostRatio = (float)Player.Instance.PremiumCurrency / (float)this.curWeaponCost0;
+		float redBarCostRatio = (float)Player.Instance.PremiumCurrency / this.curWeaponCost0;
 		this.RedBar.anchorMin = new Vector2(redBarCostRatio, this.RedBar.anchorMin.y);
 
 		this.RefreshLabels();
