@@ -358,8 +358,6 @@ public class WeaponUpgrade : MonoBehaviour
 		// that was displayed.
 		if (Player.Instance.SoftCurrency >= this.curUpgradeCost)
 		{
-			int curUpgradeValue = Player.Instance.CheckWeaponUpgrade(this.curWeaponId, this.curUpgradeId);
-
 			Player.Instance.UnlockWeaponUpgradeAnimated(this.curWeaponId, this.curUpgradeId, this.curUpgradeCost, this.CostLabel.transform.position);
 
 			// Refresh runs after the unlock so the labels, bars and next price reflect the new
