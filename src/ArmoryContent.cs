@@ -340,8 +340,7 @@ public class ArmoryContent : UIScreenContent
 
 	private void Start()
 	{
-		float width = (float)Screen.width;
-		swipeDistanceInPixels = width * SwipeDistancePercent;
+		swipeDistanceInPixels = Screen.width * SwipeDistancePercent;
 	}
 
 	/// <summary>
@@ -515,12 +514,12 @@ public class ArmoryContent : UIScreenContent
 		NextWeaponButton.interactable = false;
 		// Visible weapon count is the player's cap, or the model count when uncapped (cap below
 		// 0). The early-progress override beats both.
-		int num = ((Player.Instance.CappedWeaponCount < 0) ? WeaponModel.childCount : Player.Instance.CappedWeaponCount);
+		int itemCount = ((Player.Instance.CappedWeaponCount < 0) ? WeaponModel.childCount : Player.Instance.CappedWeaponCount);
 		if (itemCountOverride >= 0)
 		{
-			num = itemCountOverride;
+			itemCount = itemCountOverride;
 		}
-		if (curWeaponId + 1 < num)
+		if (curWeaponId + 1 < itemCount)
 		{
 			NextWeaponButton.interactable = true;
 		}
@@ -531,36 +530,35 @@ public class ArmoryContent : UIScreenContent
 		}
 		EquipCurWeaponImage.sprite = WeaponLibrary[curWeaponId].Portrait;
 		EquipCurWeaponImage.SetNativeSize();
-		// flag is the weapon's levelled state; num2 to num5 are the four stat upgrade counts.
-		bool flag = Player.Instance.CheckWeaponLevel(curWeaponId);
-		int num2 = Player.Instance.CheckWeaponUpgrade(curWeaponId, 0);
-		int num3 = Player.Instance.CheckWeaponUpgrade(curWeaponId, 1);
-		int num4 = Player.Instance.CheckWeaponUpgrade(curWeaponId, 2);
-		int num5 = Player.Instance.CheckWeaponUpgrade(curWeaponId, 3);
-		int num6 = num2 + num3 + num4 + num5;
+		bool levelled = Player.Instance.CheckWeaponLevel(curWeaponId);
+		int stat0Upgrades = Player.Instance.CheckWeaponUpgrade(curWeaponId, 0);
+		int stat1Upgrades = Player.Instance.CheckWeaponUpgrade(curWeaponId, 1);
+		int stat2Upgrades = Player.Instance.CheckWeaponUpgrade(curWeaponId, 2);
+		int stat3Upgrades = Player.Instance.CheckWeaponUpgrade(curWeaponId, 3);
+		int upgradeSum = stat0Upgrades + stat1Upgrades + stat2Upgrades + stat3Upgrades;
 		// Star fill shows upgrade progress across all four stats, each counting toward a total of
 		// 20. For example, counts 3, 5, 2 and 0 sum to 10, giving a fill of 0.5. A levelled weapon
 		// always shows a full star instead.
-		float num7 = (float)num6 / 20f;
-		if (flag)
+		float starFill = upgradeSum / 20f;
+		if (levelled)
 		{
 			WeaponStarFill.fillAmount = 1f;
 		}
 		else
 		{
-			WeaponStarFill.fillAmount = num7;
+			WeaponStarFill.fillAmount = starFill;
 		}
-		WeaponStars2.SetValues(flag ? 1 : 0);
+		WeaponStars2.SetValues(levelled ? 1 : 0);
 		WeaponLibraryItem weaponLibraryItem = WeaponLibrary[curWeaponId];
 		WeaponName.text = weaponLibraryItem.Name;
-		stat0Value = WeaponLibrary.CalculateVisStat(curWeaponId, 0, num2, flag);
-		stat1Value = WeaponLibrary.CalculateVisStat(curWeaponId, 1, num3, flag);
-		stat2Value = WeaponLibrary.CalculateVisStat(curWeaponId, 2, num4, flag);
-		stat3Value = WeaponLibrary.CalculateVisStat(curWeaponId, 3, num5, flag);
-		stat0UpgradeValue = WeaponLibrary.NextUpgradeValue(curWeaponId, 0, num2, flag);
-		stat1UpgradeValue = WeaponLibrary.NextUpgradeValue(curWeaponId, 1, num3, flag);
-		stat2UpgradeValue = WeaponLibrary.NextUpgradeValue(curWeaponId, 2, num4, flag);
-		stat3UpgradeValue = WeaponLibrary.NextUpgradeValue(curWeaponId, 3, num5, flag);
+		stat0Value = WeaponLibrary.CalculateVisStat(curWeaponId, 0, stat0Upgrades, levelled);
+		stat1Value = WeaponLibrary.CalculateVisStat(curWeaponId, 1, stat1Upgrades, levelled);
+		stat2Value = WeaponLibrary.CalculateVisStat(curWeaponId, 2, stat2Upgrades, levelled);
+		stat3Value = WeaponLibrary.CalculateVisStat(curWeaponId, 3, stat3Upgrades, levelled);
+		stat0UpgradeValue = WeaponLibrary.NextUpgradeValue(curWeaponId, 0, stat0Upgrades, levelled);
+		stat1UpgradeValue = WeaponLibrary.NextUpgradeValue(curWeaponId, 1, stat1Upgrades, levelled);
+		stat2UpgradeValue = WeaponLibrary.NextUpgradeValue(curWeaponId, 2, stat2Upgrades, levelled);
+		stat3UpgradeValue = WeaponLibrary.NextUpgradeValue(curWeaponId, 3, stat3Upgrades, levelled);
 
 		UpgradeValue0.text = stat0Value.ToString("0.#");
 		UpgradeValue1.text = stat1Value.ToString("0.#");
@@ -594,56 +592,56 @@ public class ArmoryContent : UIScreenContent
 		}
 		if (instant)
 		{
-			UpgradeBar0.SetValues(num2, flag ? 1 : 0);
-			UpgradeBar1.SetValues(num3, flag ? 1 : 0);
-			UpgradeBar2.SetValues(num4, flag ? 1 : 0);
-			UpgradeBar3.SetValues(num5, flag ? 1 : 0);
+			UpgradeBar0.SetValues(stat0Upgrades, levelled ? 1 : 0);
+			UpgradeBar1.SetValues(stat1Upgrades, levelled ? 1 : 0);
+			UpgradeBar2.SetValues(stat2Upgrades, levelled ? 1 : 0);
+			UpgradeBar3.SetValues(stat3Upgrades, levelled ? 1 : 0);
 		}
 		else
 		{
 			// Bar target is (upgrade count + 1 if levelled) / 6, so five upgrades plus the level
 			// fill the bar. For example, 4 upgrades on an unlevelled weapon gives 4/6 ≈ 0.67. This
 			// must stay consistent with what StatBar.SetValues draws on the instant path.
-			float num8 = (float)(num2 + (flag ? 1 : 0)) / 6f;
-			float num9 = (float)(num3 + (flag ? 1 : 0)) / 6f;
-			float num10 = (float)(num4 + (flag ? 1 : 0)) / 6f;
-			float num11 = (float)(num5 + (flag ? 1 : 0)) / 6f;
+			float bar0Target = (stat0Upgrades + (levelled ? 1 : 0)) / 6f;
+			float bar1Target = (stat1Upgrades + (levelled ? 1 : 0)) / 6f;
+			float bar2Target = (stat2Upgrades + (levelled ? 1 : 0)) / 6f;
+			float bar3Target = (stat3Upgrades + (levelled ? 1 : 0)) / 6f;
 			DOTween.To(() => UpgradeBar0.Percent, delegate(float x)
 			{
 				UpgradeBar0.Percent = x;
-			}, num8, 0.25f).SetEase(Ease.Linear).OnUpdate(UpgradeBar0.Refresh);
+			}, bar0Target, 0.25f).SetEase(Ease.Linear).OnUpdate(UpgradeBar0.Refresh);
 			DOTween.To(() => UpgradeBar1.Percent, delegate(float x)
 			{
 				UpgradeBar1.Percent = x;
-			}, num9, 0.25f).SetEase(Ease.Linear).OnUpdate(UpgradeBar1.Refresh);
+			}, bar1Target, 0.25f).SetEase(Ease.Linear).OnUpdate(UpgradeBar1.Refresh);
 			DOTween.To(() => UpgradeBar2.Percent, delegate(float x)
 			{
 				UpgradeBar2.Percent = x;
-			}, num10, 0.25f).SetEase(Ease.Linear).OnUpdate(UpgradeBar2.Refresh);
+			}, bar2Target, 0.25f).SetEase(Ease.Linear).OnUpdate(UpgradeBar2.Refresh);
 			DOTween.To(() => UpgradeBar3.Percent, delegate(float x)
 			{
 				UpgradeBar3.Percent = x;
-			}, num11, 0.25f).SetEase(Ease.Linear).OnUpdate(UpgradeBar3.Refresh);
+			}, bar3Target, 0.25f).SetEase(Ease.Linear).OnUpdate(UpgradeBar3.Refresh);
 		}
 		// A negative first entry in MagazineSizeUpgrade marks the fourth stat as having no perk,
 		// so its perk bar stays empty.
-		bool flag2 = weaponLibraryItem.MagazineSizeUpgrade[0] >= 0;
-		UpgradePerk0.RegularColor = (flag ? ColorPresets.Instance.Yellow : ColorPresets.Instance.Paper);
-		UpgradePerk1.RegularColor = (flag ? ColorPresets.Instance.Yellow : ColorPresets.Instance.Paper);
-		UpgradePerk2.RegularColor = (flag ? ColorPresets.Instance.Yellow : ColorPresets.Instance.Paper);
-		UpgradePerk3.RegularColor = (flag ? ColorPresets.Instance.Yellow : ColorPresets.Instance.Paper);
+		bool magSizeUpgradable = weaponLibraryItem.MagazineSizeUpgrade[0] >= 0;
+		UpgradePerk0.RegularColor = (levelled ? ColorPresets.Instance.Yellow : ColorPresets.Instance.Paper);
+		UpgradePerk1.RegularColor = (levelled ? ColorPresets.Instance.Yellow : ColorPresets.Instance.Paper);
+		UpgradePerk2.RegularColor = (levelled ? ColorPresets.Instance.Yellow : ColorPresets.Instance.Paper);
+		UpgradePerk3.RegularColor = (levelled ? ColorPresets.Instance.Yellow : ColorPresets.Instance.Paper);
 		// The perk bar holds up to two marks: one for a full stat (count 5) and one for a levelled
 		// weapon.
-		UpgradePerk0.SetValues((flag ? 1 : 0) + ((num2 >= 5) ? 1 : 0));
-		UpgradePerk1.SetValues((flag ? 1 : 0) + ((num3 >= 5) ? 1 : 0));
-		UpgradePerk2.SetValues((flag ? 1 : 0) + ((num4 >= 5) ? 1 : 0));
-		UpgradePerk3.SetValues((flag2 ? ((flag ? 1 : 0) + ((num5 >= 5) ? 1 : 0)) : 0));
+		UpgradePerk0.SetValues((levelled ? 1 : 0) + ((stat0Upgrades >= 5) ? 1 : 0));
+		UpgradePerk1.SetValues((levelled ? 1 : 0) + ((stat1Upgrades >= 5) ? 1 : 0));
+		UpgradePerk2.SetValues((levelled ? 1 : 0) + ((stat2Upgrades >= 5) ? 1 : 0));
+		UpgradePerk3.SetValues((magSizeUpgradable ? ((levelled ? 1 : 0) + ((stat3Upgrades >= 5) ? 1 : 0)) : 0));
 		// Maxed needs every stat count to be a positive multiple of 5. For counts in 0..5 that
 		// means all four are exactly 5. A single zero count keeps the weapon unmaxed.
-		curWeaponMaxed = num2 > 0 && num2 % 5 == 0 && num3 > 0 && num3 % 5 == 0 && num4 > 0 && num4 % 5 == 0 && num5 > 0 && num5 % 5 == 0;
+		curWeaponMaxed = stat0Upgrades > 0 && stat0Upgrades % 5 == 0 && stat1Upgrades > 0 && stat1Upgrades % 5 == 0 && stat2Upgrades > 0 && stat2Upgrades % 5 == 0 && stat3Upgrades > 0 && stat3Upgrades % 5 == 0;
 		// Level-up is offered only once, while the weapon is maxed and not yet levelled. After
 		// levelling, the upgrade panel returns with the "Upgraded" label.
-		levelUpAvailable = curWeaponMaxed && !flag;
+		levelUpAvailable = curWeaponMaxed && !levelled;
 		if (levelUpAvailable)
 		{
 			UpgradeButtonsCanvasGroup.alpha = 0f;
@@ -663,13 +661,12 @@ public class ArmoryContent : UIScreenContent
 		int softCurrency = Player.Instance.SoftCurrency;
 		int hardCurrency = Player.Instance.HardCurrency;
 		int premiumCurrency = Player.Instance.PremiumCurrency;
-		int weapon2 = Player.Instance.CheckWeapon(curWeaponId);
-		int num12 = ProgressionBalance.WeaponUnlockLocations[curWeaponId];
-		// flag3 means the unlock area is reached. flag4 means the weapon lies beyond the player's
-		// weapon cap, so it is shown as coming soon.
-		bool flag3 = Player.Instance.ReachedAreaId >= num12;
-		bool flag4 = Player.Instance.CappedWeaponCount >= 0 && curWeaponId >= Player.Instance.CappedWeaponCount;
-		int num13 = ProgressionBalance.WeaponPurchaseCost[curWeaponId];
+		int owned = Player.Instance.CheckWeapon(curWeaponId);
+		int unlockLocation = ProgressionBalance.WeaponUnlockLocations[curWeaponId];
+		// A weapon beyond the player's weapon cap is shown as coming soon.
+		bool unlockReached = Player.Instance.ReachedAreaId >= unlockLocation;
+		bool comingSoon = Player.Instance.CappedWeaponCount >= 0 && curWeaponId >= Player.Instance.CappedWeaponCount;
+		int purchaseCost = ProgressionBalance.WeaponPurchaseCost[curWeaponId];
 		if (upgrading)
 		{
 			BuyBtnGroup.gameObject.SetActive(false);
@@ -681,7 +678,7 @@ public class ArmoryContent : UIScreenContent
 			EquipBtn.gameObject.SetActive(false);
 			BackBtn.gameObject.SetActive(true);
 		}
-		else if (weapon2 > 0)
+		else if (owned > 0)
 		{
 			BuyBtnGroup.gameObject.SetActive(false);
 			BuyHCBtn.gameObject.SetActive(false);
@@ -707,8 +704,8 @@ public class ArmoryContent : UIScreenContent
 					UpgradeBtnLabel.text = "Upgrade";
 				}
 			}
-			// The equip button appears only after tutorial progress entry 3 has started.
-			if (Player.Instance.TutorialProgress[3] > 0)
+			// The equip button appears only after the purchase tutorial has started.
+			if (Player.Instance.TutorialProgress[(int)TutorialSystem.TutorialType.WeaponPurchase] > 0)
 			{
 				EquipBtn.gameObject.SetActive(true);
 			}
@@ -720,25 +717,24 @@ public class ArmoryContent : UIScreenContent
 		}
 		else
 		{
-			// flag5 controls whether the buy or locked buttons are visible at all. It needs
-			// tutorial entry 3 started, or the purchase tutorial currently showing.
-			bool flag5 = false;
-			int num14 = Player.Instance.TutorialProgress[3];
-			if (num14 > 0 || (num14 <= 0 && TutorialSystem.Instance.TutorialShown && TutorialSystem.Instance.CurTutorial == TutorialSystem.TutorialType.WeaponPurchase))
+			// The buy or locked buttons need the purchase tutorial started or currently showing.
+			bool showBuyControls = false;
+			int purchaseTutorialProgress = Player.Instance.TutorialProgress[(int)TutorialSystem.TutorialType.WeaponPurchase];
+			if (purchaseTutorialProgress > 0 || (purchaseTutorialProgress <= 0 && TutorialSystem.Instance.TutorialShown && TutorialSystem.Instance.CurTutorial == TutorialSystem.TutorialType.WeaponPurchase))
 			{
-				flag5 = true;
+				showBuyControls = true;
 			}
 			// Until the tab tutorial reaches state 2, only the first two weapons show buy
 			// controls.
 			if (Player.Instance.TutorialTabState < 2 && curWeaponId > 1)
 			{
-				flag5 = false;
+				showBuyControls = false;
 			}
-			if (flag3 && !flag4)
+			if (unlockReached && !comingSoon)
 			{
-				BuyBtnGroup.gameObject.SetActive(flag5);
-				BuyHCBtn.gameObject.SetActive(flag5);
-				BuyPCBtn.gameObject.SetActive(flag5);
+				BuyBtnGroup.gameObject.SetActive(showBuyControls);
+				BuyHCBtn.gameObject.SetActive(showBuyControls);
+				BuyPCBtn.gameObject.SetActive(showBuyControls);
 				BuyLockedBtn.gameObject.SetActive(false);
 				UpgradeBtn.gameObject.SetActive(false);
 				LevelUpBtn.gameObject.SetActive(false);
@@ -753,8 +749,8 @@ public class ArmoryContent : UIScreenContent
 				if (isNextWeapon)
 				{
 					BuyHCBtnCanvasGroup.alpha = alphaEnabled;
-					BuyHCCostLabel.text = "Buy <sprite=\"Icons\" name=\"Currency_Hard\"> " + num13;
-					if (hardCurrency >= num13)
+					BuyHCCostLabel.text = "Buy <sprite=\"Icons\" name=\"Currency_Hard\"> " + purchaseCost;
+					if (hardCurrency >= purchaseCost)
 					{
 						BuyHCCostLabel.color = colorEnabled;
 					}
@@ -764,8 +760,8 @@ public class ArmoryContent : UIScreenContent
 					}
 					UsefulStuff.SetLeftTopRightBottom(BuyHCCostLabel.rectTransform, 0f, 0f, 0f, 0f);
 					BuyHCUnlockPreviousFirstLabel.SetActive(false);
-					BuyPCCostLabel.text = "Buy <sprite=\"Icons\" name=\"Currency_Premium\"> " + num13;
-					if (premiumCurrency >= num13)
+					BuyPCCostLabel.text = "Buy <sprite=\"Icons\" name=\"Currency_Premium\"> " + purchaseCost;
+					if (premiumCurrency >= purchaseCost)
 					{
 						BuyPCCostLabel.color = colorEnabled;
 					}
@@ -778,8 +774,8 @@ public class ArmoryContent : UIScreenContent
 				{
 					BuyHCBtn.interactable = false;
 					BuyHCBtnCanvasGroup.alpha = alphaDisabled;
-					BuyHCCostLabel.text = "Buy <sprite=\"Icons\" name=\"Currency_Hard\"> " + num13;
-					if (hardCurrency >= num13)
+					BuyHCCostLabel.text = "Buy <sprite=\"Icons\" name=\"Currency_Hard\"> " + purchaseCost;
+					if (hardCurrency >= purchaseCost)
 					{
 						BuyHCCostLabel.color = colorEnabled;
 					}
@@ -789,8 +785,8 @@ public class ArmoryContent : UIScreenContent
 					}
 					UsefulStuff.SetLeftTopRightBottom(BuyHCCostLabel.rectTransform, 0f, 5f, 0f, 25f);
 					BuyHCUnlockPreviousFirstLabel.SetActive(true);
-					BuyPCCostLabel.text = "Buy <sprite=\"Icons\" name=\"Currency_Premium\"> " + num13;
-					if (premiumCurrency >= num13)
+					BuyPCCostLabel.text = "Buy <sprite=\"Icons\" name=\"Currency_Premium\"> " + purchaseCost;
+					if (premiumCurrency >= purchaseCost)
 					{
 						BuyPCCostLabel.color = colorEnabled;
 					}
@@ -805,19 +801,19 @@ public class ArmoryContent : UIScreenContent
 				BuyBtnGroup.SetActive(false);
 				BuyHCBtn.gameObject.SetActive(false);
 				BuyPCBtn.gameObject.SetActive(false);
-				BuyLockedBtn.gameObject.SetActive(flag5);
+				BuyLockedBtn.gameObject.SetActive(showBuyControls);
 				UpgradeBtn.gameObject.SetActive(false);
 				LevelUpBtn.gameObject.SetActive(false);
 				EquipBtn.gameObject.SetActive(false);
 				BackBtn.gameObject.SetActive(false);
-				if (flag4)
+				if (comingSoon)
 				{
 					BuyLockedLabel.text = "<size=65%><sprite=\"Icons\" name=\"Map_LocationLocked\" tint=1></size> <size=75%>Coming soon...</size>";
 				}
 				else
 				{
 					// Unlock locations are stored zero-based; the label shows them one-based.
-					BuyLockedLabel.text = "<size=65%><sprite=\"Icons\" name=\"Map_LocationLocked\" tint=1></size> <size=75%>Reach location " + (num12 + 1) + "</size>";
+					BuyLockedLabel.text = "<size=65%><sprite=\"Icons\" name=\"Map_LocationLocked\" tint=1></size> <size=75%>Reach location " + (unlockLocation + 1) + "</size>";
 				}
 			}
 		}
@@ -829,21 +825,17 @@ public class ArmoryContent : UIScreenContent
 		{
 			LevelUpCostLabel.color = colorDisabled;
 		}
-		int num15 = num2;
-		int num16 = num3;
-		int num17 = num4;
-		int num18 = num5;
 		// The cost table is indexed by the stat's current upgrade count, so the price shown is for
 		// the next step. Entry 5 is also read as the level-up cost. A stat at count 5 therefore
 		// picks up that value here, which is why its label says "FULL" instead of a price.
-		upgradeCost0 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[curWeaponId].IntStat[num15]);
-		upgradeCost1 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[curWeaponId].IntStat[num16]);
-		upgradeCost2 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[curWeaponId].IntStat[num17]);
-		upgradeCost3 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[curWeaponId].IntStat[num18]);
-		UpgradeCost0.text = ((num2 < 5) ? ("<sprite=\"Icons\" name=\"Currency_Soft\"> " + upgradeCost0) : "FULL");
-		UpgradeCost1.text = ((num3 < 5) ? ("<sprite=\"Icons\" name=\"Currency_Soft\"> " + upgradeCost1) : "FULL");
-		UpgradeCost2.text = ((num4 < 5) ? ("<sprite=\"Icons\" name=\"Currency_Soft\"> " + upgradeCost2) : "FULL");
-		UpgradeCost3.text = ((num5 < 5) ? ("<sprite=\"Icons\" name=\"Currency_Soft\"> " + upgradeCost3) : "FULL");
+		upgradeCost0 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[curWeaponId].IntStat[stat0Upgrades]);
+		upgradeCost1 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[curWeaponId].IntStat[stat1Upgrades]);
+		upgradeCost2 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[curWeaponId].IntStat[stat2Upgrades]);
+		upgradeCost3 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[curWeaponId].IntStat[stat3Upgrades]);
+		UpgradeCost0.text = ((stat0Upgrades < 5) ? ("<sprite=\"Icons\" name=\"Currency_Soft\"> " + upgradeCost0) : "FULL");
+		UpgradeCost1.text = ((stat1Upgrades < 5) ? ("<sprite=\"Icons\" name=\"Currency_Soft\"> " + upgradeCost1) : "FULL");
+		UpgradeCost2.text = ((stat2Upgrades < 5) ? ("<sprite=\"Icons\" name=\"Currency_Soft\"> " + upgradeCost2) : "FULL");
+		UpgradeCost3.text = ((stat3Upgrades < 5) ? ("<sprite=\"Icons\" name=\"Currency_Soft\"> " + upgradeCost3) : "FULL");
 		UpgradeCost0.color = colorEnabled;
 		UpgradeCost1.color = colorEnabled;
 		UpgradeCost2.color = colorEnabled;
@@ -858,28 +850,28 @@ public class ArmoryContent : UIScreenContent
 		upgradeButton3CanvasGroup.alpha = alphaEnabled;
 		// A stat at 5 keeps the enabled colour because its label reads "FULL" rather than a price
 		// it cannot afford.
-		if (num2 == 5)
+		if (stat0Upgrades == 5)
 		{
 		}
 		else if (softCurrency < upgradeCost0)
 		{
 			UpgradeCost0.color = colorDisabled;
 		}
-		if (num3 == 5)
+		if (stat1Upgrades == 5)
 		{
 		}
 		else if (softCurrency < upgradeCost1)
 		{
 			UpgradeCost1.color = colorDisabled;
 		}
-		if (num4 == 5)
+		if (stat2Upgrades == 5)
 		{
 		}
 		else if (softCurrency < upgradeCost2)
 		{
 			UpgradeCost2.color = colorDisabled;
 		}
-		if (num5 == 5)
+		if (stat3Upgrades == 5)
 		{
 		}
 		else if (softCurrency < upgradeCost3)
@@ -904,7 +896,7 @@ public class ArmoryContent : UIScreenContent
 		// purchaseNotificationDirection records the running fade: 1 means fading in, -1 fading
 		// out, 0 idle. The check avoids killing and restarting a fade that already heads the same
 		// way. Each completion resets it to 0.
-		if (weapon2 > 0 || hardCurrency < num13 || flag4 || !flag3)
+		if (owned > 0 || hardCurrency < purchaseCost || comingSoon || !unlockReached)
 		{
 			if (purchaseNotificationDirection > -1)
 			{
@@ -919,7 +911,7 @@ public class ArmoryContent : UIScreenContent
 				});
 			}
 		}
-		else if (weapon2 <= 0 && hardCurrency >= num13 && purchaseNotificationDirection < 1)
+		else if (owned <= 0 && hardCurrency >= purchaseCost && purchaseNotificationDirection < 1)
 		{
 			if (purchaseNotificationTween != null)
 			{
@@ -934,11 +926,11 @@ public class ArmoryContent : UIScreenContent
 		}
 		// An upgrade counts as affordable only below 5 and with enough soft currency. When
 		// level-up is offered, only the level-up cost decides the badge.
-		bool flag6 = num2 < 5 && softCurrency >= upgradeCost0;
-		bool flag7 = num3 < 5 && softCurrency >= upgradeCost1;
-		bool flag8 = num4 < 5 && softCurrency >= upgradeCost2;
-		bool flag9 = num5 < 5 && softCurrency >= upgradeCost3;
-		if (!levelUpAvailable && (flag6 || flag7 || flag8 || flag9) || (levelUpAvailable && softCurrency >= levelUpCost))
+		bool stat0Affordable = stat0Upgrades < 5 && softCurrency >= upgradeCost0;
+		bool stat1Affordable = stat1Upgrades < 5 && softCurrency >= upgradeCost1;
+		bool stat2Affordable = stat2Upgrades < 5 && softCurrency >= upgradeCost2;
+		bool stat3Affordable = stat3Upgrades < 5 && softCurrency >= upgradeCost3;
+		if (!levelUpAvailable && (stat0Affordable || stat1Affordable || stat2Affordable || stat3Affordable) || (levelUpAvailable && softCurrency >= levelUpCost))
 		{
 			// The fade restarts only when the state flips or the badge is fully hidden, so a
 			// repeated Refresh does not restart a running tween.
@@ -1000,8 +992,8 @@ public class ArmoryContent : UIScreenContent
 		// a new affordable weapon searched for, on a later call.
 		if (purchaseNotificationId >= 0)
 		{
-			int num = ProgressionBalance.WeaponPurchaseCost[purchaseNotificationId];
-			if (num > hardCurrency)
+			int purchaseCost = ProgressionBalance.WeaponPurchaseCost[purchaseNotificationId];
+			if (purchaseCost > hardCurrency)
 			{
 				purchaseNotificationId = -1;
 				if (Player.Instance.Notifications[1] == 3)
@@ -1016,14 +1008,14 @@ public class ArmoryContent : UIScreenContent
 		}
 		else
 		{
-			int num2 = WeaponLibrary.Weapons.Length;
+			int weaponCount = WeaponLibrary.Weapons.Length;
 			// Picks the lowest-index weapon that is unowned and affordable with hard currency,
 			// then stops. This works only while WeaponPurchaseCost has at least as many entries as
 			// WeaponLibrary.Weapons.
-			for (int i = 0; i < num2; i++)
+			for (int i = 0; i < weaponCount; i++)
 			{
-				int num3 = ProgressionBalance.WeaponPurchaseCost[i];
-				if (num3 <= hardCurrency && Player.Instance.CheckWeapon(i) == 0)
+				int purchaseCost = ProgressionBalance.WeaponPurchaseCost[i];
+				if (purchaseCost <= hardCurrency && Player.Instance.CheckWeapon(i) == 0)
 				{
 					purchaseNotificationId = i;
 					if (Player.Instance.Notifications[1] == 0)
@@ -1038,37 +1030,32 @@ public class ArmoryContent : UIScreenContent
 				}
 			}
 		}
-		bool flag = false;
-		bool flag2 = false;
+		bool slot0Upgradable = false;
+		bool slot1Upgradable = false;
 		// Each equipped slot is checked with the same rule Refresh uses for the upgrade badge.
 		// Either slot alone is enough to raise the upgrade part.
 		if (Player.Instance.Weapon0Id >= 0)
 		{
 			int weapon0Id = Player.Instance.Weapon0Id;
-			WeaponLibraryItem weapon = WeaponLibrary.GetWeapon(weapon0Id);
-			bool flag3 = Player.Instance.CheckWeaponLevel(weapon0Id);
-			int num4 = Player.Instance.CheckWeaponUpgrade(weapon0Id, 0);
-			int num5 = Player.Instance.CheckWeaponUpgrade(weapon0Id, 1);
-			int num6 = Player.Instance.CheckWeaponUpgrade(weapon0Id, 2);
-			int num7 = Player.Instance.CheckWeaponUpgrade(weapon0Id, 3);
-			int num9 = num4;
-			int num10 = num5;
-			int num11 = num6;
-			int num12 = num7;
-			int num13 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[weapon0Id].IntStat[num9]);
-			int num14 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[weapon0Id].IntStat[num10]);
-			int num15 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[weapon0Id].IntStat[num11]);
-			int num16 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[weapon0Id].IntStat[num12]);
-			bool flag4 = num4 > 0 && num4 % 5 == 0 && num5 > 0 && num5 % 5 == 0 && num6 > 0 && num6 % 5 == 0 && num7 > 0 && num7 % 5 == 0;
-			bool flag5 = flag4 && !flag3;
-			int num17 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[weapon0Id].IntStat[5]);
-			bool flag6 = num4 < 5 && softCurrency >= num13;
-			bool flag7 = num5 < 5 && softCurrency >= num14;
-			bool flag8 = num6 < 5 && softCurrency >= num15;
-			bool flag9 = num7 < 5 && softCurrency >= num16;
-			if ((!flag5 && (flag6 || flag7 || flag8 || flag9)) || (flag5 && softCurrency >= num17))
+			bool levelled = Player.Instance.CheckWeaponLevel(weapon0Id);
+			int stat0Upgrades = Player.Instance.CheckWeaponUpgrade(weapon0Id, 0);
+			int stat1Upgrades = Player.Instance.CheckWeaponUpgrade(weapon0Id, 1);
+			int stat2Upgrades = Player.Instance.CheckWeaponUpgrade(weapon0Id, 2);
+			int stat3Upgrades = Player.Instance.CheckWeaponUpgrade(weapon0Id, 3);
+			int cost0 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[weapon0Id].IntStat[stat0Upgrades]);
+			int cost1 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[weapon0Id].IntStat[stat1Upgrades]);
+			int cost2 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[weapon0Id].IntStat[stat2Upgrades]);
+			int cost3 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[weapon0Id].IntStat[stat3Upgrades]);
+			bool maxed = stat0Upgrades > 0 && stat0Upgrades % 5 == 0 && stat1Upgrades > 0 && stat1Upgrades % 5 == 0 && stat2Upgrades > 0 && stat2Upgrades % 5 == 0 && stat3Upgrades > 0 && stat3Upgrades % 5 == 0;
+			bool levelUpOffered = maxed && !levelled;
+			int levelCost = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[weapon0Id].IntStat[5]);
+			bool stat0Affordable = stat0Upgrades < 5 && softCurrency >= cost0;
+			bool stat1Affordable = stat1Upgrades < 5 && softCurrency >= cost1;
+			bool stat2Affordable = stat2Upgrades < 5 && softCurrency >= cost2;
+			bool stat3Affordable = stat3Upgrades < 5 && softCurrency >= cost3;
+			if ((!levelUpOffered && (stat0Affordable || stat1Affordable || stat2Affordable || stat3Affordable)) || (levelUpOffered && softCurrency >= levelCost))
 			{
-				flag = true;
+				slot0Upgradable = true;
 				if (Player.Instance.Notifications[1] == 1)
 				{
 					Player.Instance.Notifications[1] = 3;
@@ -1082,30 +1069,25 @@ public class ArmoryContent : UIScreenContent
 		if (Player.Instance.Weapon1Id >= 0)
 		{
 			int weapon1Id = Player.Instance.Weapon1Id;
-			WeaponLibraryItem weapon2 = WeaponLibrary.GetWeapon(weapon1Id);
-			bool flag10 = Player.Instance.CheckWeaponLevel(weapon1Id);
-			int num18 = Player.Instance.CheckWeaponUpgrade(weapon1Id, 0);
-			int num19 = Player.Instance.CheckWeaponUpgrade(weapon1Id, 1);
-			int num20 = Player.Instance.CheckWeaponUpgrade(weapon1Id, 2);
-			int num21 = Player.Instance.CheckWeaponUpgrade(weapon1Id, 3);
-			int num23 = num18;
-			int num24 = num19;
-			int num25 = num20;
-			int num26 = num21;
-			int num27 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[weapon1Id].IntStat[num23]);
-			int num28 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[weapon1Id].IntStat[num24]);
-			int num29 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[weapon1Id].IntStat[num25]);
-			int num30 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[weapon1Id].IntStat[num26]);
-			bool flag11 = num18 > 0 && num18 % 5 == 0 && num19 > 0 && num19 % 5 == 0 && num20 > 0 && num20 % 5 == 0 && num21 > 0 && num21 % 5 == 0;
-			bool flag12 = flag11 && !flag10;
-			int num31 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[weapon1Id].IntStat[5]);
-			bool flag13 = num18 < 5 && softCurrency >= num27;
-			bool flag14 = num19 < 5 && softCurrency >= num28;
-			bool flag15 = num20 < 5 && softCurrency >= num29;
-			bool flag16 = num21 < 5 && softCurrency >= num30;
-			if ((!flag12 && (flag13 || flag14 || flag15 || flag16)) || (flag12 && softCurrency >= num31))
+			bool levelled = Player.Instance.CheckWeaponLevel(weapon1Id);
+			int stat0Upgrades = Player.Instance.CheckWeaponUpgrade(weapon1Id, 0);
+			int stat1Upgrades = Player.Instance.CheckWeaponUpgrade(weapon1Id, 1);
+			int stat2Upgrades = Player.Instance.CheckWeaponUpgrade(weapon1Id, 2);
+			int stat3Upgrades = Player.Instance.CheckWeaponUpgrade(weapon1Id, 3);
+			int cost0 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[weapon1Id].IntStat[stat0Upgrades]);
+			int cost1 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[weapon1Id].IntStat[stat1Upgrades]);
+			int cost2 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[weapon1Id].IntStat[stat2Upgrades]);
+			int cost3 = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[weapon1Id].IntStat[stat3Upgrades]);
+			bool maxed = stat0Upgrades > 0 && stat0Upgrades % 5 == 0 && stat1Upgrades > 0 && stat1Upgrades % 5 == 0 && stat2Upgrades > 0 && stat2Upgrades % 5 == 0 && stat3Upgrades > 0 && stat3Upgrades % 5 == 0;
+			bool levelUpOffered = maxed && !levelled;
+			int levelCost = Mathf.RoundToInt(ProgressionBalance.WeaponUpgradeCost[weapon1Id].IntStat[5]);
+			bool stat0Affordable = stat0Upgrades < 5 && softCurrency >= cost0;
+			bool stat1Affordable = stat1Upgrades < 5 && softCurrency >= cost1;
+			bool stat2Affordable = stat2Upgrades < 5 && softCurrency >= cost2;
+			bool stat3Affordable = stat3Upgrades < 5 && softCurrency >= cost3;
+			if ((!levelUpOffered && (stat0Affordable || stat1Affordable || stat2Affordable || stat3Affordable)) || (levelUpOffered && softCurrency >= levelCost))
 			{
-				flag2 = true;
+				slot1Upgradable = true;
 				if (Player.Instance.Notifications[1] == 1)
 				{
 					Player.Instance.Notifications[1] = 3;
@@ -1117,7 +1099,7 @@ public class ArmoryContent : UIScreenContent
 			}
 		}
 		// The upgrade part is cleared only when neither slot has anything affordable.
-		if (!flag && !flag2)
+		if (!slot0Upgradable && !slot1Upgradable)
 		{
 			if (Player.Instance.Notifications[1] == 3)
 			{
@@ -1284,19 +1266,19 @@ public class ArmoryContent : UIScreenContent
 		}
 		for (int j = 0; j < touches.Length; j++)
 		{
-			Touch touch2 = touches[j];
-			if (touch2.fingerId != touchId)
+			Touch touch = touches[j];
+			if (touch.fingerId != touchId)
 			{
 				continue;
 			}
-			if (touch2.phase == TouchPhase.Ended || touch2.phase == TouchPhase.Canceled)
+			if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled)
 			{
 				touchId = -1;
 				break;
 			}
 			// A horizontal swipe closes the upgrade view. It changes weapon only in paged mode,
 			// because continuous mode leaves that to the scroll rect.
-			float x = touch2.position.x - startPosition.x;
+			float x = touch.position.x - startPosition.x;
 			if (x > swipeDistanceInPixels)
 			{
 				if (upgrading)
@@ -1323,7 +1305,7 @@ public class ArmoryContent : UIScreenContent
 			}
 			// The vertical check runs even after a horizontal swipe in the same frame, so one
 			// diagonal gesture can trigger both.
-			float y = touch2.position.y - startPosition.y;
+			float y = touch.position.y - startPosition.y;
 			if (y > swipeDistanceInPixels)
 			{
 				BaseScreen.Instance.NextTab();
@@ -1343,16 +1325,16 @@ public class ArmoryContent : UIScreenContent
 		// Maps the scroll position onto an item index over (item count - 1) steps. For example,
 		// with 3 items a position of 0.6 gives round(1.2) = 1. The clamp keeps overscroll from
 		// producing an index out of range.
-		int num = ((Player.Instance.CappedWeaponCount >= 0) ? (Player.Instance.CappedWeaponCount - 1) : 19);
+		int lastIndex = ((Player.Instance.CappedWeaponCount >= 0) ? (Player.Instance.CappedWeaponCount - 1) : 19);
 		if (itemCountOverride >= 0)
 		{
-			num = itemCountOverride - 1;
+			lastIndex = itemCountOverride - 1;
 		}
-		int num2 = Mathf.RoundToInt(Mathf.Clamp01(WeaponScroll.ScrollRect.horizontalNormalizedPosition) * (float)num);
+		int index = Mathf.RoundToInt(Mathf.Clamp01(WeaponScroll.ScrollRect.horizontalNormalizedPosition) * lastIndex);
 		// Refresh runs only when the index actually changes, not every frame of scrolling.
-		if (curWeaponId != num2)
+		if (curWeaponId != index)
 		{
-			curWeaponId = num2;
+			curWeaponId = index;
 			Refresh();
 		}
 	}
@@ -1421,30 +1403,30 @@ public class ArmoryContent : UIScreenContent
 
 	public void NextWeapon()
 	{
-		int num = curWeaponId + 1;
+		int id = curWeaponId + 1;
 		int childCount = WeaponModel.childCount;
-		int num2 = ((Player.Instance.CappedWeaponCount < 0) ? childCount : Player.Instance.CappedWeaponCount);
+		int itemCount = ((Player.Instance.CappedWeaponCount < 0) ? childCount : Player.Instance.CappedWeaponCount);
 		if (itemCountOverride >= 0)
 		{
-			num2 = itemCountOverride;
+			itemCount = itemCountOverride;
 		}
 		// Clamps to the last visible item, so pressing next at the end reselects the same weapon.
-		if (num >= num2)
+		if (id >= itemCount)
 		{
-			num = num2 - 1;
+			id = itemCount - 1;
 		}
-		MoveToWeapon(num);
+		MoveToWeapon(id);
 		AudioManager.Instance.PlayArmorySound();
 	}
 
 	public void PrevWeapon()
 	{
-		int num = curWeaponId - 1;
-		if (num < 0)
+		int id = curWeaponId - 1;
+		if (id < 0)
 		{
-			num = 0;
+			id = 0;
 		}
-		MoveToWeapon(num);
+		MoveToWeapon(id);
 		AudioManager.Instance.PlayArmorySound();
 	}
 
@@ -1681,7 +1663,7 @@ public class ArmoryContent : UIScreenContent
 					UpgradeBtnLabel.text = "Upgrade";
 				}
 			}
-			if (Player.Instance.TutorialProgress[3] > 0)
+			if (Player.Instance.TutorialProgress[(int)TutorialSystem.TutorialType.WeaponPurchase] > 0)
 			{
 				EquipBtn.gameObject.SetActive(true);
 			}
@@ -1710,7 +1692,7 @@ public class ArmoryContent : UIScreenContent
 		{
 			UpgradeBtn.gameObject.SetActive(true);
 		}
-		if (Player.Instance.TutorialProgress[3] > 0)
+		if (Player.Instance.TutorialProgress[(int)TutorialSystem.TutorialType.WeaponPurchase] > 0)
 		{
 			EquipBtn.gameObject.SetActive(true);
 		}
@@ -1783,7 +1765,6 @@ public class ArmoryContent : UIScreenContent
 		WeaponHighlight.DOScaleX(1f, 0.25f);
 		WeaponNavigationCanvasGroup.blocksRaycasts = false;
 		WeaponNavigationCanvasGroup.DOFade(0f, 0.25f);
-		bool flag = Player.Instance.CheckWeaponLevel(curWeaponId);
 		// The effect star starts ten times larger and half a turn rotated over the first star
 		// item, then shrinks and turns into place.
 		WeaponStarHighlight.transform.position = WeaponStars2.Items[0].transform.position;
