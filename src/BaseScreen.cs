@@ -17,7 +17,7 @@ public class BaseScreen : UIScreen
 
     private Button curTabButton;
     private UIScreenContent curTab;
-    private Color c;
+    private Color tabButtonColor;
 
     private Color tabIconColor0, tabIconColor1;
 
@@ -58,8 +58,8 @@ public class BaseScreen : UIScreen
 
         // The base tab colour has its alpha zeroed here. RefreshTabButtons and OnTabBtn then raise
         // the alpha per button, and the current tab keeps the fully transparent colour.
-        c = TabButtons[0].GetComponent<Image>().color;
-        c.a = 0;
+        tabButtonColor = TabButtons[0].GetComponent<Image>().color;
+        tabButtonColor.a = 0;
 
         tabIconColor1 = tabImages[0].color;
         // tabIconColor0 is the icon colour at a quarter alpha, and tabIconColor1 is the same
@@ -136,7 +136,7 @@ public class BaseScreen : UIScreen
                     Tabs[i].gameObject.SetActive(false);
                     TabButtons[i].gameObject.SetActive(true);
                     TabButtons[i].interactable = true;
-                    Color color = c;
+                    Color color = tabButtonColor;
                     int diff = Mathf.Abs(i - curTabId);
                     // Each visible non-current button is a little more opaque than the one before
                     // it. The first is 0.125 alpha, the second 0.225, the third 0.325.
@@ -151,7 +151,7 @@ public class BaseScreen : UIScreen
                     Tabs[i].gameObject.SetActive(false);
                     TabButtons[i].gameObject.SetActive(false);
                     TabButtons[i].interactable = false;
-                    Color color = c;
+                    Color color = tabButtonColor;
                     int diff = Mathf.Abs(i - curTabId);
                     color.a = 0.125f + activeBtnCount * 0.1f;
                     TabButtons[i].GetComponent<Image>().color = color;
@@ -163,7 +163,7 @@ public class BaseScreen : UIScreen
             {
                 Tabs[i].gameObject.SetActive(true);
                 TabButtons[i].interactable = false;
-                TabButtons[i].GetComponent<Image>().color = c;
+                TabButtons[i].GetComponent<Image>().color = tabButtonColor;
                 TabImagesTransform[i].localScale = new Vector3(1, 1, 1);
                 TabImagesTransform[i].anchoredPosition = new Vector2(0, 0);
                 activeBtnCount++;
@@ -327,13 +327,13 @@ public class BaseScreen : UIScreen
         {
             if (i == curTabId)
             {
-                TabButtons[i].GetComponent<Image>().color = c;
+                TabButtons[i].GetComponent<Image>().color = tabButtonColor;
                 TabImagesTransform[i].DOScale(new Vector3(1, 1, 1), 0.25f);
                 TabImagesTransform[i].DOAnchorPos(new Vector2(0, 0), 0.25f, false);
             }
             else
             {
-                Color color = c;
+                Color color = tabButtonColor;
                 int diff = Mathf.Abs(i - curTabId);
                 color.a = 0.125f + activeBtnCounter * 0.1f;
                 TabButtons[i].GetComponent<Image>().color = color;
