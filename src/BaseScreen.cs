@@ -137,7 +137,6 @@ public class BaseScreen : UIScreen
                     TabButtons[i].gameObject.SetActive(true);
                     TabButtons[i].interactable = true;
                     Color color = tabButtonColor;
-                    int diff = Mathf.Abs(i - curTabId);
                     // Each visible non-current button is a little more opaque than the one before
                     // it. The first is 0.125 alpha, the second 0.225, the third 0.325.
                     color.a = 0.125f + activeBtnCount * 0.1f;
@@ -152,7 +151,6 @@ public class BaseScreen : UIScreen
                     TabButtons[i].gameObject.SetActive(false);
                     TabButtons[i].interactable = false;
                     Color color = tabButtonColor;
-                    int diff = Mathf.Abs(i - curTabId);
                     color.a = 0.125f + activeBtnCount * 0.1f;
                     TabButtons[i].GetComponent<Image>().color = color;
                     TabImagesTransform[i].localScale = new Vector3(0.75f, 0.75f, 0.75f);
@@ -334,7 +332,6 @@ public class BaseScreen : UIScreen
             else
             {
                 Color color = tabButtonColor;
-                int diff = Mathf.Abs(i - curTabId);
                 color.a = 0.125f + activeBtnCounter * 0.1f;
                 TabButtons[i].GetComponent<Image>().color = color;
                 TabImagesTransform[i].DOScale(new Vector3(0.75f, 0.75f, 0.75f), 0.25f);
