@@ -368,11 +368,11 @@ public class BaseScreen : UIScreen
         // pairs. Any other tab change leaves the tutorial where it is.
         if (TutorialSystem.Instance.TutorialShown)
         {
-            if ((TutorialSystem.Instance.CurTutorial == TutorialSystem.TutorialType.WeaponUpgrade && TutorialSystem.Instance.CurStep == 0 && id == 1) ||
-               (TutorialSystem.Instance.CurTutorial == TutorialSystem.TutorialType.WeaponUpgrade && TutorialSystem.Instance.CurStep == 5 && id == 0) ||
-               (TutorialSystem.Instance.CurTutorial == TutorialSystem.TutorialType.WeaponPurchase && TutorialSystem.Instance.CurStep == 0 && id == 1) ||
-               (TutorialSystem.Instance.CurTutorial == TutorialSystem.TutorialType.WeaponPurchase && TutorialSystem.Instance.CurStep == 6 && id == 0) ||
-               (TutorialSystem.Instance.CurTutorial == TutorialSystem.TutorialType.Challenges && TutorialSystem.Instance.CurStep == 0 && id == 2))
+            if ((TutorialSystem.Instance.CurTutorial == TutorialSystem.TutorialType.WeaponUpgrade && TutorialSystem.Instance.CurStep == 0 && id == (int)BaseScreenTabs.Armory) ||
+               (TutorialSystem.Instance.CurTutorial == TutorialSystem.TutorialType.WeaponUpgrade && TutorialSystem.Instance.CurStep == 5 && id == (int)BaseScreenTabs.Mission) ||
+               (TutorialSystem.Instance.CurTutorial == TutorialSystem.TutorialType.WeaponPurchase && TutorialSystem.Instance.CurStep == 0 && id == (int)BaseScreenTabs.Armory) ||
+               (TutorialSystem.Instance.CurTutorial == TutorialSystem.TutorialType.WeaponPurchase && TutorialSystem.Instance.CurStep == 6 && id == (int)BaseScreenTabs.Mission) ||
+               (TutorialSystem.Instance.CurTutorial == TutorialSystem.TutorialType.Challenges && TutorialSystem.Instance.CurStep == 0 && id == (int)BaseScreenTabs.Challenges))
             {
                 StartCoroutine(DelayedTutorial());
             }
