@@ -111,7 +111,7 @@ public class ChallengeUI : MonoBehaviour
                 // Only 0..item.Count reaches here, so the clamp does nothing; for example 3 of 10
                 // gives 0.3.
                 count = Mathf.Clamp(count, 0, item.Count);
-                percentComplete = ((float)count / (float)item.Count);
+                percentComplete = ((float)count / item.Count);
                 ProgressBar.SetValue(percentComplete);
                 ProgressBar.SetLabel(count + "/" + item.Count);
                 MarkAsActive();
@@ -146,16 +146,16 @@ public class ChallengeUI : MonoBehaviour
         this.tier = tier;
 
         // Tiers are clamped to 0..2, so tier 3 or higher shows the last tier as full. Example:
-        // Counts {5,10,20}, tier 1, count 8 gives c = 8-5 = 3, shown as 3/10.
+        // Counts {5,10,20}, tier 1, count 8 gives tierCount = 8-5 = 3, shown as 3/10.
         int t = Mathf.Clamp(tier, 0, 2);
         // The label shows the tier number counting from 1.
         string nextTierString = " ( Tier" + (t + 1) + ")";
 
-        int c = count;
+        int tierCount = count;
 
         for (int i = 0; item != null && i < t; i++)
         {
-            c -= item.Counts[i];
+            tierCount -= item.Counts[i];
         }
 
         if (item != null)
@@ -177,7 +177,7 @@ public class ChallengeUI : MonoBehaviour
                 ProgressBar.SetLabel(item.Counts[2] + "/" + item.Counts[2] + nextTierString);
                 MarkAsCollected();
             }
-            else if (c >= item.Counts[t])
+            else if (tierCount >= item.Counts[t])
             {
                 percentComplete = 1f;
                 ProgressBar.SetValue(1f);
@@ -186,10 +186,10 @@ public class ChallengeUI : MonoBehaviour
             }
             else
             {
-                c = Mathf.Clamp(c, 0, item.Counts[t]);
-                percentComplete = ((float)c / (float)item.Counts[t]);
+                tierCount = Mathf.Clamp(tierCount, 0, item.Counts[t]);
+                percentComplete = ((float)tierCount / item.Counts[t]);
                 ProgressBar.SetValue(percentComplete);
-                ProgressBar.SetLabel(c + "/" + item.Counts[t] + nextTierString);
+                ProgressBar.SetLabel(tierCount + "/" + item.Counts[t] + nextTierString);
                 MarkAsActive();
             }
         }
