@@ -60,16 +60,16 @@ public class IAP : MonoBehaviour
 		
 		// size wraps around the sprite count, so size 5 with 4 sprites uses sprite 1.
 		Portrait.sprite = PortraitSprites[size % PortraitSprites.Length];
-		Vector2 anchor = new Vector2(0.5f, 0.5f);
-		Vector2 pivot = new Vector2(0.5f, 0.5f);
+		Vector2 anchorMin = new Vector2(0.5f, 0.5f);
+		Vector2 anchorMax = new Vector2(0.5f, 0.5f);
 		Vector2 pos = new Vector2(0, 15);
 		// The pivot is the sprite's own pivot normalised to 0..1, so the portrait is placed by the
 		// sprite's pivot point.
-		Vector2 p = Portrait.sprite.pivot / Portrait.sprite.rect.size;
-		Portrait.rectTransform.anchorMin = anchor;
-		Portrait.rectTransform.anchorMax = pivot;
+		Vector2 spritePivot = Portrait.sprite.pivot / Portrait.sprite.rect.size;
+		Portrait.rectTransform.anchorMin = anchorMin;
+		Portrait.rectTransform.anchorMax = anchorMax;
 		Portrait.rectTransform.anchoredPosition = pos;
-		Portrait.rectTransform.pivot = p;
+		Portrait.rectTransform.pivot = spritePivot;
 		// Sizing waits until end of frame so layout has already set the tile rect before it is
 		// read.
 		StartCoroutine(WaitToInitSize());
@@ -119,18 +119,18 @@ public class IAP : MonoBehaviour
 		Vector2 portraitSize = new Vector2(maxW, h);
 		Portrait.rectTransform.sizeDelta = portraitSize;
 		
-		float tx = 46;
-		RectTransform seBtmRt = TagBestValue.transform as RectTransform;
-		Vector2 seBtmCpPos = seBtmRt.anchoredPosition;
+		float maxTagX = 46;
+		RectTransform bestValueTagRt = TagBestValue.transform as RectTransform;
+		Vector2 bestValueTagPos = bestValueTagRt.anchoredPosition;
 		// Tag offsets scale with the square of the ratio and are capped at 46, so a ratio of 0.8
 		// gives 29.44.
-		seBtmCpPos.x = Mathf.Min(tx, tx * containerRatio * containerRatio);
-		seBtmRt.anchoredPosition = seBtmCpPos;
+		bestValueTagPos.x = Mathf.Min(maxTagX, maxTagX * containerRatio * containerRatio);
+		bestValueTagRt.anchoredPosition = bestValueTagPos;
 
-		RectTransform teBtmRt = TagPopular.transform as RectTransform;
-		Vector2 teBtmCpPos = teBtmRt.anchoredPosition;
-		teBtmCpPos.x = Mathf.Min(tx, tx * containerRatio * containerRatio);
-		teBtmRt.anchoredPosition = teBtmCpPos;
+		RectTransform popularTagRt = TagPopular.transform as RectTransform;
+		Vector2 popularTagPos = popularTagRt.anchoredPosition;
+		popularTagPos.x = Mathf.Min(maxTagX, maxTagX * containerRatio * containerRatio);
+		popularTagRt.anchoredPosition = popularTagPos;
 	}
 	
 	public void Refresh()

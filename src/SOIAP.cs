@@ -81,14 +81,14 @@ public class SOIAP : MonoBehaviour
 		// The starter pack uses sprite 0 and other offers use sprite 1, so at least two sprites
 		// are needed.
 		Portrait.sprite = PortraitSprites[isStarterPack ? 0 : 1];
-		Vector2 anchor = new Vector2(0.5f, 0.5f);
-		Vector2 pivot = new Vector2(0.5f, 0.5f);
+		Vector2 anchorMin = new Vector2(0.5f, 0.5f);
+		Vector2 anchorMax = new Vector2(0.5f, 0.5f);
 		Vector2 pos = new Vector2(6, 25);
-		Vector2 p = Portrait.sprite.pivot / Portrait.sprite.rect.size;
-		Portrait.rectTransform.anchorMin = anchor;
-		Portrait.rectTransform.anchorMax = pivot;
+		Vector2 spritePivot = Portrait.sprite.pivot / Portrait.sprite.rect.size;
+		Portrait.rectTransform.anchorMin = anchorMin;
+		Portrait.rectTransform.anchorMax = anchorMax;
 		Portrait.rectTransform.anchoredPosition = pos;
-		Portrait.rectTransform.pivot = p;
+		Portrait.rectTransform.pivot = spritePivot;
 		StartCoroutine(WaitToInitSize());
 
 		int i = name.IndexOf('(');
