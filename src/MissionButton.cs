@@ -169,10 +169,10 @@ public class MissionButton : MonoBehaviour
                     // Values above the maximum are clamped so the fill never exceeds 1, e.g. 7 of
                     // 5 gives 1.0; a maxValue of zero gives no valid ratio.
                     if (value > maxValue) { value = maxValue; }
-                    var fillRatio = (float)value / (float)maxValue;
+                    var fillRatio = (float)value / maxValue;
 
                     if (value2 > maxValue2) { value2 = maxValue2; }
-                    var fillRatio2 = (float)value2 / (float)maxValue2;
+                    var fillRatio2 = value2 / maxValue2;
 
                     MissionLayer1Image.fillAmount = fillRatio;
                     LevelsLayer1Image.fillAmount = fillRatio2;
@@ -233,10 +233,10 @@ public class MissionButton : MonoBehaviour
                     LevelsLayer1Image.gameObject.SetActive(true);
 
                     if (value > maxValue) { value = maxValue; }
-                    var fillRatio = (float)value / (float)maxValue;
+                    var fillRatio = (float)value / maxValue;
 
                     if (value2 > maxValue2) { value2 = maxValue2; }
-                    var fillRatio2 = (float)value2 / (float)maxValue2;
+                    var fillRatio2 = value2 / maxValue2;
 
                     MissionLayer1Image.fillAmount = fillRatio;
                     LevelsLayer1Image.fillAmount = fillRatio2;
