@@ -380,17 +380,17 @@ public class MissionContent : UIScreenContent
 						// MissionsToComplete. The XP pair is the progress within level
 						// reachedAreaId. Example: 150 XP with thresholds 100 and 300 shows 50 of
 						// 200.
-						int crateMissionCount = Mathf.Clamp(Player.Instance.GetAreaLevel(reachedAreaId), 0, MissionsToComplete);
+						int areaMissionCount = Mathf.Clamp(Player.Instance.GetAreaLevel(reachedAreaId), 0, MissionsToComplete);
 						
 						int curLevel = reachedAreaId;
 						int prevLevel = curLevel - 1;
 						float xp = Player.Instance.CurXP;
 						float nextXPReq = Player.Instance.GetXPRequirementForLevel(curLevel);
 						float prevXPReq = Player.Instance.GetXPRequirementForLevel(prevLevel);
-						float show1 = xp - prevXPReq;
-						float show2 = nextXPReq - prevXPReq;
-						missionButton.ChangeType(lButtonIter, 4, crateMissionCount,
-							MissionsToComplete, show1, show2);
+						float xpInLevel = xp - prevXPReq;
+						float xpForLevel = nextXPReq - prevXPReq;
+						missionButton.ChangeType(lButtonIter, 4, areaMissionCount,
+							MissionsToComplete, xpInLevel, xpForLevel);
 					}
 				}
 				else
@@ -399,17 +399,17 @@ public class MissionContent : UIScreenContent
 						missionButton.ChangeType(lButtonIter, 1, -1, 5, -1.0f, 5.0f);
 					else
 					{
-						int crateMissionCount = Mathf.Clamp(Player.Instance.GetAreaLevel(reachedAreaId), 0, MissionsToComplete);
+						int areaMissionCount = Mathf.Clamp(Player.Instance.GetAreaLevel(reachedAreaId), 0, MissionsToComplete);
 
 						int curLevel = reachedAreaId;
 						int prevLevel = curLevel - 1;
 						float xp = Player.Instance.CurXP;
 						float nextXPReq = Player.Instance.GetXPRequirementForLevel(curLevel);
 						float prevXPReq = Player.Instance.GetXPRequirementForLevel(prevLevel);
-						float show1 = xp - prevXPReq;
-						float show2 = nextXPReq - prevXPReq;
-						missionButton.ChangeType(lButtonIter, 1, crateMissionCount,
-							MissionsToComplete, show1, show2);
+						float xpInLevel = xp - prevXPReq;
+						float xpForLevel = nextXPReq - prevXPReq;
+						missionButton.ChangeType(lButtonIter, 1, areaMissionCount,
+							MissionsToComplete, xpInLevel, xpForLevel);
 					}
 				}
 			}
@@ -1119,7 +1119,7 @@ public class MissionContent : UIScreenContent
 					LegendGoalsGroup.DOFade(1.0f, 0.25f);
 				}
 	
-				int crateMissionCount = Mathf.Clamp(Player.Instance.GetAreaLevel(selectedAreaId), 0, MissionsToComplete);
+				int areaMissionCount = Mathf.Clamp(Player.Instance.GetAreaLevel(selectedAreaId), 0, MissionsToComplete);
 			    
 				curLevel = selectedAreaId;
 				int prevLevel = curLevel - 1;
@@ -1127,7 +1127,7 @@ public class MissionContent : UIScreenContent
 				float nextXPReq = Player.Instance.GetXPRequirementForLevel(curLevel);
 				float prevXPReq = Player.Instance.GetXPRequirementForLevel(prevLevel);
 			    
-				LegendMissionGoalProgressBar.SetValues(crateMissionCount);
+				LegendMissionGoalProgressBar.SetValues(areaMissionCount);
 				LegendLevelGoalLabel.text = Mathf.RoundToInt(Mathf.Clamp(xp - prevXPReq, 0.0f, nextXPReq - prevXPReq)) + 
 					"/" + Mathf.RoundToInt(nextXPReq - prevXPReq);
 				// If both XP thresholds are equal this divides by zero. Clamp01 then handles
