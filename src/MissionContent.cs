@@ -895,8 +895,8 @@ public class MissionContent : UIScreenContent
 	{
 		if (Player.Instance.ReachedAreaId == 0 && Player.Instance.AreaLevels[0] == 1)
 		{
-			int tutorialProgressType = Player.Instance.TutorialProgress[1];
-			if (tutorialProgressType == 0)
+			int tutorialProgress = Player.Instance.TutorialProgress[(int)TutorialSystem.TutorialType.Progression];
+			if (tutorialProgress == 0)
 			{
 				uiEventStack.NewEvent(new TutorialEvent(TutorialSystem.TutorialType.Progression, DisableMapScrollDuringTutorial, EnableMapScrollAfterTutorial));
 			}
@@ -904,8 +904,8 @@ public class MissionContent : UIScreenContent
 
 		if (Player.Instance.ReachedAreaId == 0 && Player.Instance.AreaLevels[0] == 2)
 		{
-			int tutorialProgressType = Player.Instance.TutorialProgress[2];
-			if (tutorialProgressType == 0)
+			int tutorialProgress = Player.Instance.TutorialProgress[(int)TutorialSystem.TutorialType.WeaponUpgrade];
+			if (tutorialProgress == 0)
 			{
 				uiEventStack.NewEvent(new TutorialEvent(TutorialSystem.TutorialType.WeaponUpgrade, DisableMapScrollDuringTutorial, EnableMapScrollAfterTutorial));
 			}
@@ -914,8 +914,8 @@ public class MissionContent : UIScreenContent
 		int weaponPurchasePrice = ProgressionBalance.Instance.WeaponPurchaseCost[1];
 		if (Player.Instance.HardCurrency >= weaponPurchasePrice)
 		{
-			int tutorialProgressType = Player.Instance.TutorialProgress[3];
-			if (tutorialProgressType == 0)
+			int tutorialProgress = Player.Instance.TutorialProgress[(int)TutorialSystem.TutorialType.WeaponPurchase];
+			if (tutorialProgress == 0)
 			{
 				uiEventStack.NewEvent(new TutorialEvent(TutorialSystem.TutorialType.WeaponPurchase, DisableMapScrollDuringTutorial, EnableMapScrollAfterTutorial));
 			}
@@ -923,8 +923,8 @@ public class MissionContent : UIScreenContent
 
 		if (Player.Instance.ReachedAreaId == 0 && Player.Instance.AreaLevels[0] == 4)
 		{
-			int tutorialProgressType = Player.Instance.TutorialProgress[7];
-			if (tutorialProgressType == 0)
+			int tutorialProgress = Player.Instance.TutorialProgress[(int)TutorialSystem.TutorialType.Challenges];
+			if (tutorialProgress == 0)
 			{
 				uiEventStack.NewEvent(new TutorialEvent(TutorialSystem.TutorialType.Challenges, null, null));
 			}
@@ -932,8 +932,8 @@ public class MissionContent : UIScreenContent
 		
 		if (Player.Instance.ReachedAreaId == 0 && Player.Instance.AreaLevels[0] == 5)
 		{
-			int tutorialProgressType = Player.Instance.TutorialProgress[6];
-			if (tutorialProgressType == 0)
+			int tutorialProgress = Player.Instance.TutorialProgress[(int)TutorialSystem.TutorialType.FreeCrate];
+			if (tutorialProgress == 0)
 			{
 				// Setting the crate time to MinValue makes the free crate claimable right away for
 				// the tutorial. The refresh that follows shows the button before the prompt
