@@ -300,9 +300,9 @@ public class MissionContent : UIScreenContent
 	void RefreshLocationUnderAttackTimes()
 	{
 		DateTime dateNow = DateTime.Now;
-		DateTime dateCrate = Player.Instance.LocationUnderAttackTime;
+		DateTime dateAttack = Player.Instance.LocationUnderAttackTime;
 
-		TimeSpan diff = dateNow - dateCrate;
+		TimeSpan diff = dateNow - dateAttack;
 		TimeSpan diffLocationUnderAttack = new TimeSpan(0, 0, Player.Instance.LocationLibrary.LocationAttackTime);
 
 		// Once the attack interval has passed, AttackLocation picks a location. A value of 0 or
