@@ -1318,8 +1318,8 @@ public class MissionContent : UIScreenContent
 		}
 		else
 		{
-			int touchesLength2 = touches.Length;
-			for (int iter = 0; iter < touchesLength2; iter++)
+			int touchesLength = touches.Length;
+			for (int iter = 0; iter < touchesLength; iter++)
 			{
 				if (touches[iter].fingerId == touchId)
 				{
@@ -1330,8 +1330,8 @@ public class MissionContent : UIScreenContent
 					}
 					else
 					{
-						Vector2 position = touches[iter].position - startPosition;
-						if (position.x > 2.0f)
+						Vector2 distance = touches[iter].position - startPosition;
+						if (distance.x > 2.0f)
 						{
 							// Any horizontal drag beyond 2 px closes a fully shown legend. Past
 							// the swipe threshold, tracking stops so one swipe acts only once.
@@ -1339,19 +1339,19 @@ public class MissionContent : UIScreenContent
 							if (legendGroupCanvasGroup.alpha >= 1.0f)
 								BackBtn();
 							
-							if (position.x > swipeDistanceInPixels)
+							if (distance.x > swipeDistanceInPixels)
 							{
 								touchId = -1;
 							}
 						}
 						else
-						if (position.x < -2.0f)
+						if (distance.x < -2.0f)
 						{
 							if (isLegendShown)
 							if (legendGroupCanvasGroup.alpha >= 1.0f)
 								BackBtn();
 							
-							if (position.x < -swipeDistanceInPixels)
+							if (distance.x < -swipeDistanceInPixels)
 							{
 								touchId = -1;
 							}
@@ -1359,13 +1359,13 @@ public class MissionContent : UIScreenContent
 
 						// Vertical swipes switch tabs. Horizontal and vertical checks are both
 						// applied to the same move.
-						if (position.y > swipeDistanceInPixels)
+						if (distance.y > swipeDistanceInPixels)
 						{
 							BaseScreen.Instance.NextTab();
 							touchId = -1;
 						}
 						else
-						if (position.y < -swipeDistanceInPixels)
+						if (distance.y < -swipeDistanceInPixels)
 						{
 							BaseScreen.Instance.PrevTab();
 							touchId = -1;
