@@ -1381,8 +1381,6 @@ public class MissionContent : UIScreenContent
 	{
 		RefreshLegend();
 
-		// This value is never read.
-		bool oldAreaToNewAreaTransition = isLegendShown;
 		isLegendShown = true;
 		isMouseDown = false;
 
