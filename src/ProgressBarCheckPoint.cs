@@ -129,9 +129,9 @@ public class ProgressBarCheckPoint : MonoBehaviour
 
             for (int i = 0; i < end; i++)
             {
-                var num = labels[i];
+                var value = labels[i];
                 // Negative numbers are shown as "-".
-                Labels[i].text = num >= 0 ? num.ToString() : "-";
+                Labels[i].text = value >= 0 ? value.ToString() : "-";
             }
         }
         else
@@ -141,8 +141,8 @@ public class ProgressBarCheckPoint : MonoBehaviour
 
             for (int i = 0; i < end; i++)
             {
-                var num = labels[i];
-                Labels[max - i].text = num >= 0 ? num.ToString() : "-";
+                var value = labels[i];
+                Labels[max - i].text = value >= 0 ? value.ToString() : "-";
             }
         }
     }

@@ -25,9 +25,9 @@ public class ProgressBarContinuous : MonoBehaviour
 
     public void Refresh()
     {
-        Vector2 scale = Bar.anchorMax;
-        scale.x = curValue;
-        Bar.anchorMax = scale;
+        Vector2 anchorMax = Bar.anchorMax;
+        anchorMax.x = curValue;
+        Bar.anchorMax = anchorMax;
     }
 
     public void SetValue(float value)
