@@ -66,20 +66,20 @@ public class SettingsScreen : UIScreen
                 File.Delete(path);
             }
         }
-        string path2 = Application.persistentDataPath + "/Balance_Weapons.csv";
-        if (File.Exists(path2))
+        string file = Application.persistentDataPath + "/Balance_Weapons.csv";
+        if (File.Exists(file))
         {
-            File.Delete(path2);
+            File.Delete(file);
         }
-        path2 = Application.persistentDataPath + "/Balance_Progression.csv";
-        if (File.Exists(path2))
+        file = Application.persistentDataPath + "/Balance_Progression.csv";
+        if (File.Exists(file))
         {
-            File.Delete(path2);
+            File.Delete(file);
         }
-        path2 = Application.persistentDataPath + "/Balance_Enemies.csv";
-        if (File.Exists(path2))
+        file = Application.persistentDataPath + "/Balance_Enemies.csv";
+        if (File.Exists(file))
         {
-            File.Delete(path2);
+            File.Delete(file);
         }
         AudioManager.Instance.PlayClickSound(-1);
     }
@@ -118,11 +118,11 @@ public class SettingsScreen : UIScreen
 
     public void ColorGradingChanged(float value)
     {
-        int num = Mathf.RoundToInt(value);
-        Settings.Instance.SetColorGrading(num);
+        int intValue = Mathf.RoundToInt(value);
+        Settings.Instance.SetColorGrading(intValue);
         if (this.PlayerController != null)
         {
-            this.PlayerController.SetColorCorrection(num);
+            this.PlayerController.SetColorCorrection(intValue);
             this.PlayerController.SetDistortion(Settings.Instance.Distortion && Settings.Instance.ColorGrading > 0);
         }
         AudioManager.Instance.PlayClickSound(-1);
