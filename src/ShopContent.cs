@@ -231,10 +231,10 @@ public class ShopContent : UIScreenContent, IPurchaseInitiator
             }
 
             // The discount is rounded for display, e.g. 49.6 becomes "50% OFF".
-            string s = Mathf.RoundToInt(Player.Instance.SpecialOfferDiscount) + "% OFF";
+            string discount = Mathf.RoundToInt(Player.Instance.SpecialOfferDiscount) + "% OFF";
 
             SpecialOfferIAP.gameObject.SetActive(true);
-            SpecialOfferIAP.Init(specialOfferIAPTier, isStarterPack, tierForBonus, title, price, s);
+            SpecialOfferIAP.Init(specialOfferIAPTier, isStarterPack, tierForBonus, title, price, discount);
         }
     }
 
