@@ -300,9 +300,9 @@ public class MissionContent : UIScreenContent
 	void RefreshLocationUnderAttackTimes()
 	{
 		DateTime dateNow = DateTime.Now;
-		DateTime dateCrate = Player.Instance.LocationUnderAttackTime;
+		DateTime dateAttack = Player.Instance.LocationUnderAttackTime;
 
-		TimeSpan diff = dateNow - dateCrate;
+		TimeSpan diff = dateNow - dateAttack;
 		TimeSpan diffLocationUnderAttack = new TimeSpan(0, 0, Player.Instance.LocationLibrary.LocationAttackTime);
 
 		// Once the attack interval has passed, AttackLocation picks a location. A value of 0 or
@@ -380,17 +380,17 @@ public class MissionContent : UIScreenContent
 						// MissionsToComplete. The XP pair is the progress within level
 						// reachedAreaId. Example: 150 XP with thresholds 100 and 300 shows 50 of
 						// 200.
-						int crateMissionCount = Mathf.Clamp(Player.Instance.GetAreaLevel(reachedAreaId), 0, MissionsToComplete);
+						int areaMissionCount = Mathf.Clamp(Player.Instance.GetAreaLevel(reachedAreaId), 0, MissionsToComplete);
 						
 						int curLevel = reachedAreaId;
 						int prevLevel = curLevel - 1;
 						float xp = Player.Instance.CurXP;
 						float nextXPReq = Player.Instance.GetXPRequirementForLevel(curLevel);
 						float prevXPReq = Player.Instance.GetXPRequirementForLevel(prevLevel);
-						float show1 = xp - prevXPReq;
-						float show2 = nextXPReq - prevXPReq;
-						missionButton.ChangeType(lButtonIter, 4, crateMissionCount,
-							MissionsToComplete, show1, show2);
+						float xpInLevel = xp - prevXPReq;
+						float xpForLevel = nextXPReq - prevXPReq;
+						missionButton.ChangeType(lButtonIter, 4, areaMissionCount,
+							MissionsToComplete, xpInLevel, xpForLevel);
 					}
 				}
 				else
@@ -399,17 +399,17 @@ public class MissionContent : UIScreenContent
 						missionButton.ChangeType(lButtonIter, 1, -1, 5, -1.0f, 5.0f);
 					else
 					{
-						int crateMissionCount = Mathf.Clamp(Player.Instance.GetAreaLevel(reachedAreaId), 0, MissionsToComplete);
+						int areaMissionCount = Mathf.Clamp(Player.Instance.GetAreaLevel(reachedAreaId), 0, MissionsToComplete);
 
 						int curLevel = reachedAreaId;
 						int prevLevel = curLevel - 1;
 						float xp = Player.Instance.CurXP;
 						float nextXPReq = Player.Instance.GetXPRequirementForLevel(curLevel);
 						float prevXPReq = Player.Instance.GetXPRequirementForLevel(prevLevel);
-						float show1 = xp - prevXPReq;
-						float show2 = nextXPReq - prevXPReq;
-						missionButton.ChangeType(lButtonIter, 1, crateMissionCount,
-							MissionsToComplete, show1, show2);
+						float xpInLevel = xp - prevXPReq;
+						float xpForLevel = nextXPReq - prevXPReq;
+						missionButton.ChangeType(lButtonIter, 1, areaMissionCount,
+							MissionsToComplete, xpInLevel, xpForLevel);
 					}
 				}
 			}
@@ -895,8 +895,8 @@ public class MissionContent : UIScreenContent
 	{
 		if (Player.Instance.ReachedAreaId == 0 && Player.Instance.AreaLevels[0] == 1)
 		{
-			int tutorialProgressType = Player.Instance.TutorialProgress[1];
-			if (tutorialProgressType == 0)
+			int tutorialProgress = Player.Instance.TutorialProgress[(int)TutorialSystem.TutorialType.Progression];
+			if (tutorialProgress == 0)
 			{
 				uiEventStack.NewEvent(new TutorialEvent(TutorialSystem.TutorialType.Progression, DisableMapScrollDuringTutorial, EnableMapScrollAfterTutorial));
 			}
@@ -904,8 +904,8 @@ public class MissionContent : UIScreenContent
 
 		if (Player.Instance.ReachedAreaId == 0 && Player.Instance.AreaLevels[0] == 2)
 		{
-			int tutorialProgressType = Player.Instance.TutorialProgress[2];
-			if (tutorialProgressType == 0)
+			int tutorialProgress = Player.Instance.TutorialProgress[(int)TutorialSystem.TutorialType.WeaponUpgrade];
+			if (tutorialProgress == 0)
 			{
 				uiEventStack.NewEvent(new TutorialEvent(TutorialSystem.TutorialType.WeaponUpgrade, DisableMapScrollDuringTutorial, EnableMapScrollAfterTutorial));
 			}
@@ -914,8 +914,8 @@ public class MissionContent : UIScreenContent
 		int weaponPurchasePrice = ProgressionBalance.Instance.WeaponPurchaseCost[1];
 		if (Player.Instance.HardCurrency >= weaponPurchasePrice)
 		{
-			int tutorialProgressType = Player.Instance.TutorialProgress[3];
-			if (tutorialProgressType == 0)
+			int tutorialProgress = Player.Instance.TutorialProgress[(int)TutorialSystem.TutorialType.WeaponPurchase];
+			if (tutorialProgress == 0)
 			{
 				uiEventStack.NewEvent(new TutorialEvent(TutorialSystem.TutorialType.WeaponPurchase, DisableMapScrollDuringTutorial, EnableMapScrollAfterTutorial));
 			}
@@ -923,8 +923,8 @@ public class MissionContent : UIScreenContent
 
 		if (Player.Instance.ReachedAreaId == 0 && Player.Instance.AreaLevels[0] == 4)
 		{
-			int tutorialProgressType = Player.Instance.TutorialProgress[7];
-			if (tutorialProgressType == 0)
+			int tutorialProgress = Player.Instance.TutorialProgress[(int)TutorialSystem.TutorialType.Challenges];
+			if (tutorialProgress == 0)
 			{
 				uiEventStack.NewEvent(new TutorialEvent(TutorialSystem.TutorialType.Challenges, null, null));
 			}
@@ -932,8 +932,8 @@ public class MissionContent : UIScreenContent
 		
 		if (Player.Instance.ReachedAreaId == 0 && Player.Instance.AreaLevels[0] == 5)
 		{
-			int tutorialProgressType = Player.Instance.TutorialProgress[6];
-			if (tutorialProgressType == 0)
+			int tutorialProgress = Player.Instance.TutorialProgress[(int)TutorialSystem.TutorialType.FreeCrate];
+			if (tutorialProgress == 0)
 			{
 				// Setting the crate time to MinValue makes the free crate claimable right away for
 				// the tutorial. The refresh that follows shows the button before the prompt
@@ -1119,7 +1119,7 @@ public class MissionContent : UIScreenContent
 					LegendGoalsGroup.DOFade(1.0f, 0.25f);
 				}
 	
-				int crateMissionCount = Mathf.Clamp(Player.Instance.GetAreaLevel(selectedAreaId), 0, MissionsToComplete);
+				int areaMissionCount = Mathf.Clamp(Player.Instance.GetAreaLevel(selectedAreaId), 0, MissionsToComplete);
 			    
 				curLevel = selectedAreaId;
 				int prevLevel = curLevel - 1;
@@ -1127,7 +1127,7 @@ public class MissionContent : UIScreenContent
 				float nextXPReq = Player.Instance.GetXPRequirementForLevel(curLevel);
 				float prevXPReq = Player.Instance.GetXPRequirementForLevel(prevLevel);
 			    
-				LegendMissionGoalProgressBar.SetValues(crateMissionCount);
+				LegendMissionGoalProgressBar.SetValues(areaMissionCount);
 				LegendLevelGoalLabel.text = Mathf.RoundToInt(Mathf.Clamp(xp - prevXPReq, 0.0f, nextXPReq - prevXPReq)) + 
 					"/" + Mathf.RoundToInt(nextXPReq - prevXPReq);
 				// If both XP thresholds are equal this divides by zero. Clamp01 then handles
@@ -1318,8 +1318,8 @@ public class MissionContent : UIScreenContent
 		}
 		else
 		{
-			int touchesLength2 = touches.Length;
-			for (int iter = 0; iter < touchesLength2; iter++)
+			int touchesLength = touches.Length;
+			for (int iter = 0; iter < touchesLength; iter++)
 			{
 				if (touches[iter].fingerId == touchId)
 				{
@@ -1330,8 +1330,8 @@ public class MissionContent : UIScreenContent
 					}
 					else
 					{
-						Vector2 position = touches[iter].position - startPosition;
-						if (position.x > 2.0f)
+						Vector2 distance = touches[iter].position - startPosition;
+						if (distance.x > 2.0f)
 						{
 							// Any horizontal drag beyond 2 px closes a fully shown legend. Past
 							// the swipe threshold, tracking stops so one swipe acts only once.
@@ -1339,19 +1339,19 @@ public class MissionContent : UIScreenContent
 							if (legendGroupCanvasGroup.alpha >= 1.0f)
 								BackBtn();
 							
-							if (position.x > swipeDistanceInPixels)
+							if (distance.x > swipeDistanceInPixels)
 							{
 								touchId = -1;
 							}
 						}
 						else
-						if (position.x < -2.0f)
+						if (distance.x < -2.0f)
 						{
 							if (isLegendShown)
 							if (legendGroupCanvasGroup.alpha >= 1.0f)
 								BackBtn();
 							
-							if (position.x < -swipeDistanceInPixels)
+							if (distance.x < -swipeDistanceInPixels)
 							{
 								touchId = -1;
 							}
@@ -1359,13 +1359,13 @@ public class MissionContent : UIScreenContent
 
 						// Vertical swipes switch tabs. Horizontal and vertical checks are both
 						// applied to the same move.
-						if (position.y > swipeDistanceInPixels)
+						if (distance.y > swipeDistanceInPixels)
 						{
 							BaseScreen.Instance.NextTab();
 							touchId = -1;
 						}
 						else
-						if (position.y < -swipeDistanceInPixels)
+						if (distance.y < -swipeDistanceInPixels)
 						{
 							BaseScreen.Instance.PrevTab();
 							touchId = -1;
@@ -1381,8 +1381,6 @@ public class MissionContent : UIScreenContent
 	{
 		RefreshLegend();
 
-		// This value is never read.
-		bool oldAreaToNewAreaTransition = isLegendShown;
 		isLegendShown = true;
 		isMouseDown = false;
 
