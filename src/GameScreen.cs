@@ -80,8 +80,8 @@ public class GameScreen : UIScreen
         {
             if (Player.Instance.Day == 0)
             {
-                int item = Player.Instance.TutorialProgress[(int)TutorialSystem.TutorialType.AimAndShoot];
-                if (item == 0)
+                int aimAndShootProgress = Player.Instance.TutorialProgress[(int)TutorialSystem.TutorialType.AimAndShoot];
+                if (aimAndShootProgress == 0)
                 {
                     TutorialSystem.Instance.InitTutorial(TutorialSystem.TutorialType.AimAndShoot, null);
                 }
@@ -90,8 +90,8 @@ public class GameScreen : UIScreen
             // slot.
             if (Player.Instance.Weapon0Id >= 0 && Player.Instance.Weapon1Id >= 0)
             {
-                int item2 = Player.Instance.TutorialProgress[(int)TutorialSystem.TutorialType.WeaponSwitch];
-                if (item2 == 0)
+                int weaponSwitchProgress = Player.Instance.TutorialProgress[(int)TutorialSystem.TutorialType.WeaponSwitch];
+                if (weaponSwitchProgress == 0)
                 {
                     TutorialSystem.Instance.InitTutorial(TutorialSystem.TutorialType.WeaponSwitch, null);
                 }
@@ -418,8 +418,8 @@ public class GameScreen : UIScreen
                 // Alpha is reset before the fade so the button always fades in from invisible.
                 this.SuicideBtn.alpha = 0f;
                 this.SuicideBtn.DOFade(1f, 0.25f);
-                int item = Player.Instance.TutorialProgress[(int)TutorialSystem.TutorialType.RanOutOfAmmo];
-                if (item == 0)
+                int ranOutOfAmmoProgress = Player.Instance.TutorialProgress[(int)TutorialSystem.TutorialType.RanOutOfAmmo];
+                if (ranOutOfAmmoProgress == 0)
                 {
                     TutorialSystem.Instance.InitTutorial(TutorialSystem.TutorialType.RanOutOfAmmo, null);
                 }
