@@ -485,11 +485,11 @@ public class GameScreen : UIScreen
     public static void CheatCompleteLevel()
     {
         int realEnemyCount = Player.Instance.EnemyManager2D.RealEnemyCount;
-        // Splits the kills 75/25. For example, with 10 enemies, 8 are counted through the first
-        // AddKills flag and the remaining 2 through the other.
-        int killCount = Mathf.RoundToInt((float)realEnemyCount * 0.75f);
-        Player.Instance.AddKills(realEnemyCount - killCount, false, true);
-        Player.Instance.AddKills(killCount, true, true);
+        // Splits the kills 75/25. For example, with 10 enemies, 8 count as headshots and the
+        // remaining 2 do not.
+        int headshotCount = Mathf.RoundToInt(realEnemyCount * 0.75f);
+        Player.Instance.AddKills(realEnemyCount - headshotCount, false, true);
+        Player.Instance.AddKills(headshotCount, true, true);
         GameManager.Instance.CompleteLevel();
     }
 
