@@ -80,7 +80,7 @@ public class CrateUnlockScreen : UIScreen
 
         int width = Screen.width;
         int height = Screen.height;
-        float aspectRatio = (float)width / (float)height;
+        float aspectRatio = (float)width / height;
         // Screens wider than 1.4:1, such as 16:9 at about 1.78, use the wide camera anchor.
         // Narrower screens such as 4:3 at about 1.33 use the default anchor.
         if (aspectRatio > 1.4f)
@@ -402,13 +402,13 @@ public class CrateUnlockScreen : UIScreen
         hcMin = Mathf.FloorToInt(hcVal - hcVal * hcDivergence);
         hcMax = Mathf.CeilToInt(hcVal + hcVal * hcDivergence);
 
-        float grenMin;
-        float grenMax;
+        float xpMin;
+        float xpMax;
 
         float xpDivergence = 0.1f;
         float xpVal = ProgressionBalance.Instance.LootCrateXPGain[areaId];
-        grenMin = Mathf.Floor(xpVal - xpVal * xpDivergence);
-        grenMax = Mathf.Ceil(xpVal + xpVal * xpDivergence);
+        xpMin = Mathf.Floor(xpVal - xpVal * xpDivergence);
+        xpMax = Mathf.Ceil(xpVal + xpVal * xpDivergence);
 
         crateLoot = new CrateLoot();
         // CrateRewardList is used as a queue of reward types. When it runs empty it is refilled
@@ -445,7 +445,7 @@ public class CrateUnlockScreen : UIScreen
                 break;
             // The float Random.Range includes both ends, so the experience amount is fractional
             // before the multiplier.
-            case 2: crateLoot.AddLoot(2, UnityEngine.Random.Range(grenMin, grenMax) * valueMod); break;
+            case 2: crateLoot.AddLoot(2, UnityEngine.Random.Range(xpMin, xpMax) * valueMod); break;
             default: break;
         }
 
@@ -488,13 +488,13 @@ public class CrateUnlockScreen : UIScreen
         hcMin = Mathf.FloorToInt(hcVal - hcVal * hcDivergence);
         hcMax = Mathf.CeilToInt(hcVal + hcVal * hcDivergence);
 
-        float grenMin;
-        float grenMax;
+        float xpMin;
+        float xpMax;
 
         float xpDivergence = 0;
         float xpVal = ProgressionBalance.Instance.LootCrateXPGain[locationId];
-        grenMin = Mathf.Floor(xpVal - xpVal * xpDivergence);
-        grenMax = Mathf.Ceil(xpVal + xpVal * xpDivergence);
+        xpMin = Mathf.Floor(xpVal - xpVal * xpDivergence);
+        xpMax = Mathf.Ceil(xpVal + xpVal * xpDivergence);
 
         CrateLoot cratelootLocal = new CrateLoot();
         int type = Player.Instance.CrateRewardList[0];
@@ -519,7 +519,7 @@ public class CrateUnlockScreen : UIScreen
                     cratelootLocal.AddLoot(1, Mathf.RoundToInt(UnityEngine.Random.Range(hcMin, hcMax) * valueMod));
                 }
                 break;
-            case 2: cratelootLocal.AddLoot(2, UnityEngine.Random.Range(grenMin, grenMax) * valueMod); break;
+            case 2: cratelootLocal.AddLoot(2, UnityEngine.Random.Range(xpMin, xpMax) * valueMod); break;
             default: break;
         }
 
