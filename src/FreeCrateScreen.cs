@@ -279,15 +279,15 @@ public class FreeCrateScreen : UIScreen {
       float consumableWorth = 0f;
 
       for (int i = 0; i < crateLoot.Loot.Count; i++) {
-        CrateLootItem Item = crateLoot.Loot[i];
-        if (Item.type == (int)InventoryGroup.Scrap) {
+        CrateLootItem item = crateLoot.Loot[i];
+        if (item.type == (int)InventoryGroup.Scrap) {
           // The ad bonus is half of each rolled item. For example, 95 scrap gives 47.5, which
           // RoundToInt turns into 48.
-          scrapWorth = Mathf.RoundToInt(Item.value * 0.5f);
-        } else if (Item.type == (int)InventoryGroup.Gear) {
-          gearWorth = Mathf.RoundToInt(Item.value * 0.5f);
-        } else if (Item.type == (int)InventoryGroup.Consumable) {
-          consumableWorth = Mathf.RoundToInt(Item.floatValue * 0.5f);
+          scrapWorth = Mathf.RoundToInt(item.value * 0.5f);
+        } else if (item.type == (int)InventoryGroup.Gear) {
+          gearWorth = Mathf.RoundToInt(item.value * 0.5f);
+        } else if (item.type == (int)InventoryGroup.Consumable) {
+          consumableWorth = Mathf.RoundToInt(item.floatValue * 0.5f);
         }
       }
 
@@ -396,15 +396,15 @@ public class FreeCrateScreen : UIScreen {
       }
     }
     for (int i = 0, len = LootBackgrounds.Length; i < len; i++) {
-      RectTransform trans = LootBackgroundTransforms[i];
-      trans.sizeDelta = new Vector2(100f, 70f); // Hardcoded
-      CanvasGroup group = LootBackgrounds[i];
-      group.alpha = 0f;
+      RectTransform backgroundTransform = LootBackgroundTransforms[i];
+      backgroundTransform.sizeDelta = new Vector2(100f, 70f); // Hardcoded
+      CanvasGroup background = LootBackgrounds[i];
+      background.alpha = 0f;
     }
     for (int i = 0, len = LineItems.Length; i < len; i++) {
-      GameObject obj = LineItems[i].gameObject;
-      if (obj.activeSelf) {
-        obj.SetActive(false);
+      GameObject line = LineItems[i].gameObject;
+      if (line.activeSelf) {
+        line.SetActive(false);
       }
     }
 
