@@ -422,24 +422,24 @@ public class FreeCrateScreen : UIScreen {
     int levelId = Player.Instance.AreaLevels[areaId];
     // scrap
     int minScrapWorth, maxScrapWorth;
-    float scrapWorthFloat = 0.1f;
+    float scrapWorthDivergence = 0.1f;
     int baseScrapWorth = ProgressionBalance.Instance.FreeCrateSCGain[areaId];
     // The worth spreads 10% around the base. FloorToInt and CeilToInt widen the range outward, so
     // a base of 15 gives 13 to 17.
-    minScrapWorth = (Mathf.FloorToInt(baseScrapWorth - (baseScrapWorth * scrapWorthFloat)));
-    maxScrapWorth = (Mathf.CeilToInt(baseScrapWorth + (baseScrapWorth * scrapWorthFloat)));
+    minScrapWorth = (Mathf.FloorToInt(baseScrapWorth - (baseScrapWorth * scrapWorthDivergence)));
+    maxScrapWorth = (Mathf.CeilToInt(baseScrapWorth + (baseScrapWorth * scrapWorthDivergence)));
     // gear
     int minGearWorth, maxGearWorth;
-    float gearWorthFloat = 0.1f;
+    float gearWorthDivergence = 0.1f;
     int baseGearWorth = ProgressionBalance.Instance.FreeCrateHCGain[areaId];
-    minGearWorth = (Mathf.FloorToInt(baseGearWorth - (baseGearWorth * gearWorthFloat)));
-    maxGearWorth = (Mathf.CeilToInt(baseGearWorth + (baseGearWorth * gearWorthFloat)));
+    minGearWorth = (Mathf.FloorToInt(baseGearWorth - (baseGearWorth * gearWorthDivergence)));
+    maxGearWorth = (Mathf.CeilToInt(baseGearWorth + (baseGearWorth * gearWorthDivergence)));
     // XP
     float minXPWorth, maxXPWorth;
-    float XPWorthFloat = 0.1f;
+    float xpWorthDivergence = 0.1f;
     float BaseXPWorth = ProgressionBalance.Instance.FreeCrateXPGain[areaId];
-    minXPWorth = (Mathf.FloorToInt(BaseXPWorth - (BaseXPWorth * XPWorthFloat)));
-    maxXPWorth = (Mathf.CeilToInt(BaseXPWorth + (BaseXPWorth * XPWorthFloat)));
+    minXPWorth = (Mathf.FloorToInt(BaseXPWorth - (BaseXPWorth * xpWorthDivergence)));
+    maxXPWorth = (Mathf.CeilToInt(BaseXPWorth + (BaseXPWorth * xpWorthDivergence)));
 
     // create stuff
     crateLoot = new CrateLoot();
