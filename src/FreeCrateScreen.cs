@@ -449,8 +449,8 @@ public class FreeCrateScreen : UIScreen {
     // Scrap
     crateLoot.AddLoot((int)InventoryGroup.Scrap, Random.Range(minScrapWorth, maxScrapWorth));
     // Gear reward after tutorial
-    int completedStage3Tutorial = Player.Instance.TutorialProgress[3];
-    if (completedStage3Tutorial > 0) {
+    int weaponPurchaseProgress = Player.Instance.TutorialProgress[(int)TutorialSystem.TutorialType.WeaponPurchase];
+    if (weaponPurchaseProgress > 0) {
       int gearWorth = Random.Range(minGearWorth, maxGearWorth);
       crateLoot.AddLoot((int)InventoryGroup.Gear, gearWorth);
       isLootLimitedForTutorial = false;
