@@ -395,12 +395,11 @@ public class DebriefingScreen : UIScreen
 		}
 
 		int sequenceSlot = -1;
-		int sequenceSlotId = -1;
+		int sequenceSlotCurrencyMissing = -1;
 		int sequenceSlotWeapon = -1;
 
-		// This picks the slot closest to being affordable, with sequenceSlotId holding the
-		// currency still missing. The first slot that is already affordable wins at once, with 0
-		// missing. If every slot is maxed, sequenceSlot stays -1.
+		// This picks the slot closest to being affordable. The first slot that is already
+		// affordable wins at once, with 0 missing. If every slot is maxed, sequenceSlot stays -1.
 		for (int j = 0; j < 8; j++)
 		{
 			if (j < 4 && weapon0Id < 0)
@@ -418,20 +417,20 @@ public class DebriefingScreen : UIScreen
 				{
 					sequenceSlot = j;
 					sequenceSlotWeapon = (j < 4) ? weapon0Id : weapon1Id;
-					sequenceSlotId = weaponCosts[j] - playerCurrency;
+					sequenceSlotCurrencyMissing = weaponCosts[j] - playerCurrency;
 				}
-				else if (sequenceSlotId > (weaponCosts[j] - playerCurrency))
+				else if (sequenceSlotCurrencyMissing > (weaponCosts[j] - playerCurrency))
 				{
 					sequenceSlot = j;
 					sequenceSlotWeapon = (j < 4) ? weapon0Id : weapon1Id;
-					sequenceSlotId = weaponCosts[j] - playerCurrency;
+					sequenceSlotCurrencyMissing = weaponCosts[j] - playerCurrency;
 				}
 
 				if (playerCurrency >= weaponCosts[j])
 				{
 					sequenceSlot = j;
 					sequenceSlotWeapon = (j < 4) ? weapon0Id : weapon1Id;
-					sequenceSlotId = 0;
+					sequenceSlotCurrencyMissing = 0;
 					break;
 				}
 			}
@@ -449,7 +448,7 @@ public class DebriefingScreen : UIScreen
 				// Weapon sprites are indexed through WeaponLibrary.Order, not by the weapon id
 				// directly.
 				WeaponSlot.sprite = WeaponSprites[WeaponLibrary.Instance.Order[sequenceSlotWeapon]];
-				WeaponUpgradeDescription.text = "<sprite=\"Icons\" name=\"Currency_Soft\"> " + sequenceSlotId + " to Next Upgrade";
+				WeaponUpgradeDescription.text = "<sprite=\"Icons\" name=\"Currency_Soft\"> " + sequenceSlotCurrencyMissing + " to Next Upgrade";
 
 				DOVirtual.Float(0f, weaponBars[sequenceSlot], animDuration, WeaponUpgradeBar.SetValue).SetEase(Ease.OutCubic).SetDelay(lastDuration += animDuration * 3f).SetId("debriefing");
 				DOVirtual.DelayedCall(lastDuration, PlayProgressBarFill0Sound).Play().SetId("debriefing");
@@ -677,7 +676,7 @@ public class DebriefingScreen : UIScreen
 		}
 
 		int sequenceSlot = -1;
-		int sequenceSlotId = -1;
+		int sequenceSlotCurrencyMissing = -1;
 		int sequenceSlotWeapon = -1;
 
 		for (int j = 0; j < 8; j++)
@@ -697,20 +696,20 @@ public class DebriefingScreen : UIScreen
 				{
 					sequenceSlot = j;
 					sequenceSlotWeapon = (j < 4) ? weapon0Id : weapon1Id;
-					sequenceSlotId = weaponCosts[j] - playerCurrency;
+					sequenceSlotCurrencyMissing = weaponCosts[j] - playerCurrency;
 				}
-				else if (sequenceSlotId > (weaponCosts[j] - playerCurrency))
+				else if (sequenceSlotCurrencyMissing > (weaponCosts[j] - playerCurrency))
 				{
 					sequenceSlot = j;
 					sequenceSlotWeapon = (j < 4) ? weapon0Id : weapon1Id;
-					sequenceSlotId = weaponCosts[j] - playerCurrency;
+					sequenceSlotCurrencyMissing = weaponCosts[j] - playerCurrency;
 				}
 
 				if (playerCurrency >= weaponCosts[j])
 				{
 					sequenceSlot = j;
 					sequenceSlotWeapon = (j < 4) ? weapon0Id : weapon1Id;
-					sequenceSlotId = 0;
+					sequenceSlotCurrencyMissing = 0;
 					break;
 				}
 			}
@@ -869,7 +868,7 @@ public class DebriefingScreen : UIScreen
 			}
 
 			int sequenceSlot = -1;
-			int sequenceSlotId = -1;
+			int sequenceSlotCurrencyMissing = -1;
 			int sequenceSlotWeapon = -1;
 
 			for (int j = 0; j < 8; j++)
@@ -889,20 +888,20 @@ public class DebriefingScreen : UIScreen
 					{
 						sequenceSlot = j;
 						sequenceSlotWeapon = (j < 4) ? weapon0Id : weapon1Id;
-						sequenceSlotId = weaponCosts[j] - playerCurrency;
+						sequenceSlotCurrencyMissing = weaponCosts[j] - playerCurrency;
 					}
-					else if (sequenceSlotId > (weaponCosts[j] - playerCurrency))
+					else if (sequenceSlotCurrencyMissing > (weaponCosts[j] - playerCurrency))
 					{
 						sequenceSlot = j;
 						sequenceSlotWeapon = (j < 4) ? weapon0Id : weapon1Id;
-						sequenceSlotId = weaponCosts[j] - playerCurrency;
+						sequenceSlotCurrencyMissing = weaponCosts[j] - playerCurrency;
 					}
 
 					if (playerCurrency >= weaponCosts[j])
 					{
 						sequenceSlot = j;
 						sequenceSlotWeapon = (j < 4) ? weapon0Id : weapon1Id;
-						sequenceSlotId = 0;
+						sequenceSlotCurrencyMissing = 0;
 						break;
 					}
 				}
@@ -917,7 +916,7 @@ public class DebriefingScreen : UIScreen
 					WeaponUpgradesCanvasGroup.DOFade(1f, animDuration).SetEase(Ease.InCubic).SetDelay(lastDuration += animDuration * 3f).SetId("debriefing").OnComplete(() => PlaySound2());
 
 					WeaponSlot.sprite = WeaponSprites[WeaponLibrary.Instance.Order[sequenceSlotWeapon]];
-					WeaponUpgradeDescription.text = "<sprite=\"Icons\" name=\"Currency_Soft\"> " + sequenceSlotId + " to Next Upgrade";
+					WeaponUpgradeDescription.text = "<sprite=\"Icons\" name=\"Currency_Soft\"> " + sequenceSlotCurrencyMissing + " to Next Upgrade";
 
 					// The bar starts from its current value, so the fill continues from where the
 					// first sequence left it.
