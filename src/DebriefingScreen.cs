@@ -255,9 +255,9 @@ public class DebriefingScreen : UIScreen
 		beforeRewardedAdRoundSoftCurrency = Player.Instance.RoundSoftCurrency;
 		beforeRewardedAdRoundXP = Player.Instance.RoundXP;
 
-		bool rewardArea = AdManager.Instance.IsRewardedReady();
+		bool rewardedReady = AdManager.Instance.IsRewardedReady();
 
-		if (rewardArea)
+		if (rewardedReady)
 		{
 			// With adRewardModifier 0.5, a round of 37 soft currency gives RoundToInt(18.5) = 18,
 			// because Unity rounds .5 to the even number. A round of 25 XP gives Mathf.Round(12.5)
@@ -575,9 +575,9 @@ public class DebriefingScreen : UIScreen
 		}
 
 		// Visualize Watch Ad Availability
-		bool rewardArea = AdManager.Instance.IsRewardedReady();
+		bool rewardedReady = AdManager.Instance.IsRewardedReady();
 
-		if (rewardArea && Player.Instance.TutorialProgress[(int)TutorialSystem.TutorialType.FreeCrate] > 0)
+		if (rewardedReady && Player.Instance.TutorialProgress[(int)TutorialSystem.TutorialType.FreeCrate] > 0)
 		{
 			// The button accepts taps only once its fade-in has finished, not while it is still
 			// invisible.
@@ -782,9 +782,9 @@ public class DebriefingScreen : UIScreen
 		}
 		
 		// Visualize Watch Ad Availability
-		bool rewardArea = AdManager.Instance.IsRewardedReady();
+		bool rewardedReady = AdManager.Instance.IsRewardedReady();
 
-		if (rewardArea)
+		if (rewardedReady)
 		{
 			// After an ad has been watched, the button stays hidden so the reward cannot be
 			// claimed twice.
