@@ -387,11 +387,11 @@ public class DebriefingScreen : UIScreen
 			weaponLevels[i] = Player.Instance.CheckWeaponUpgrade(weaponId, upgradeId);
 			bool weaponLevelUnlocked = Player.Instance.CheckWeaponLevel(weaponId);
 			int curWeaponLevel = weaponLevels[i];
-			weaponCosts[i] = Mathf.RoundToInt((float)ProgressionBalance.Instance.WeaponUpgradeCost[weaponId].IntStat[curWeaponLevel]);
+			weaponCosts[i] = Mathf.RoundToInt(ProgressionBalance.Instance.WeaponUpgradeCost[weaponId].IntStat[curWeaponLevel]);
 			// An upgrade below level 5 gets a bar equal to currency divided by cost, clamped to
 			// 0..1. Example: 300 of 400 gives 0.75. Level 5 or above is marked -1 so the selection
 			// loop ignores it.
-			weaponBars[i] = (weaponLevels[i] < 5) ? Mathf.Clamp01((float)playerCurrency / (float)weaponCosts[i]) : -1;
+			weaponBars[i] = (weaponLevels[i] < 5) ? Mathf.Clamp01((float)playerCurrency / weaponCosts[i]) : -1;
 		}
 
 		int sequenceSlot = -1;
@@ -671,8 +671,8 @@ public class DebriefingScreen : UIScreen
 			weaponLevels[i] = Player.Instance.CheckWeaponUpgrade(weaponId, upgradeId);
 			bool weaponLevelUnlocked = Player.Instance.CheckWeaponLevel(weaponId);
 			int curWeaponLevel = weaponLevels[i];
-			weaponCosts[i] = Mathf.RoundToInt((float)ProgressionBalance.Instance.WeaponUpgradeCost[weaponId].IntStat[curWeaponLevel]);
-			weaponBars[i] = (weaponLevels[i] < 5) ? Mathf.Clamp01((float)playerCurrency / (float)weaponCosts[i]) : -1;
+			weaponCosts[i] = Mathf.RoundToInt(ProgressionBalance.Instance.WeaponUpgradeCost[weaponId].IntStat[curWeaponLevel]);
+			weaponBars[i] = (weaponLevels[i] < 5) ? Mathf.Clamp01((float)playerCurrency / weaponCosts[i]) : -1;
 		}
 
 		int sequenceSlot = -1;
@@ -863,8 +863,8 @@ public class DebriefingScreen : UIScreen
 				weaponLevels[i] = Player.Instance.CheckWeaponUpgrade(weaponId, upgradeId);
 				bool weaponLevelUnlocked = Player.Instance.CheckWeaponLevel(weaponId);
 				int curWeaponLevel = weaponLevels[i];
-				weaponCosts[i] = Mathf.RoundToInt((float)ProgressionBalance.Instance.WeaponUpgradeCost[weaponId].IntStat[curWeaponLevel]);
-				weaponBars[i] = (weaponLevels[i] < 5) ? Mathf.Clamp01((float)playerCurrency / (float)weaponCosts[i]) : -1;
+				weaponCosts[i] = Mathf.RoundToInt(ProgressionBalance.Instance.WeaponUpgradeCost[weaponId].IntStat[curWeaponLevel]);
+				weaponBars[i] = (weaponLevels[i] < 5) ? Mathf.Clamp01((float)playerCurrency / weaponCosts[i]) : -1;
 			}
 
 			int sequenceSlot = -1;
