@@ -479,7 +479,7 @@ public class DebriefingScreen : UIScreen
 				WeaponSlot.sprite = WeaponSprites[WeaponLibrary.Instance.Order[weapon1Id >= 0 ? weapon1Id : weapon0Id]];
 				WeaponUpgradeDescription.text = "All weapons are fully upgraded";
 				WeaponUpgradeBar.SetValue(1f);
-				DOVirtual.DelayedCall(lastDuration + animDuration, PlaySound2).Play().SetId("debriefing");
+				DOVirtual.DelayedCall(lastDuration + animDuration, PlayClickSound).Play().SetId("debriefing");
 			}
 		}
 		
@@ -581,7 +581,7 @@ public class DebriefingScreen : UIScreen
 		{
 			// The button accepts taps only once its fade-in has finished, not while it is still
 			// invisible.
-			WatchAdCanvasGroup.DOFade(1f, animDuration).SetEase(Ease.InCubic).SetDelay(lastDuration += animDuration * 3f).SetId("debriefing").OnComplete(() => { WatchAdCanvasGroup.blocksRaycasts = true; PlaySound2(); });
+			WatchAdCanvasGroup.DOFade(1f, animDuration).SetEase(Ease.InCubic).SetDelay(lastDuration += animDuration * 3f).SetId("debriefing").OnComplete(() => { WatchAdCanvasGroup.blocksRaycasts = true; PlayClickSound(); });
 			WatchAdEdgeParticles.SetActive(true);
 
 			DOVirtual.Float(0f, 1f, animDuration, WatchAdBtn.SetValue).SetEase(Ease.InOutCubic).SetDelay(lastDuration += animDuration * 3f).SetId("debriefing");
@@ -913,7 +913,7 @@ public class DebriefingScreen : UIScreen
 				if (sequenceSlot >= 0)
 				{
 					// Visualize Weapon Upgrade
-					WeaponUpgradesCanvasGroup.DOFade(1f, animDuration).SetEase(Ease.InCubic).SetDelay(lastDuration += animDuration * 3f).SetId("debriefing").OnComplete(() => PlaySound2());
+					WeaponUpgradesCanvasGroup.DOFade(1f, animDuration).SetEase(Ease.InCubic).SetDelay(lastDuration += animDuration * 3f).SetId("debriefing").OnComplete(() => PlayClickSound());
 
 					WeaponSlot.sprite = WeaponSprites[WeaponLibrary.Instance.Order[sequenceSlotWeapon]];
 					WeaponUpgradeDescription.text = "<sprite=\"Icons\" name=\"Currency_Soft\"> " + sequenceSlotCurrencyMissing + " to Next Upgrade";
@@ -948,7 +948,7 @@ public class DebriefingScreen : UIScreen
 					WeaponSlot.sprite = WeaponSprites[WeaponLibrary.Instance.Order[weapon1Id >= 0 ? weapon1Id : weapon0Id]];
 					WeaponUpgradeDescription.text = "All weapons are fully upgraded";
 					WeaponUpgradeBar.SetValue(1f);
-					DOVirtual.DelayedCall(lastDuration + animDuration, PlaySound2).Play().SetId("debriefing");
+					DOVirtual.DelayedCall(lastDuration + animDuration, PlayClickSound).Play().SetId("debriefing");
 				}
 			}
 		}
@@ -1067,7 +1067,7 @@ public class DebriefingScreen : UIScreen
 		AudioManager.Instance.PlayArmorySound(3);
 	}
 
-	void PlaySound2()
+	void PlayClickSound()
 	{
 		AudioManager.Instance.PlayClickSound();
 	}

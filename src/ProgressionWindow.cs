@@ -118,7 +118,7 @@ public class ProgressionWindow : ModalWindow
 		{
 			// Each "time +=" pushes the next step later, so the steps play one after another. This
 			// first fade starts at 0.75s.
-			MissionCanvasGroup.DOFade(1f, baseDelay).SetDelay((time += baseDelay * 2)).SetId("debriefing").OnComplete(this.PlaySound2);
+			MissionCanvasGroup.DOFade(1f, baseDelay).SetDelay((time += baseDelay * 2)).SetId("debriefing").OnComplete(this.PlayClickSound);
 
 			// Shows the next area's picture, capped at MaxAreaId. Each location set holds 5 spots;
 			// for example, area 12 maps to set 2, spot 2.
@@ -210,7 +210,7 @@ public class ProgressionWindow : ModalWindow
 		}
 
 		CrateCanvasGroup.alpha = 0f;
-		CrateCanvasGroup.DOFade(1f, baseDelay).SetEase(Ease.InCubic).SetDelay(time += baseDelay * 3).SetId("debriefing").OnComplete(this.PlaySound2);
+		CrateCanvasGroup.DOFade(1f, baseDelay).SetEase(Ease.InCubic).SetDelay(time += baseDelay * 3).SetId("debriefing").OnComplete(this.PlayClickSound);
 
 		int crateMissionCount = Player.Instance.NextCrateMissionCount;
 
@@ -246,7 +246,7 @@ public class ProgressionWindow : ModalWindow
 		AudioManager.Instance.PlayArmorySound(3);
 	}
 
-	private void PlaySound2()
+	private void PlayClickSound()
 	{
 		AudioManager.Instance.PlayClickSound();
 	}
