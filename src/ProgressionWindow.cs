@@ -139,29 +139,29 @@ public class ProgressionWindow : ModalWindow
 			this.LocationImageFore.sprite = newLocationSprite;
 
 			int reachedAreaIndex = Player.Instance.ReachedAreaId;
-			int xlvl = Player.Instance.AreaLevels[reachedAreaIndex];
+			int areaLevel = Player.Instance.AreaLevels[reachedAreaIndex];
 
-			// Above 10 the bar just shows full with no animation. Below 10, xlvl must be at least
-			// 1, or Items[xlvl - 1] is out of range.
-			if (xlvl > 10)
+			// Above 10 the bar just shows full with no animation. Below 10, areaLevel must be at
+			// least 1, or Items[areaLevel - 1] is out of range.
+			if (areaLevel > 10)
 			{
 				this.MissionProgress.SetValues(10);
 			} else
 			{
-				this.MissionProgress.SetValues(xlvl);
+				this.MissionProgress.SetValues(areaLevel);
 
-				this.MissionProgress.Items[xlvl - 1].transform.localScale = Vector3.one * 3f;
+				this.MissionProgress.Items[areaLevel - 1].transform.localScale = Vector3.one * 3f;
 
-				this.MissionProgress.Items[xlvl - 1].transform.DOScale(1f, baseDelay).SetEase(Ease.InCubic).SetDelay(time += baseDelay * 2).SetId("debriefing");
+				this.MissionProgress.Items[areaLevel - 1].transform.DOScale(1f, baseDelay).SetEase(Ease.InCubic).SetDelay(time += baseDelay * 2).SetId("debriefing");
 				Color c = this.MissionProgress.RegularColor;
 				Color c2 = c;
 				c2.a = 0f;
 
-				this.MissionProgress.Items[xlvl - 1].color = c2;
-				this.MissionProgress.Items[xlvl - 1].DOColor(c, baseDelay).SetEase(Ease.InCubic).SetDelay(time).SetId("debriefing");
+				this.MissionProgress.Items[areaLevel - 1].color = c2;
+				this.MissionProgress.Items[areaLevel - 1].DOColor(c, baseDelay).SetEase(Ease.InCubic).SetDelay(time).SetId("debriefing");
 				// A zero-length tween used only as a timer, so the slot-fill sound fires when the
 				// colour fade starts.
-				this.MissionProgress.Items[xlvl - 1].transform.DOLocalMoveZ(0f, 0f).SetDelay(time).SetId("debriefing").OnComplete(this.OnMissionIncreaseComplete);
+				this.MissionProgress.Items[areaLevel - 1].transform.DOLocalMoveZ(0f, 0f).SetDelay(time).SetId("debriefing").OnComplete(this.OnMissionIncreaseComplete);
 			}
 
 			float xpCurrent = Player.Instance.CurXP;
@@ -187,16 +187,16 @@ public class ProgressionWindow : ModalWindow
 				DOVirtual.Float(0f, 1f, 0f, (x) => { }).SetDelay(time).SetId("debriefing").OnComplete(this.PlayXPIncreaseSound);
 			}
 
-			// Overall progress gives area level 20% and XP 80%. For example, xlvl 3 with XP 0.5 to
-			// 0.75 gives 0.44 to 0.64.
-			float xlvlPercentStart = ((xlvl - 1) / 10f) * 0.2f;
-			float xlvlPercentEnd = (xlvl / 10f) * 0.2f;
+			// Overall progress gives area level 20% and XP 80%. For example, areaLevel 3 with XP 0.5
+			// to 0.75 gives 0.44 to 0.64.
+			float areaLevelPercentStart = ((areaLevel - 1) / 10f) * 0.2f;
+			float areaLevelPercentEnd = (areaLevel / 10f) * 0.2f;
 
-			float xpPercentBeforeXLVL = xpPercentBefore * 0.8f;
-			float xpPercentAfterXLVL = xpPercentAfter * 0.8f;
+			float xpPercentBeforeWeighted = xpPercentBefore * 0.8f;
+			float xpPercentAfterWeighted = xpPercentAfter * 0.8f;
 
-			float progressPercentBefore = xlvlPercentStart + xpPercentBeforeXLVL;
-			float progressPercentAfter = xlvlPercentEnd + xpPercentAfterXLVL;
+			float progressPercentBefore = areaLevelPercentStart + xpPercentBeforeWeighted;
+			float progressPercentAfter = areaLevelPercentEnd + xpPercentAfterWeighted;
 
 			// The mask starts at zero width and grows toward 230 times the progress value.
 			this.LocationImageForeMask.sizeDelta = new Vector2(0f, 100f);
