@@ -153,12 +153,12 @@ public class ProgressionWindow : ModalWindow
 				this.MissionProgress.Items[areaLevel - 1].transform.localScale = Vector3.one * 3f;
 
 				this.MissionProgress.Items[areaLevel - 1].transform.DOScale(1f, baseDelay).SetEase(Ease.InCubic).SetDelay(time += baseDelay * 2).SetId("debriefing");
-				Color c = this.MissionProgress.RegularColor;
-				Color c2 = c;
-				c2.a = 0f;
+				Color missionColor = this.MissionProgress.RegularColor;
+				Color missionColorClear = missionColor;
+				missionColorClear.a = 0f;
 
-				this.MissionProgress.Items[areaLevel - 1].color = c2;
-				this.MissionProgress.Items[areaLevel - 1].DOColor(c, baseDelay).SetEase(Ease.InCubic).SetDelay(time).SetId("debriefing");
+				this.MissionProgress.Items[areaLevel - 1].color = missionColorClear;
+				this.MissionProgress.Items[areaLevel - 1].DOColor(missionColor, baseDelay).SetEase(Ease.InCubic).SetDelay(time).SetId("debriefing");
 				// A zero-length tween used only as a timer, so the slot-fill sound fires when the
 				// colour fade starts.
 				this.MissionProgress.Items[areaLevel - 1].transform.DOLocalMoveZ(0f, 0f).SetDelay(time).SetId("debriefing").OnComplete(this.OnMissionIncreaseComplete);
@@ -224,12 +224,12 @@ public class ProgressionWindow : ModalWindow
 		this.CrateProgress.Items[crateMissionCount - 1].transform.localScale = Vector3.one * 3f;
 
 		this.CrateProgress.Items[crateMissionCount - 1].transform.DOScale(1f, baseDelay).SetEase(Ease.InCubic).SetDelay(time += baseDelay * 2).SetId("debriefing");
-		Color c3 = this.CrateProgress.RegularColor;
-		Color c4 = c3;
-		c4.a = 0f;
+		Color crateColor = this.CrateProgress.RegularColor;
+		Color crateColorClear = crateColor;
+		crateColorClear.a = 0f;
 
-		this.CrateProgress.Items[crateMissionCount - 1].color = c4;
-		this.CrateProgress.Items[crateMissionCount - 1].DOColor(c3, baseDelay).SetEase(Ease.InCubic).SetDelay(time).SetId("debriefing");
+		this.CrateProgress.Items[crateMissionCount - 1].color = crateColorClear;
+		this.CrateProgress.Items[crateMissionCount - 1].DOColor(crateColor, baseDelay).SetEase(Ease.InCubic).SetDelay(time).SetId("debriefing");
 		this.CrateProgress.Items[crateMissionCount - 1].transform.DOLocalMoveZ(0f, 0f).SetDelay(time).SetId("debriefing").OnComplete(this.OnCrateIncreaseComplete);
 	}
 
