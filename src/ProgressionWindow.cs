@@ -122,15 +122,15 @@ public class ProgressionWindow : ModalWindow
 
 			// Shows the next area's picture, capped at MaxAreaId. Each location set holds 5 spots;
 			// for example, area 12 maps to set 2, spot 2.
-			int reachedAreaId = Player.Instance.ReachedAreaId + 1;
+			int nextAreaId = Player.Instance.ReachedAreaId + 1;
 
-			if (reachedAreaId > Player.Instance.MaxAreaId)
+			if (nextAreaId > Player.Instance.MaxAreaId)
 			{
-				reachedAreaId = Player.Instance.MaxAreaId;
+				nextAreaId = Player.Instance.MaxAreaId;
 			}
 
-			int locationSetIndex = reachedAreaId / 5;
-			int locationSpotIndex = reachedAreaId % 5;
+			int locationSetIndex = nextAreaId / 5;
+			int locationSpotIndex = nextAreaId % 5;
 
 			Sprite newLocationSprite = this.LocationImages[LocationLibrary.Instance.LocationOrder[locationSetIndex] * 5 + locationSpotIndex];
 
