@@ -263,9 +263,9 @@ public class UISystem : MonoBehaviour
         // CratesNight, and so on.
         CrateUnlockScreen.CrateCount++;
 
-        bool showDay = CrateUnlockScreen.CrateCount % 2 == 0 ? true : false;
+        bool showNight = CrateUnlockScreen.CrateCount % 2 == 0 ? true : false;
 
-        SceneManager.LoadScene(showDay ? "CratesNight" : "CratesDay", LoadSceneMode.Additive);
+        SceneManager.LoadScene(showNight ? "CratesNight" : "CratesDay", LoadSceneMode.Additive);
     }
 
     /// <summary>
