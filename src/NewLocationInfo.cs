@@ -80,7 +80,7 @@ public class NewLocationInfo : MonoBehaviour
         int nextLocationId = Player.Instance.ReachedAreaId;
 
         // The area goal is 10 levels; progress is clamped to 0..10.
-        int locationProgress = 10;
+        int locationProgress = MissionContent.MissionsToComplete;
         int curLocationProgress = Mathf.Clamp(Player.Instance.GetAreaLevel(nextLocationId), 0, locationProgress);
 
         int goalsCount = this.Goal0StatDots.Length;

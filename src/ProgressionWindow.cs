@@ -143,9 +143,9 @@ public class ProgressionWindow : ModalWindow
 
 			// Above 10 the bar just shows full with no animation. Below 10, areaLevel must be at
 			// least 1, or Items[areaLevel - 1] is out of range.
-			if (areaLevel > 10)
+			if (areaLevel > MissionContent.MissionsToComplete)
 			{
-				this.MissionProgress.SetValues(10);
+				this.MissionProgress.SetValues(MissionContent.MissionsToComplete);
 			} else
 			{
 				this.MissionProgress.SetValues(areaLevel);
