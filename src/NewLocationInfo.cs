@@ -80,14 +80,14 @@ public class NewLocationInfo : MonoBehaviour
         int nextLocationId = Player.Instance.ReachedAreaId;
 
         // The area goal is 10 levels; progress is clamped to 0..10.
-        int locationProgress = MissionContent.MissionsToComplete;
-        int curLocationProgress = Mathf.Clamp(Player.Instance.GetAreaLevel(nextLocationId), 0, locationProgress);
+        int locationProgressGoal = MissionContent.MissionsToComplete;
+        int curLocationProgress = Mathf.Clamp(Player.Instance.GetAreaLevel(nextLocationId), 0, locationProgressGoal);
 
         int goalsCount = this.Goal0StatDots.Length;
         for (int i = 0; i < goalsCount; i++)
         {
             // Only the first 10 dots show; any further dots stay hidden.
-            if (i < locationProgress)
+            if (i < locationProgressGoal)
             {
                 this.Goal0StatDots[i].SetActive(true);
             }
