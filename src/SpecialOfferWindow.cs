@@ -106,7 +106,7 @@ public class SpecialOfferWindow : MonoBehaviour, IPurchaseInitiator
 		// back to 1 when store metadata is missing.
 		float scMultiplierRealPrice = (scMD == null) ? 1 : (float)scMD.localizedPrice;
 		float scProductSCPrice = scIAPTier.Amount[0];
-		float scRealRateSC = (float)soTier.SCAmount * (scMultiplierRealPrice / (scProductSCPrice));
+		float scRealRateSC = soTier.SCAmount * (scMultiplierRealPrice / (scProductSCPrice));
 
 		IAPTier hcIAPTier = ProgressionBalance.Instance.GetCurHCTier(Player.Instance.ReachedAreaId);
 
@@ -114,7 +114,7 @@ public class SpecialOfferWindow : MonoBehaviour, IPurchaseInitiator
 
 		float hcMultiplierRealPrice = (hcMD == null) ? 1 : (float)hcMD.localizedPrice;
 		float hcProductHCPrice = hcIAPTier.Amount[0];
-		float hcRealRateHC = (float)soTier.PCAmount * (hcMultiplierRealPrice / (hcProductHCPrice));
+		float hcRealRateHC = soTier.PCAmount * (hcMultiplierRealPrice / (hcProductHCPrice));
 
 		float totalProductRealPrice = scRealRateSC + hcRealRateHC;
 
