@@ -56,8 +56,8 @@ public class Crate3D : MonoBehaviour
 		CrateAnimator.SetTrigger("Open");
 		// The opened callback fires partway through the open clip. For example, crate 0 waits
 		// 2.133 * 0.5 ≈ 1.07 s and crate 3 waits 2.8 * 0.65 = 1.82 s.
-		float t = openAnimationTimes[CrateId] * openAnimationParticleTimes[CrateId];
-		DOVirtual.DelayedCall(t, OnCrateOpened).Play();
+		float openedDelay = openAnimationTimes[CrateId] * openAnimationParticleTimes[CrateId];
+		DOVirtual.DelayedCall(openedDelay, OnCrateOpened).Play();
 		AudioManager.Instance.PlayCrateSound(CrateId, true);
 	}
 	
