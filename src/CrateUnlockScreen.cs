@@ -308,7 +308,7 @@ public class CrateUnlockScreen : UIScreen
 
             AdManager.Reward reward = new AdManager.Reward(AdManager.RewardedPlacement.LootCrate);
             // Showing the ad is skipped if it stopped being ready after the popup appeared.
-            AdManager.Instance.ShowRewarded(WaitingForAdRewardWindow, 2, reward, OnAdRewardedCallback, AdManager.RewardedPlacement.LootCrate );
+            AdManager.Instance.ShowRewarded(WaitingForAdRewardWindow, (int)AdManager.RewardedPlacement.LootCrate, reward, OnAdRewardedCallback, AdManager.RewardedPlacement.LootCrate );
 
         }
         else

@@ -270,7 +270,7 @@ public class DebriefingScreen : UIScreen
 
 			// The reward is only applied and animated through OnAdRewardedCallback. When no
 			// rewarded ad is ready, the button still fades out but nothing is granted.
-			AdManager.Instance.ShowRewarded(WaitingForAdRewardWindow, 0, reward, OnAdRewardedCallback, AdManager.RewardedPlacement.Mission);
+			AdManager.Instance.ShowRewarded(WaitingForAdRewardWindow, (int)AdManager.RewardedPlacement.Mission, reward, OnAdRewardedCallback, AdManager.RewardedPlacement.Mission);
 		}
 	}
 
