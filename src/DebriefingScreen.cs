@@ -255,9 +255,9 @@ public class DebriefingScreen : UIScreen
 		beforeRewardedAdRoundSoftCurrency = Player.Instance.RoundSoftCurrency;
 		beforeRewardedAdRoundXP = Player.Instance.RoundXP;
 
-		bool rewardArea = AdManager.Instance.IsRewardedReady();
+		bool rewardedReady = AdManager.Instance.IsRewardedReady();
 
-		if (rewardArea)
+		if (rewardedReady)
 		{
 			// With adRewardModifier 0.5, a round of 37 soft currency gives RoundToInt(18.5) = 18,
 			// because Unity rounds .5 to the even number. A round of 25 XP gives Mathf.Round(12.5)
@@ -270,7 +270,7 @@ public class DebriefingScreen : UIScreen
 
 			// The reward is only applied and animated through OnAdRewardedCallback. When no
 			// rewarded ad is ready, the button still fades out but nothing is granted.
-			AdManager.Instance.ShowRewarded(WaitingForAdRewardWindow, 0, reward, OnAdRewardedCallback, AdManager.RewardedPlacement.Mission);
+			AdManager.Instance.ShowRewarded(WaitingForAdRewardWindow, (int)AdManager.RewardedPlacement.Mission, reward, OnAdRewardedCallback, AdManager.RewardedPlacement.Mission);
 		}
 	}
 
@@ -387,20 +387,19 @@ public class DebriefingScreen : UIScreen
 			weaponLevels[i] = Player.Instance.CheckWeaponUpgrade(weaponId, upgradeId);
 			bool weaponLevelUnlocked = Player.Instance.CheckWeaponLevel(weaponId);
 			int curWeaponLevel = weaponLevels[i];
-			weaponCosts[i] = Mathf.RoundToInt((float)ProgressionBalance.Instance.WeaponUpgradeCost[weaponId].IntStat[curWeaponLevel]);
+			weaponCosts[i] = Mathf.RoundToInt(ProgressionBalance.Instance.WeaponUpgradeCost[weaponId].IntStat[curWeaponLevel]);
 			// An upgrade below level 5 gets a bar equal to currency divided by cost, clamped to
 			// 0..1. Example: 300 of 400 gives 0.75. Level 5 or above is marked -1 so the selection
 			// loop ignores it.
-			weaponBars[i] = (weaponLevels[i] < 5) ? Mathf.Clamp01((float)playerCurrency / (float)weaponCosts[i]) : -1;
+			weaponBars[i] = (weaponLevels[i] < 5) ? Mathf.Clamp01((float)playerCurrency / weaponCosts[i]) : -1;
 		}
 
 		int sequenceSlot = -1;
-		int sequenceSlotId = -1;
+		int sequenceSlotCurrencyMissing = -1;
 		int sequenceSlotWeapon = -1;
 
-		// This picks the slot closest to being affordable, with sequenceSlotId holding the
-		// currency still missing. The first slot that is already affordable wins at once, with 0
-		// missing. If every slot is maxed, sequenceSlot stays -1.
+		// This picks the slot closest to being affordable. The first slot that is already
+		// affordable wins at once, with 0 missing. If every slot is maxed, sequenceSlot stays -1.
 		for (int j = 0; j < 8; j++)
 		{
 			if (j < 4 && weapon0Id < 0)
@@ -418,20 +417,20 @@ public class DebriefingScreen : UIScreen
 				{
 					sequenceSlot = j;
 					sequenceSlotWeapon = (j < 4) ? weapon0Id : weapon1Id;
-					sequenceSlotId = weaponCosts[j] - playerCurrency;
+					sequenceSlotCurrencyMissing = weaponCosts[j] - playerCurrency;
 				}
-				else if (sequenceSlotId > (weaponCosts[j] - playerCurrency))
+				else if (sequenceSlotCurrencyMissing > (weaponCosts[j] - playerCurrency))
 				{
 					sequenceSlot = j;
 					sequenceSlotWeapon = (j < 4) ? weapon0Id : weapon1Id;
-					sequenceSlotId = weaponCosts[j] - playerCurrency;
+					sequenceSlotCurrencyMissing = weaponCosts[j] - playerCurrency;
 				}
 
 				if (playerCurrency >= weaponCosts[j])
 				{
 					sequenceSlot = j;
 					sequenceSlotWeapon = (j < 4) ? weapon0Id : weapon1Id;
-					sequenceSlotId = 0;
+					sequenceSlotCurrencyMissing = 0;
 					break;
 				}
 			}
@@ -449,7 +448,7 @@ public class DebriefingScreen : UIScreen
 				// Weapon sprites are indexed through WeaponLibrary.Order, not by the weapon id
 				// directly.
 				WeaponSlot.sprite = WeaponSprites[WeaponLibrary.Instance.Order[sequenceSlotWeapon]];
-				WeaponUpgradeDescription.text = "<sprite=\"Icons\" name=\"Currency_Soft\"> " + sequenceSlotId + " to Next Upgrade";
+				WeaponUpgradeDescription.text = "<sprite=\"Icons\" name=\"Currency_Soft\"> " + sequenceSlotCurrencyMissing + " to Next Upgrade";
 
 				DOVirtual.Float(0f, weaponBars[sequenceSlot], animDuration, WeaponUpgradeBar.SetValue).SetEase(Ease.OutCubic).SetDelay(lastDuration += animDuration * 3f).SetId("debriefing");
 				DOVirtual.DelayedCall(lastDuration, PlayProgressBarFill0Sound).Play().SetId("debriefing");
@@ -480,7 +479,7 @@ public class DebriefingScreen : UIScreen
 				WeaponSlot.sprite = WeaponSprites[WeaponLibrary.Instance.Order[weapon1Id >= 0 ? weapon1Id : weapon0Id]];
 				WeaponUpgradeDescription.text = "All weapons are fully upgraded";
 				WeaponUpgradeBar.SetValue(1f);
-				DOVirtual.DelayedCall(lastDuration + animDuration, PlaySound2).Play().SetId("debriefing");
+				DOVirtual.DelayedCall(lastDuration + animDuration, PlayClickSound).Play().SetId("debriefing");
 			}
 		}
 		
@@ -576,13 +575,13 @@ public class DebriefingScreen : UIScreen
 		}
 
 		// Visualize Watch Ad Availability
-		bool rewardArea = AdManager.Instance.IsRewardedReady();
+		bool rewardedReady = AdManager.Instance.IsRewardedReady();
 
-		if (rewardArea && Player.Instance.TutorialProgress[(int)TutorialSystem.TutorialType.FreeCrate] > 0)
+		if (rewardedReady && Player.Instance.TutorialProgress[(int)TutorialSystem.TutorialType.FreeCrate] > 0)
 		{
 			// The button accepts taps only once its fade-in has finished, not while it is still
 			// invisible.
-			WatchAdCanvasGroup.DOFade(1f, animDuration).SetEase(Ease.InCubic).SetDelay(lastDuration += animDuration * 3f).SetId("debriefing").OnComplete(() => { WatchAdCanvasGroup.blocksRaycasts = true; PlaySound2(); });
+			WatchAdCanvasGroup.DOFade(1f, animDuration).SetEase(Ease.InCubic).SetDelay(lastDuration += animDuration * 3f).SetId("debriefing").OnComplete(() => { WatchAdCanvasGroup.blocksRaycasts = true; PlayClickSound(); });
 			WatchAdEdgeParticles.SetActive(true);
 
 			DOVirtual.Float(0f, 1f, animDuration, WatchAdBtn.SetValue).SetEase(Ease.InOutCubic).SetDelay(lastDuration += animDuration * 3f).SetId("debriefing");
@@ -672,12 +671,12 @@ public class DebriefingScreen : UIScreen
 			weaponLevels[i] = Player.Instance.CheckWeaponUpgrade(weaponId, upgradeId);
 			bool weaponLevelUnlocked = Player.Instance.CheckWeaponLevel(weaponId);
 			int curWeaponLevel = weaponLevels[i];
-			weaponCosts[i] = Mathf.RoundToInt((float)ProgressionBalance.Instance.WeaponUpgradeCost[weaponId].IntStat[curWeaponLevel]);
-			weaponBars[i] = (weaponLevels[i] < 5) ? Mathf.Clamp01((float)playerCurrency / (float)weaponCosts[i]) : -1;
+			weaponCosts[i] = Mathf.RoundToInt(ProgressionBalance.Instance.WeaponUpgradeCost[weaponId].IntStat[curWeaponLevel]);
+			weaponBars[i] = (weaponLevels[i] < 5) ? Mathf.Clamp01((float)playerCurrency / weaponCosts[i]) : -1;
 		}
 
 		int sequenceSlot = -1;
-		int sequenceSlotId = -1;
+		int sequenceSlotCurrencyMissing = -1;
 		int sequenceSlotWeapon = -1;
 
 		for (int j = 0; j < 8; j++)
@@ -697,20 +696,20 @@ public class DebriefingScreen : UIScreen
 				{
 					sequenceSlot = j;
 					sequenceSlotWeapon = (j < 4) ? weapon0Id : weapon1Id;
-					sequenceSlotId = weaponCosts[j] - playerCurrency;
+					sequenceSlotCurrencyMissing = weaponCosts[j] - playerCurrency;
 				}
-				else if (sequenceSlotId > (weaponCosts[j] - playerCurrency))
+				else if (sequenceSlotCurrencyMissing > (weaponCosts[j] - playerCurrency))
 				{
 					sequenceSlot = j;
 					sequenceSlotWeapon = (j < 4) ? weapon0Id : weapon1Id;
-					sequenceSlotId = weaponCosts[j] - playerCurrency;
+					sequenceSlotCurrencyMissing = weaponCosts[j] - playerCurrency;
 				}
 
 				if (playerCurrency >= weaponCosts[j])
 				{
 					sequenceSlot = j;
 					sequenceSlotWeapon = (j < 4) ? weapon0Id : weapon1Id;
-					sequenceSlotId = 0;
+					sequenceSlotCurrencyMissing = 0;
 					break;
 				}
 			}
@@ -783,9 +782,9 @@ public class DebriefingScreen : UIScreen
 		}
 		
 		// Visualize Watch Ad Availability
-		bool rewardArea = AdManager.Instance.IsRewardedReady();
+		bool rewardedReady = AdManager.Instance.IsRewardedReady();
 
-		if (rewardArea)
+		if (rewardedReady)
 		{
 			// After an ad has been watched, the button stays hidden so the reward cannot be
 			// claimed twice.
@@ -864,12 +863,12 @@ public class DebriefingScreen : UIScreen
 				weaponLevels[i] = Player.Instance.CheckWeaponUpgrade(weaponId, upgradeId);
 				bool weaponLevelUnlocked = Player.Instance.CheckWeaponLevel(weaponId);
 				int curWeaponLevel = weaponLevels[i];
-				weaponCosts[i] = Mathf.RoundToInt((float)ProgressionBalance.Instance.WeaponUpgradeCost[weaponId].IntStat[curWeaponLevel]);
-				weaponBars[i] = (weaponLevels[i] < 5) ? Mathf.Clamp01((float)playerCurrency / (float)weaponCosts[i]) : -1;
+				weaponCosts[i] = Mathf.RoundToInt(ProgressionBalance.Instance.WeaponUpgradeCost[weaponId].IntStat[curWeaponLevel]);
+				weaponBars[i] = (weaponLevels[i] < 5) ? Mathf.Clamp01((float)playerCurrency / weaponCosts[i]) : -1;
 			}
 
 			int sequenceSlot = -1;
-			int sequenceSlotId = -1;
+			int sequenceSlotCurrencyMissing = -1;
 			int sequenceSlotWeapon = -1;
 
 			for (int j = 0; j < 8; j++)
@@ -889,20 +888,20 @@ public class DebriefingScreen : UIScreen
 					{
 						sequenceSlot = j;
 						sequenceSlotWeapon = (j < 4) ? weapon0Id : weapon1Id;
-						sequenceSlotId = weaponCosts[j] - playerCurrency;
+						sequenceSlotCurrencyMissing = weaponCosts[j] - playerCurrency;
 					}
-					else if (sequenceSlotId > (weaponCosts[j] - playerCurrency))
+					else if (sequenceSlotCurrencyMissing > (weaponCosts[j] - playerCurrency))
 					{
 						sequenceSlot = j;
 						sequenceSlotWeapon = (j < 4) ? weapon0Id : weapon1Id;
-						sequenceSlotId = weaponCosts[j] - playerCurrency;
+						sequenceSlotCurrencyMissing = weaponCosts[j] - playerCurrency;
 					}
 
 					if (playerCurrency >= weaponCosts[j])
 					{
 						sequenceSlot = j;
 						sequenceSlotWeapon = (j < 4) ? weapon0Id : weapon1Id;
-						sequenceSlotId = 0;
+						sequenceSlotCurrencyMissing = 0;
 						break;
 					}
 				}
@@ -914,10 +913,10 @@ public class DebriefingScreen : UIScreen
 				if (sequenceSlot >= 0)
 				{
 					// Visualize Weapon Upgrade
-					WeaponUpgradesCanvasGroup.DOFade(1f, animDuration).SetEase(Ease.InCubic).SetDelay(lastDuration += animDuration * 3f).SetId("debriefing").OnComplete(() => PlaySound2());
+					WeaponUpgradesCanvasGroup.DOFade(1f, animDuration).SetEase(Ease.InCubic).SetDelay(lastDuration += animDuration * 3f).SetId("debriefing").OnComplete(() => PlayClickSound());
 
 					WeaponSlot.sprite = WeaponSprites[WeaponLibrary.Instance.Order[sequenceSlotWeapon]];
-					WeaponUpgradeDescription.text = "<sprite=\"Icons\" name=\"Currency_Soft\"> " + sequenceSlotId + " to Next Upgrade";
+					WeaponUpgradeDescription.text = "<sprite=\"Icons\" name=\"Currency_Soft\"> " + sequenceSlotCurrencyMissing + " to Next Upgrade";
 
 					// The bar starts from its current value, so the fill continues from where the
 					// first sequence left it.
@@ -949,7 +948,7 @@ public class DebriefingScreen : UIScreen
 					WeaponSlot.sprite = WeaponSprites[WeaponLibrary.Instance.Order[weapon1Id >= 0 ? weapon1Id : weapon0Id]];
 					WeaponUpgradeDescription.text = "All weapons are fully upgraded";
 					WeaponUpgradeBar.SetValue(1f);
-					DOVirtual.DelayedCall(lastDuration + animDuration, PlaySound2).Play().SetId("debriefing");
+					DOVirtual.DelayedCall(lastDuration + animDuration, PlayClickSound).Play().SetId("debriefing");
 				}
 			}
 		}
@@ -1068,7 +1067,7 @@ public class DebriefingScreen : UIScreen
 		AudioManager.Instance.PlayArmorySound(3);
 	}
 
-	void PlaySound2()
+	void PlayClickSound()
 	{
 		AudioManager.Instance.PlayClickSound();
 	}

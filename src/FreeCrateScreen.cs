@@ -279,15 +279,15 @@ public class FreeCrateScreen : UIScreen {
       float consumableWorth = 0f;
 
       for (int i = 0; i < crateLoot.Loot.Count; i++) {
-        CrateLootItem Item = crateLoot.Loot[i];
-        if (Item.type == (int)InventoryGroup.Scrap) {
+        CrateLootItem item = crateLoot.Loot[i];
+        if (item.type == (int)InventoryGroup.Scrap) {
           // The ad bonus is half of each rolled item. For example, 95 scrap gives 47.5, which
           // RoundToInt turns into 48.
-          scrapWorth = Mathf.RoundToInt(Item.value * 0.5f);
-        } else if (Item.type == (int)InventoryGroup.Gear) {
-          gearWorth = Mathf.RoundToInt(Item.value * 0.5f);
-        } else if (Item.type == (int)InventoryGroup.Consumable) {
-          consumableWorth = Mathf.RoundToInt(Item.floatValue * 0.5f);
+          scrapWorth = Mathf.RoundToInt(item.value * 0.5f);
+        } else if (item.type == (int)InventoryGroup.Gear) {
+          gearWorth = Mathf.RoundToInt(item.value * 0.5f);
+        } else if (item.type == (int)InventoryGroup.Consumable) {
+          consumableWorth = Mathf.RoundToInt(item.floatValue * 0.5f);
         }
       }
 
@@ -396,15 +396,15 @@ public class FreeCrateScreen : UIScreen {
       }
     }
     for (int i = 0, len = LootBackgrounds.Length; i < len; i++) {
-      RectTransform trans = LootBackgroundTransforms[i];
-      trans.sizeDelta = new Vector2(100f, 70f); // Hardcoded
-      CanvasGroup group = LootBackgrounds[i];
-      group.alpha = 0f;
+      RectTransform backgroundTransform = LootBackgroundTransforms[i];
+      backgroundTransform.sizeDelta = new Vector2(100f, 70f); // Hardcoded
+      CanvasGroup background = LootBackgrounds[i];
+      background.alpha = 0f;
     }
     for (int i = 0, len = LineItems.Length; i < len; i++) {
-      GameObject obj = LineItems[i].gameObject;
-      if (obj.activeSelf) {
-        obj.SetActive(false);
+      GameObject line = LineItems[i].gameObject;
+      if (line.activeSelf) {
+        line.SetActive(false);
       }
     }
 
@@ -422,24 +422,24 @@ public class FreeCrateScreen : UIScreen {
     int levelId = Player.Instance.AreaLevels[areaId];
     // scrap
     int minScrapWorth, maxScrapWorth;
-    float scrapWorthFloat = 0.1f;
+    float scrapWorthDivergence = 0.1f;
     int baseScrapWorth = ProgressionBalance.Instance.FreeCrateSCGain[areaId];
     // The worth spreads 10% around the base. FloorToInt and CeilToInt widen the range outward, so
     // a base of 15 gives 13 to 17.
-    minScrapWorth = (Mathf.FloorToInt(baseScrapWorth - (baseScrapWorth * scrapWorthFloat)));
-    maxScrapWorth = (Mathf.CeilToInt(baseScrapWorth + (baseScrapWorth * scrapWorthFloat)));
+    minScrapWorth = (Mathf.FloorToInt(baseScrapWorth - (baseScrapWorth * scrapWorthDivergence)));
+    maxScrapWorth = (Mathf.CeilToInt(baseScrapWorth + (baseScrapWorth * scrapWorthDivergence)));
     // gear
     int minGearWorth, maxGearWorth;
-    float gearWorthFloat = 0.1f;
+    float gearWorthDivergence = 0.1f;
     int baseGearWorth = ProgressionBalance.Instance.FreeCrateHCGain[areaId];
-    minGearWorth = (Mathf.FloorToInt(baseGearWorth - (baseGearWorth * gearWorthFloat)));
-    maxGearWorth = (Mathf.CeilToInt(baseGearWorth + (baseGearWorth * gearWorthFloat)));
+    minGearWorth = (Mathf.FloorToInt(baseGearWorth - (baseGearWorth * gearWorthDivergence)));
+    maxGearWorth = (Mathf.CeilToInt(baseGearWorth + (baseGearWorth * gearWorthDivergence)));
     // XP
     float minXPWorth, maxXPWorth;
-    float XPWorthFloat = 0.1f;
+    float xpWorthDivergence = 0.1f;
     float BaseXPWorth = ProgressionBalance.Instance.FreeCrateXPGain[areaId];
-    minXPWorth = (Mathf.FloorToInt(BaseXPWorth - (BaseXPWorth * XPWorthFloat)));
-    maxXPWorth = (Mathf.CeilToInt(BaseXPWorth + (BaseXPWorth * XPWorthFloat)));
+    minXPWorth = (Mathf.FloorToInt(BaseXPWorth - (BaseXPWorth * xpWorthDivergence)));
+    maxXPWorth = (Mathf.CeilToInt(BaseXPWorth + (BaseXPWorth * xpWorthDivergence)));
 
     // create stuff
     crateLoot = new CrateLoot();
@@ -449,8 +449,8 @@ public class FreeCrateScreen : UIScreen {
     // Scrap
     crateLoot.AddLoot((int)InventoryGroup.Scrap, Random.Range(minScrapWorth, maxScrapWorth));
     // Gear reward after tutorial
-    int completedStage3Tutorial = Player.Instance.TutorialProgress[3];
-    if (completedStage3Tutorial > 0) {
+    int weaponPurchaseProgress = Player.Instance.TutorialProgress[(int)TutorialSystem.TutorialType.WeaponPurchase];
+    if (weaponPurchaseProgress > 0) {
       int gearWorth = Random.Range(minGearWorth, maxGearWorth);
       crateLoot.AddLoot((int)InventoryGroup.Gear, gearWorth);
       isLootLimitedForTutorial = false;

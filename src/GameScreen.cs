@@ -80,8 +80,8 @@ public class GameScreen : UIScreen
         {
             if (Player.Instance.Day == 0)
             {
-                int item = Player.Instance.TutorialProgress[(int)TutorialSystem.TutorialType.AimAndShoot];
-                if (item == 0)
+                int aimAndShootProgress = Player.Instance.TutorialProgress[(int)TutorialSystem.TutorialType.AimAndShoot];
+                if (aimAndShootProgress == 0)
                 {
                     TutorialSystem.Instance.InitTutorial(TutorialSystem.TutorialType.AimAndShoot, null);
                 }
@@ -90,8 +90,8 @@ public class GameScreen : UIScreen
             // slot.
             if (Player.Instance.Weapon0Id >= 0 && Player.Instance.Weapon1Id >= 0)
             {
-                int item2 = Player.Instance.TutorialProgress[(int)TutorialSystem.TutorialType.WeaponSwitch];
-                if (item2 == 0)
+                int weaponSwitchProgress = Player.Instance.TutorialProgress[(int)TutorialSystem.TutorialType.WeaponSwitch];
+                if (weaponSwitchProgress == 0)
                 {
                     TutorialSystem.Instance.InitTutorial(TutorialSystem.TutorialType.WeaponSwitch, null);
                 }
@@ -418,8 +418,8 @@ public class GameScreen : UIScreen
                 // Alpha is reset before the fade so the button always fades in from invisible.
                 this.SuicideBtn.alpha = 0f;
                 this.SuicideBtn.DOFade(1f, 0.25f);
-                int item = Player.Instance.TutorialProgress[(int)TutorialSystem.TutorialType.RanOutOfAmmo];
-                if (item == 0)
+                int ranOutOfAmmoProgress = Player.Instance.TutorialProgress[(int)TutorialSystem.TutorialType.RanOutOfAmmo];
+                if (ranOutOfAmmoProgress == 0)
                 {
                     TutorialSystem.Instance.InitTutorial(TutorialSystem.TutorialType.RanOutOfAmmo, null);
                 }
@@ -485,11 +485,11 @@ public class GameScreen : UIScreen
     public static void CheatCompleteLevel()
     {
         int realEnemyCount = Player.Instance.EnemyManager2D.RealEnemyCount;
-        // Splits the kills 75/25. For example, with 10 enemies, 8 are counted through the first
-        // AddKills flag and the remaining 2 through the other.
-        int killCount = Mathf.RoundToInt((float)realEnemyCount * 0.75f);
-        Player.Instance.AddKills(realEnemyCount - killCount, false, true);
-        Player.Instance.AddKills(killCount, true, true);
+        // Splits the kills 75/25. For example, with 10 enemies, 8 count as headshots and the
+        // remaining 2 do not.
+        int headshotCount = Mathf.RoundToInt(realEnemyCount * 0.75f);
+        Player.Instance.AddKills(realEnemyCount - headshotCount, false, true);
+        Player.Instance.AddKills(headshotCount, true, true);
         GameManager.Instance.CompleteLevel();
     }
 

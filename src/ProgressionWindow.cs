@@ -118,19 +118,19 @@ public class ProgressionWindow : ModalWindow
 		{
 			// Each "time +=" pushes the next step later, so the steps play one after another. This
 			// first fade starts at 0.75s.
-			MissionCanvasGroup.DOFade(1f, baseDelay).SetDelay((time += baseDelay * 2)).SetId("debriefing").OnComplete(this.PlaySound2);
+			MissionCanvasGroup.DOFade(1f, baseDelay).SetDelay((time += baseDelay * 2)).SetId("debriefing").OnComplete(this.PlayClickSound);
 
 			// Shows the next area's picture, capped at MaxAreaId. Each location set holds 5 spots;
 			// for example, area 12 maps to set 2, spot 2.
-			int reachedAreaId = Player.Instance.ReachedAreaId + 1;
+			int nextAreaId = Player.Instance.ReachedAreaId + 1;
 
-			if (reachedAreaId > Player.Instance.MaxAreaId)
+			if (nextAreaId > Player.Instance.MaxAreaId)
 			{
-				reachedAreaId = Player.Instance.MaxAreaId;
+				nextAreaId = Player.Instance.MaxAreaId;
 			}
 
-			int locationSetIndex = reachedAreaId / 5;
-			int locationSpotIndex = reachedAreaId % 5;
+			int locationSetIndex = nextAreaId / 5;
+			int locationSpotIndex = nextAreaId % 5;
 
 			Sprite newLocationSprite = this.LocationImages[LocationLibrary.Instance.LocationOrder[locationSetIndex] * 5 + locationSpotIndex];
 
@@ -139,29 +139,29 @@ public class ProgressionWindow : ModalWindow
 			this.LocationImageFore.sprite = newLocationSprite;
 
 			int reachedAreaIndex = Player.Instance.ReachedAreaId;
-			int xlvl = Player.Instance.AreaLevels[reachedAreaIndex];
+			int areaLevel = Player.Instance.AreaLevels[reachedAreaIndex];
 
-			// Above 10 the bar just shows full with no animation. Below 10, xlvl must be at least
-			// 1, or Items[xlvl - 1] is out of range.
-			if (xlvl > 10)
+			// Above 10 the bar just shows full with no animation. Below 10, areaLevel must be at
+			// least 1, or Items[areaLevel - 1] is out of range.
+			if (areaLevel > MissionContent.MissionsToComplete)
 			{
-				this.MissionProgress.SetValues(10);
+				this.MissionProgress.SetValues(MissionContent.MissionsToComplete);
 			} else
 			{
-				this.MissionProgress.SetValues(xlvl);
+				this.MissionProgress.SetValues(areaLevel);
 
-				this.MissionProgress.Items[xlvl - 1].transform.localScale = Vector3.one * 3f;
+				this.MissionProgress.Items[areaLevel - 1].transform.localScale = Vector3.one * 3f;
 
-				this.MissionProgress.Items[xlvl - 1].transform.DOScale(1f, baseDelay).SetEase(Ease.InCubic).SetDelay(time += baseDelay * 2).SetId("debriefing");
-				Color c = this.MissionProgress.RegularColor;
-				Color c2 = c;
-				c2.a = 0f;
+				this.MissionProgress.Items[areaLevel - 1].transform.DOScale(1f, baseDelay).SetEase(Ease.InCubic).SetDelay(time += baseDelay * 2).SetId("debriefing");
+				Color missionColor = this.MissionProgress.RegularColor;
+				Color missionColorClear = missionColor;
+				missionColorClear.a = 0f;
 
-				this.MissionProgress.Items[xlvl - 1].color = c2;
-				this.MissionProgress.Items[xlvl - 1].DOColor(c, baseDelay).SetEase(Ease.InCubic).SetDelay(time).SetId("debriefing");
+				this.MissionProgress.Items[areaLevel - 1].color = missionColorClear;
+				this.MissionProgress.Items[areaLevel - 1].DOColor(missionColor, baseDelay).SetEase(Ease.InCubic).SetDelay(time).SetId("debriefing");
 				// A zero-length tween used only as a timer, so the slot-fill sound fires when the
 				// colour fade starts.
-				this.MissionProgress.Items[xlvl - 1].transform.DOLocalMoveZ(0f, 0f).SetDelay(time).SetId("debriefing").OnComplete(this.OnMissionIncreaseComplete);
+				this.MissionProgress.Items[areaLevel - 1].transform.DOLocalMoveZ(0f, 0f).SetDelay(time).SetId("debriefing").OnComplete(this.OnMissionIncreaseComplete);
 			}
 
 			float xpCurrent = Player.Instance.CurXP;
@@ -187,16 +187,16 @@ public class ProgressionWindow : ModalWindow
 				DOVirtual.Float(0f, 1f, 0f, (x) => { }).SetDelay(time).SetId("debriefing").OnComplete(this.PlayXPIncreaseSound);
 			}
 
-			// Overall progress gives area level 20% and XP 80%. For example, xlvl 3 with XP 0.5 to
-			// 0.75 gives 0.44 to 0.64.
-			float xlvlPercentStart = ((xlvl - 1) / 10f) * 0.2f;
-			float xlvlPercentEnd = (xlvl / 10f) * 0.2f;
+			// Overall progress gives area level 20% and XP 80%. For example, areaLevel 3 with XP 0.5
+			// to 0.75 gives 0.44 to 0.64.
+			float areaLevelPercentStart = ((areaLevel - 1) / 10f) * 0.2f;
+			float areaLevelPercentEnd = (areaLevel / 10f) * 0.2f;
 
-			float xpPercentBeforeXLVL = xpPercentBefore * 0.8f;
-			float xpPercentAfterXLVL = xpPercentAfter * 0.8f;
+			float xpPercentBeforeWeighted = xpPercentBefore * 0.8f;
+			float xpPercentAfterWeighted = xpPercentAfter * 0.8f;
 
-			float progressPercentBefore = xlvlPercentStart + xpPercentBeforeXLVL;
-			float progressPercentAfter = xlvlPercentEnd + xpPercentAfterXLVL;
+			float progressPercentBefore = areaLevelPercentStart + xpPercentBeforeWeighted;
+			float progressPercentAfter = areaLevelPercentEnd + xpPercentAfterWeighted;
 
 			// The mask starts at zero width and grows toward 230 times the progress value.
 			this.LocationImageForeMask.sizeDelta = new Vector2(0f, 100f);
@@ -210,7 +210,7 @@ public class ProgressionWindow : ModalWindow
 		}
 
 		CrateCanvasGroup.alpha = 0f;
-		CrateCanvasGroup.DOFade(1f, baseDelay).SetEase(Ease.InCubic).SetDelay(time += baseDelay * 3).SetId("debriefing").OnComplete(this.PlaySound2);
+		CrateCanvasGroup.DOFade(1f, baseDelay).SetEase(Ease.InCubic).SetDelay(time += baseDelay * 3).SetId("debriefing").OnComplete(this.PlayClickSound);
 
 		int crateMissionCount = Player.Instance.NextCrateMissionCount;
 
@@ -224,12 +224,12 @@ public class ProgressionWindow : ModalWindow
 		this.CrateProgress.Items[crateMissionCount - 1].transform.localScale = Vector3.one * 3f;
 
 		this.CrateProgress.Items[crateMissionCount - 1].transform.DOScale(1f, baseDelay).SetEase(Ease.InCubic).SetDelay(time += baseDelay * 2).SetId("debriefing");
-		Color c3 = this.CrateProgress.RegularColor;
-		Color c4 = c3;
-		c4.a = 0f;
+		Color crateColor = this.CrateProgress.RegularColor;
+		Color crateColorClear = crateColor;
+		crateColorClear.a = 0f;
 
-		this.CrateProgress.Items[crateMissionCount - 1].color = c4;
-		this.CrateProgress.Items[crateMissionCount - 1].DOColor(c3, baseDelay).SetEase(Ease.InCubic).SetDelay(time).SetId("debriefing");
+		this.CrateProgress.Items[crateMissionCount - 1].color = crateColorClear;
+		this.CrateProgress.Items[crateMissionCount - 1].DOColor(crateColor, baseDelay).SetEase(Ease.InCubic).SetDelay(time).SetId("debriefing");
 		this.CrateProgress.Items[crateMissionCount - 1].transform.DOLocalMoveZ(0f, 0f).SetDelay(time).SetId("debriefing").OnComplete(this.OnCrateIncreaseComplete);
 	}
 
@@ -246,7 +246,7 @@ public class ProgressionWindow : ModalWindow
 		AudioManager.Instance.PlayArmorySound(3);
 	}
 
-	private void PlaySound2()
+	private void PlayClickSound()
 	{
 		AudioManager.Instance.PlayClickSound();
 	}
