@@ -97,8 +97,8 @@ public class HealthMoraleMoneyInfo : MonoBehaviour
                         if (Player.Instance.CurLevel <= Player.Instance.MaxAreaId)
                         {
                             float curXp = Player.Instance.CurXP;
-                            float nextXp = Player.Instance.GetNextXPRequirement(GeneratorMode.Main);
-                            float prevXp = Player.Instance.GetNextXPRequirement(GeneratorMode.None);
+                            float nextXp = Player.Instance.GetNextXPRequirement(0);
+                            float prevXp = Player.Instance.GetNextXPRequirement(-1);
 
                             // Progress within the current level. Example: prev 100, next 300,
                             // current 250 gives 0.75 and label 150/200.
